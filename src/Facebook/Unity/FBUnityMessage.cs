@@ -1,0 +1,6 @@
+namespace Facebook.Unity {
+  /// <summary>
+  /// Result callback. T is limited to IResult types.
+  /// </summary>
+  public delegate void FacebookDelegate<T>(T result) where T : IResult;
+}

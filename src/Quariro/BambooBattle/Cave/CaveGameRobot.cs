@@ -1,0 +1,227 @@
+using Quariro.BambooBattle.Network;
+using Quariro.Unity.Robot;
+using UnityEngine;
+
+namespace Quariro.BambooBattle.Cave
+{
+    /// <summary>
+    /// Computer opponent. In standalone mode it answers each target itself, picking a response time
+    /// that steers its score toward a planned win or loss against the local player.
+    /// </summary>
+    public class CaveGameRobot : GameRobot
+    {
+        private const int MAX_SCORE = 200;
+        private const int MIN_SCORE = 20;
+
+        private int mLocalPlayerScore;
+        private int mScore;
+        private int mTurnIndex;
+        private GameNetworkManager mNetworkManager;
+        private float mStartTime;
+        private float mLizardStartTime = -1;
+        private UserPlayer mLocalPlayer;
+        private GameMaster mGameMaster;
+
+        public override void StartGame(int turnIndex, bool win)
+        {
+            mWin = win;
+            mLocalPlayerScore = 0;
+            mScore = 0;
+
+            mTurnIndex = turnIndex;
+            mNetworkManager = Utils.GetNetworkManager();
+            mStartTime = Time.realtimeSinceStartup;
+            mLocalPlayer = Utils.GetLocalGamePlayer();
+            mGameMaster = FindObjectOfType<GameMaster>();
+        }
+
+        public override void StopGame()
+        {
+
+        }
+
+
+
+        public override void OnMasterEventEx(SimpleJSON.JSONClass node)
+        {
+            if(mNetworkManager.isStandalone)
+            {
+                int msgId = JSONShortKeys.GetEventId(node);
+
+                switch(msgId)
+                {
+                    case (int)(usTargetStates.RESPONSE):
+                        {
+                            var me = new SimpleJSON.JSONClass();
+                            me["#"].AsInt = JSONShortKeys.GetId(node);
+                            JSONShortKeys.SetEventId(me, (int)usTargetStates.RESPONSE);
+
+                            // Lizards (score not above zero) and offline battles are always
+                            // answered as misses.
+                            if(node[">"].AsInt > 0 && !Config.isOfflineBattle)
+                            {
+                                // Within 5 seconds of the local player using a lizard, the robot
+                                // also misses every target.
+                                if(mLizardStartTime < 0 || (Time.fixedTime - mLizardStartTime) > 5f)
+                                {
+                                    // rate is sent as the response time, and GetScore turns it
+                                    // into points: 0 gives 3, 3 gives 1.
+                                    float rate = 3.0f;
+
+                                    // MIN_SCORE is compared with elapsed real seconds here, so the
+                                    // first 20 seconds use the opening rules.
+                                    if(PassTime(mStartTime) < MIN_SCORE)
+                                    {
+                                        // Planned win: answers fast while level or behind.
+                                        // Otherwise it keeps the slow 3.
+                                        if(mWin)
+                                        {
+                                            if(mScore <= mLocalPlayerScore)
+                                            {
+                                                rate = 0f;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            if(mScore < mLocalPlayerScore - 3)
+                                            {
+                                                rate = 0f;
+                                            }
+                                            else if(mScore >= mLocalPlayerScore)
+                                            {
+                                                rate = 3f;
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if(mWin)
+                                        {
+                                            if(mScore <= mLocalPlayerScore)
+                                            {
+                                                rate = 0f;
+                                            }
+                                            else if(mScore > mLocalPlayerScore + 3)
+                                            {
+                                                rate = 3f;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            if(mScore >= mLocalPlayerScore)
+                                            {
+                                                rate = 3f;
+                                            }
+                                            else if(mScore < mLocalPlayerScore - 3)
+                                            {
+                                                rate = 0f;
+                                            }
+                                        }
+                                    }
+
+                                    // Above MAX_SCORE (200) the robot always answers slowly.
+                                    if(mScore > MAX_SCORE)
+                                    {
+                                        rate = 3f;
+                                    }
+
+                                    // GetScore never returns less than 1, so every answered target
+                                    // adds to mScore and is broadcast.
+                                    int s = CaveGameServer.GetScore(rate);
+
+                                    me["time"].AsFloat = rate;
+
+                                    SendSelectEvent(me);
+
+                                    if(s > 0)
+                                    {
+                                        var evt = new SimpleJSON.JSONClass();
+                                        mScore += s;
+
+                                        JSONShortKeys.SetEventId(evt, (int)(usUserPlayerEvents.NTFY_SCORE));
+                                        evt["turnIndex"].AsInt = mTurnIndex;
+                                        // Sends the running total, not the points just won.
+                                        evt["score"].AsInt = mScore;
+
+                                        mLocalPlayer.BroadcastRemoteEvent(evt);
+                                    }
+                                }
+                                else
+                                {
+                                    me["time"].AsFloat = float.PositiveInfinity;
+                                    SendSelectEvent(me);
+                                }
+                            }
+                            else
+                            {
+                                me["time"].AsFloat = float.PositiveInfinity;
+                                SendSelectEvent(me);
+                            }
+                        }
+                        break;
+                }
+            }
+        }
+
+        public override void OnRemotePlayerEventEx(SimpleJSON.JSONClass node)
+        {
+            var msgId = JSONShortKeys.GetEventId(node);
+
+            switch(msgId)
+            {
+                case (int)(usUserPlayerEvents.NTFY_SCORE):
+                    // A remote score notification replaces the robot's own total.
+                    mScore = node["score"].AsInt;
+                    break;
+            }
+        }
+
+        private void SendSelectEvent(SimpleJSON.JSONClass me)
+        {
+            mGameMaster.Notyfy(me, false);
+        }
+
+        public override void OnLocalPlayerEventEx(SimpleJSON.JSONClass node)
+        {
+            int msgId = JSONShortKeys.GetEventId(node);
+
+            switch(msgId)
+            {
+                case (int)(usUserPlayerEvents.NTFY_SCORE):
+                    mLocalPlayerScore = node["score"].AsInt;
+                    break;
+
+                case (int)(usUserPlayerEvents.ITEM):
+                    {
+                        var code = node["#"].AsInt;
+
+                        switch(code)
+                        {
+                            case (int)(usUserPlayerItems.LIZARD):
+                                // Starts the 5-second window in which the robot misses every
+                                // target.
+                                mLizardStartTime = Time.fixedTime;
+                                break;
+                        }
+                    }
+                    break;
+            }
+        }
+
+        public override string sceneName
+        {
+            get
+            {
+                return "Cave";
+            }
+        }
+
+        /// <summary>
+        /// Real time since startup keeps counting while paused or when the time scale changes.
+        /// </summary>
+        private float PassTime(float startTime)
+        {
+            return Time.realtimeSinceStartup - startTime;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace Quariro.BambooBattle.UI.Settings
+{
+	public class VibrateToggleController : MonoBehaviour 
+    {
+        public void OnValueChanged(bool b)
+        {
+            // Vibrates once when vibration is switched on, as feedback; switching it off does
+            // nothing here.
+            if(b)
+            {
+                Handheld.Vibrate();
+            }
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using UnityEngine;
+using System;
+using Quariro.BambooBattle.Cloud;
+
+namespace Quariro.BambooBattle.UI
+{
+    public class ShareToFacebookController : GameBehaviour
+    {
+        public GameObject ShareFBWithCoins;
+        public GameObject ShareFBWithoutCoins;
+        public string Url = "http://share.example";
+        public string Title = string.Empty;
+        public string Description = string.Empty;
+        public string PhotoUrl;
+        public int Coins = 5000;
+
+        protected override void ReadyStart()
+        {
+            CheckShareToFBState();
+        }
+
+        /// <summary>
+        /// Offers the share-with-coins button at most once per day and the no-reward button
+        /// otherwise.
+        /// </summary>
+        public void CheckShareToFBState()
+        {
+            GameUser gameUser = Quariro.BambooBattle.UI.Utils.GetGameUser();
+            if (gameUser != null && Config.isFacebookEnabled)
+            {
+                ShareFBWithCoins.SetActive(false);
+                ShareFBWithoutCoins.SetActive(false);
+
+                // Compares only the day of month, so a share on the same date of a different month
+                // still counts as today.
+                if (gameUser.lastShareToFBTime.Day != DateTime.Now.Day)
+                {
+                    ShareFBWithCoins.SetActive(true);
+                    var shareTwitterController = ShareFBWithCoins.GetComponent<Quariro.BambooBattle.UI.EarnCoins.ShareToFacebook>();
+                    shareTwitterController.SetParameters(Coins, Url, Title, Description, PhotoUrl);
+                }
+                else
+                {
+                    ShareFBWithoutCoins.SetActive(true);
+                    var shareTwitterController = ShareFBWithoutCoins.GetComponent<Quariro.BambooBattle.UI.EarnCoins.ShareToFacebook>();
+                    // The no-reward button gets 0 coins.
+                    shareTwitterController.SetParameters(0, Url, Title, Description, PhotoUrl);
+                }
+            }
+            else
+            {
+                // This also logs when Facebook is disabled, even if the user exists.
+                Debug.LogError("Fail to get GameUser object");
+            }
+        }
+    }
+}
