@@ -106,7 +106,7 @@ namespace Quariro.BambooBattle
     /// Unsubscribes from mProvider, not from the argument, so it must run before mProvider is
     /// replaced.
     /// </summary>
-    private void CleanEvent(AdsProvider.IAdsProvider provider)
+    private void CleanEvent(Quariro.Unity.Ads.AdsProvider.IAdsProvider provider)
     {
       if (mProvider != null)
       {
@@ -118,7 +118,7 @@ namespace Quariro.BambooBattle
       }
     }
 
-    private void RegisterEvent(AdsProvider.IAdsProvider provider)
+    private void RegisterEvent(Quariro.Unity.Ads.AdsProvider.IAdsProvider provider)
     {
       if (provider != null)
       {

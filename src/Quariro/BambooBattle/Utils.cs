@@ -349,12 +349,12 @@ namespace Quariro.BambooBattle
 			return diff;
 		}
 
-		public static Push GetPushService()
+		public static Cloud.Push GetPushService()
 		{
 			GameObject go = GameObject.FindGameObjectWithTag("Cloud");
 
 			if (go != null)
-				return go.GetComponent<Push>();
+				return go.GetComponent<Cloud.Push>();
 			else
 				return null;
 		}

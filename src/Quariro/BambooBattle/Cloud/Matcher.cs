@@ -61,7 +61,7 @@ namespace Quariro.BambooBattle.Cloud
 				mScanImage = GameObject.Find("ScanImage");
 				mActionQueue = GameObject.FindGameObjectWithTag("Cloud").GetComponent<MainActionQueue>();
 
-				mFight = GameObject.Find("Countdown").GetComponent<Countdown>().Fight;
+				mFight = GameObject.Find("Countdown").GetComponent<UI.Match.Countdown>().Fight;
 				mMatchStatus = mMessageBundle.Get("prepare");
 				QuariroUtils.FindDescendant(GameObject.Find("UserStateBase"), "UserState").GetComponent<PlayerStateController>().SetUserObject(mGameUser.parseObject);
 				mOppState = QuariroUtils.FindDescendant(GameObject.Find("OppStateBase"), "UserState");
@@ -208,7 +208,7 @@ namespace Quariro.BambooBattle.Cloud
 					if(mClient)
 					{
 						Debug.Log("Run client fail routine");
-						var manager = Utils.GetNetworkManager();
+						var manager = mNetworkManager = Utils.GetNetworkManager();
 						manager.StopClient();
 						manager.StopMatchMaker();
 						manager.StartHost();

@@ -478,6 +478,7 @@ namespace Quariro.BambooBattle.Cloud {
 
 		public void InviteFight(ParseUser target) {
 			mGameUser.state = 5;
+			mGameUser.inviteSceneName = QuariroUtils.activeSceneName;
 			mGameUser.oppUserObject = target;
 			QuariroUtils.ShowDialog(InviteFightDialog).GetComponent<InviteFightDialogController>().SetUser(target);
 		}

@@ -24,7 +24,7 @@ namespace Quariro.BambooBattle.Detonate
 
         public override void StartGame(int turnIndex, bool win)
         {
-            mWin = true;
+            mWin = win;
             mLocalPlayerScore = 0;
             mScore = 0;
             mTurnIndex = turnIndex;

@@ -16,14 +16,14 @@ namespace Quariro.BambooBattle.Item
         private ParseObject mParseObject;
 
         /// <summary>
-        /// Registry keyed by item id. TypeLocalExtendLife is not listed, so RandomPick can never
-        /// return it.
+        /// Registry keyed by item id.
         /// </summary>
         public static Dictionary<int, IType> TypeMap = new Dictionary<int, IType>() {
             { TypeCaveFrog.ID, new TypeCaveFrog() },
             { TypeCaveLizard.ID, new TypeCaveLizard () },
             { TypeDetonateBombs.ID, new TypeDetonateBombs() },
             { TypeDetonateCoins.ID, new TypeDetonateCoins() },
+            { TypeLocalExtendLife.ID, new TypeLocalExtendLife() },
             { TypePokerJoker.ID, new TypePokerJoker() },
             { TypePokerMaxScore.ID, new TypePokerMaxScore() },
             { TypePushMaxScore.ID, new TypePushMaxScore() },

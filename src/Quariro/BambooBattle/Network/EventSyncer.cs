@@ -189,7 +189,7 @@ namespace Quariro.BambooBattle.Network
           }
           Debug.Log("Receive server echo event");
         }else{
-          Debug.Log("Receive server select event: " + me.GetId());
+          Debug.Log("Receive server select event: " + JSONShortKeys.GetId(me));
           s.serverTime = me[JSONShortKeys.TimeKey].AsFloat;
         }
       }else{
@@ -199,7 +199,7 @@ namespace Quariro.BambooBattle.Network
           }
           Debug.Log("Receive client echo event");
         }else{
-          Debug.Log("Receive client select event: " + me.GetId());
+          Debug.Log("Receive client select event: " + JSONShortKeys.GetId(me));
           s.clientTime = me[JSONShortKeys.TimeKey].AsFloat;
         }
       }

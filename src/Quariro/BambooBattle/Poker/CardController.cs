@@ -4,6 +4,7 @@ namespace Quariro.BambooBattle.Poker {
 public class CardController : MonoBehaviour {
 
 	public const int GHOST_TYPE = 4;
+	public const int JACK_CARD = 11, QUEEN_CARD = 12, KING_CARD = 13;
 
 	public float yRotationTime = 0.125f;
 

@@ -133,7 +133,7 @@ namespace Quariro.BambooBattle.UI
             Parse.ParseUser.LogInAsync(QuariroUtils.userId, "1234").ContinueWith(u => {
                 mActionQueue.InvokeLater(() => {
                     FriendsCache friendsCache = Utils.GetFriendsCache();
-                    Push pushService = Utils.GetPushService();
+                    Cloud.Push pushService = Utils.GetPushService();
 
 
                     // Clean up friend cache

@@ -16,10 +16,10 @@ namespace Quariro.BambooBattle.UI
 		public float HideDynamicGroupTime = 3;
 
 		protected GameObject[] mRoundImages = new GameObject[3];
-		private ImageDesc<Sprite> mWinImage = new ImageDesc<Sprite>("SubTotal/win");
-		private ImageDesc<Sprite> mLoseImage = new ImageDesc<Sprite>("SubTotal/lose");
-		private ImageDesc<Sprite> mShadowImage = new ImageDesc<Sprite>("SubTotal/Shadow");
-		private ImageDesc<Sprite> mEvenImage = new ImageDesc<Sprite>("SubTotal/even_icon");
+		private ImageDesc<Sprite> mWinImage = new ImageDesc<Sprite>("SubTotal/win", 0, 0);
+		private ImageDesc<Sprite> mLoseImage = new ImageDesc<Sprite>("SubTotal/lose", 0, 0);
+		private ImageDesc<Sprite> mShadowImage = new ImageDesc<Sprite>("SubTotal/Shadow", 0, 0);
+		private ImageDesc<Sprite> mEvenImage = new ImageDesc<Sprite>("SubTotal/even_icon", 0, 0);
 
 		protected abstract int localScore { get; }
 		protected abstract int remoteScore { get; }

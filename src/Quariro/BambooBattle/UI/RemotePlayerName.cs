@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using Parse;
 using SimpleJSON;
 using Quariro.BambooBattle.Network;
+using Quariro.BambooBattle.Cloud;
 using Quariro.Unity;
 
 namespace Quariro.BambooBattle.UI

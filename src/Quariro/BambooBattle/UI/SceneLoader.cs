@@ -18,7 +18,7 @@ namespace Quariro.BambooBattle.UI
 		IEnumerator LoadSceneImpl()
 		{
 			yield return new WaitForSeconds(mDelayTime);
-			Quariro.BambooBattle.UI.Utils.ChangeScene(mSceneName);
+			Quariro.BambooBattle.Utils.ChangeScene(mSceneName);
 		}
 
 		public void LoadScene()

@@ -25,7 +25,7 @@ namespace Quariro.BambooBattle.UI
         /// </summary>
         public void CheckShareToFBState()
         {
-            GameUser gameUser = Quariro.BambooBattle.UI.Utils.GetGameUser();
+            GameUser gameUser = Quariro.BambooBattle.Utils.GetGameUser();
             if (gameUser != null && Config.isFacebookEnabled)
             {
                 ShareFBWithCoins.SetActive(false);

@@ -32,10 +32,10 @@ namespace Quariro.BambooBattle.UI.Dloag
 
                 Icon.sprite = itemType.icon;
 
-                Price.text = Utils.GetMessageBundle().Get("item_price_warning", 10000.ToString());
-                PriceTag.text = Utils.GetMessageBundle().Get("item_dialog_price", 10000.ToString());
+                Price.text = Utils.GetMessageBundle().Get("item_price_warning", itemType.price.ToString());
+                PriceTag.text = Utils.GetMessageBundle().Get("item_dialog_price", itemType.price.ToString());
 
-                if (gameUser.coins < 10000 && !mIsGift)
+                if (gameUser.coins < itemType.price && !mIsGift)
                 {
                     Price.gameObject.SetActive(true);
                     BuyButton.SetActive(false);
@@ -65,7 +65,8 @@ namespace Quariro.BambooBattle.UI.Dloag
 
             if (mItemIconController != null)
             {
-                if (Utils.GetGameUser().coins >= 10000 || mIsGift)
+                int price = ItemObject.TypeMap[mItemIconController.ID].price;
+                if (Utils.GetGameUser().coins >= price || mIsGift)
                 {
                     var list = new System.Collections.Generic.List<ItemObject>();
 
@@ -78,11 +79,11 @@ namespace Quariro.BambooBattle.UI.Dloag
                         Utils.GetGameUser().numItemStars -= 4;
                     }
 
-                    Utils.PurchaseItems(list, mIsGift ? 0 : 10000, mIsGift, mItemIconController);
+                    Utils.PurchaseItems(list, mIsGift ? 0 : price, mIsGift, mItemIconController);
                 }
                 else
                 {
-                    QuariroUtils.ShowToast(Utils.GetMessageBundle().Get("item_price_warning", 10000.ToString()));
+                    QuariroUtils.ShowToast(Utils.GetMessageBundle().Get("item_price_warning", price.ToString()));
                 }
             }
         }

@@ -41,7 +41,7 @@ namespace Quariro.BambooBattle.UI.Invitation
 
 		void Start() {
 			mRemainTime = Timeout;
-			Screen.sleepTimeout = SleepTimeout.NeverSleep;
+			Screen.sleepTimeout = UnityEngine.SleepTimeout.NeverSleep;
 			StartCoroutine (WaitTimeout());
 			StartCoroutine (ActiveOfflineButton());
 		}
@@ -111,7 +111,7 @@ namespace Quariro.BambooBattle.UI.Invitation
 		private void Destroy(Action callback = null){
 			var gameUser = Utils.GetGameUser();
 
-			Screen.sleepTimeout = SleepTimeout.SystemSetting;
+			Screen.sleepTimeout = UnityEngine.SleepTimeout.SystemSetting;
 
 			if(gameUser != null){
 				gameUser.state = 1;

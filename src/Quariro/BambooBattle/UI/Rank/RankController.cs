@@ -142,8 +142,6 @@ namespace Quariro.BambooBattle.UI.Rank {
                             dictJson.Add("winBattles", remoteScoreChanged > 0 ? 1:0);
                             dictJson.Add("lastScoreChanged", remoteScoreChanged);
 
-                            remoteUser.score += remoteScoreChanged;
-
                             ParseCloud.CallFunctionAsync<string>("UpdateRobot", dictJson)
                                 .ContinueWith(r =>{
                                 if(r.IsFaulted){

@@ -25,7 +25,7 @@ namespace Quariro.Unity.Ads.AdsProvider{
         IEnumerator OnAdsInited()
         {
             yield return 0;
-            if (Advertisement.IsReady())
+            if (UnityEngine.Advertisements.Advertisement.IsReady())
             {
                 OnAdsReady();
             }
@@ -49,7 +49,7 @@ namespace Quariro.Unity.Ads.AdsProvider{
 			get {
 				Debug.Log("Unity is ready");
 				// Readiness is read live from Advertisement.IsReady; no flag is cached.
-				return Advertisement.IsReady();
+				return UnityEngine.Advertisements.Advertisement.IsReady();
 			}
 		}
 		
@@ -81,7 +81,7 @@ namespace Quariro.Unity.Ads.AdsProvider{
 			var options = new ShowOptions { resultCallback = HandleShowResult };
 			// AdsId names the placement to show, and the outcome comes back through
 			// HandleShowResult.
-			Advertisement.Show(AdsId, options);
+			UnityEngine.Advertisements.Advertisement.Show(AdsId, options);
 		}
 
 		public override void OnDestroy ()

@@ -1,0 +1,43 @@
+// Scene set-up: what the Unity editor's scene files would hold, only the named and tagged objects,
+// components and inspector fields that the game's code looks up. One Build<Scene> method a scene.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+namespace Example
+{
+	public static partial class Scenes
+	{
+		public static void Build(string scene)
+		{
+			MethodInfo build = typeof(Scenes).GetMethod("Build" + scene, BindingFlags.NonPublic | BindingFlags.Static);
+			if (build == null)
+			{
+				Debug.Log("Scene " + scene + " has no objects here");
+				return;
+			}
+			build.Invoke(null, null);
+		}
+
+		// A scene object, optionally under a parent and with a tag.
+		public static GameObject Obj(string name, GameObject parent = null, string tag = null)
+		{
+			GameObject go = new GameObject(name);
+			if (parent != null)
+			{
+				go.transform.SetParent(parent.transform);
+			}
+			if (tag != null)
+			{
+				go.tag = tag;
+			}
+			return go;
+		}
+
+		// A scene object with one component.
+		public static T Obj<T>(string name, GameObject parent = null, string tag = null) where T : Component
+		{
+			return Obj(name, parent, tag).AddComponent<T>();
+		}
+	}
+}
