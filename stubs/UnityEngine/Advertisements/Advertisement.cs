@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Advertisements (Unity Ads): always ready; showing reports Finished through the callback.
+// Stand-in for UnityEngine.Advertisements (Unity Ads): ready unless set unfilled; showing reports Finished through the callback.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -18,10 +18,12 @@ namespace UnityEngine.Advertisements
 	public static class Advertisement
 	{
 		public static int showCount;
+		// False: the network has no ad to fill (what a run or test sets); IsReady then answers false.
+		public static bool filled = true;
 
-		public static bool IsReady() => true;
+		public static bool IsReady() => filled;
 
-		public static bool IsReady(string placementId) => true;
+		public static bool IsReady(string placementId) => filled;
 
 		public static void Show(string placementId, ShowOptions options)
 		{

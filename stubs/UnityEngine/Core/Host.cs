@@ -430,19 +430,15 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			MethodInfo with = methods.FirstOrDefault(m => m.GetParameters().Length == 1 && (parameter == null ? !m.GetParameters()[0].ParameterType.IsValueType : m.GetParameters()[0].ParameterType.IsInstanceOfType(parameter)));
+			MethodInfo with = methods.FirstOrDefault(m => m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsInstanceOfType(parameter));
 			MethodInfo without = methods.FirstOrDefault(m => m.GetParameters().Length == 0);
-			if (parameter != null && with != null)
+			if (with != null)
 			{
 				Call(with, mb, new[] { parameter });
 			}
 			else if (without != null)
 			{
 				Call(without, mb, new object[0]);
-			}
-			else if (with != null)
-			{
-				Call(with, mb, new object[] { null });
 			}
 			else
 			{

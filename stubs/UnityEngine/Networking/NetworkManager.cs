@@ -18,7 +18,13 @@ namespace UnityEngine.Networking
 		public string onlineScene { get; set; }
 		public string offlineScene { get; set; }
 
+		static int sLoads;
 		int mSceneChange;
+
+		static NetworkManager()
+		{
+			Host.SceneLoaded += name => sLoads++;
+		}
 
 		// The manager survives scene loads, as UNET's does.
 		protected virtual void Awake()
@@ -95,19 +101,21 @@ namespace UnityEngine.Networking
 			}
 		}
 
-		// Loads the scene (objects kept by DontDestroyOnLoad survive) and, once its objects have
-		// had Awake and Start, tells the server and then the host's local client.
+		// Loads the scene (objects kept by DontDestroyOnLoad survive) and, in the frame after the load,
+		// once the new objects have had Awake and Start, tells the server and then the host's client.
 		public virtual void ServerChangeScene(string newSceneName)
 		{
 			networkSceneName = newSceneName;
 			SceneManager.LoadScene(newSceneName);
-			StartCoroutine(FinishSceneChange(newSceneName, ++mSceneChange));
+			StartCoroutine(FinishSceneChange(newSceneName, ++mSceneChange, sLoads));
 		}
 
-		IEnumerator FinishSceneChange(string sceneName, int change)
+		IEnumerator FinishSceneChange(string sceneName, int change, int loads)
 		{
-			yield return 0;
-			yield return 0;
+			while (sLoads == loads)
+			{
+				yield return 0;
+			}
 			// A later scene change, or a local load of another scene, supersedes this one.
 			if (change != mSceneChange || SceneManager.GetActiveScene().name != sceneName)
 			{

@@ -136,7 +136,7 @@ namespace Quariro.BambooBattle.UI.EarnCoins
             }
 
             if (!matched) {
-                GameObject.Find("Panel").BroadcastMessage("AddCoins", 0);
+                GameObject.Find("Panel").BroadcastMessage("AddCoins", (object)0);
             }
         }
 
