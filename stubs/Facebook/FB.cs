@@ -81,7 +81,26 @@ namespace Facebook.Unity
 		static readonly string userId = (100000000000000L + new Random().Next()).ToString();
 		static int requestCount;
 
-		public static bool IsInitialized { get; private set; }
+		// As in Unity, the SDK keeps its own object in the scene: Init answers on the next frame, and a reset world
+		// (a fresh start) has no initialized SDK.
+		static SdkObject sSdk;
+
+		public static bool IsInitialized
+		{
+			get { return sSdk != null && sSdk.ready; }
+		}
+
+		class SdkObject : UnityEngine.MonoBehaviour
+		{
+			internal bool ready;
+			internal InitDelegate onInitComplete;
+
+			void Start()
+			{
+				ready = true;
+				onInitComplete?.Invoke();
+			}
+		}
 
 		public static bool IsLoggedIn
 		{
@@ -90,11 +109,9 @@ namespace Facebook.Unity
 
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
 		{
-			IsInitialized = true;
-			if (onInitComplete != null)
-			{
-				onInitComplete();
-			}
+			sSdk = new UnityEngine.GameObject("UnityFacebookSDKPlugin").AddComponent<SdkObject>();
+			UnityEngine.Object.DontDestroyOnLoad(sSdk);
+			sSdk.onInitComplete = onInitComplete;
 		}
 
 		public static void ActivateApp()

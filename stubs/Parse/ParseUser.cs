@@ -60,6 +60,7 @@ namespace Parse
 				ParseStore.Passwords[ObjectId] = Password;
 				Password = null;
 				CurrentUser = this;
+				UnityEngine.Debug.Log("Parse: signed up user " + Username + " (" + ObjectId + ")");
 			});
 		}
 
@@ -73,6 +74,7 @@ namespace Parse
 					throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "invalid login parameters");
 				}
 				CurrentUser = (ParseUser)ParseStore.Materialize("_User", row);
+				UnityEngine.Debug.Log("Parse: logged in user " + username + " (" + row.Id + ")");
 				return CurrentUser;
 			});
 		}

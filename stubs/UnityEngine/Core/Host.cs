@@ -148,12 +148,24 @@ namespace UnityEngine
 				sFixedNow += Time.fixedDeltaTime;
 				Time.fixedTime = (float)sFixedNow;
 				EachStarted("FixedUpdate");
+				DestroyQueued();
 			}
 			Time.deltaTime = FrameStep;
 			EachStarted("Update");
 			ResumeCoroutines();
 			Drain();
 			EachStarted("LateUpdate");
+			DestroyQueued();
+			if (sPendingScene != null)
+			{
+				DoLoad(sPendingScene);
+			}
+			Drain();
+		}
+
+		// Objects destroyed during a pass are gone before the next one (so a second fixed step in the same frame skips them).
+		static void DestroyQueued()
+		{
 			while (sDestroyQueue.Count > 0)
 			{
 				Object[] batch = sDestroyQueue.ToArray();
@@ -178,11 +190,6 @@ namespace UnityEngine
 					}
 				}
 			}
-			if (sPendingScene != null)
-			{
-				DoLoad(sPendingScene);
-			}
-			Drain();
 		}
 
 		static void DoLoad(string name)

@@ -49,9 +49,10 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.engineOwner;
-			if ((object)go != null)
+			// As in Unity, only a root object is kept (a child, e.g. a toast under the Canvas, goes with its scene).
+			if ((object)go != null && (object)go.transform.engineParent == null)
 			{
-				go.transform.root.gameObject.engineKeep = true;
+				go.engineKeep = true;
 			}
 		}
 

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Networking.Match / .Types (UNET matchmaking): there is no matchmaking service here, so every request answers on a later frame that no match is available.
+// Stand-in for UnityEngine.Networking.Match / .Types (UNET matchmaking): there is no matchmaking service here; creating a
+// match succeeds on a later frame (this process hosts it, nobody else can join), joining answers that no match is available.
 using System.Collections;
 using UnityEngine.Networking.Types;
 
@@ -23,7 +24,13 @@ namespace UnityEngine.Networking.Match
 
 		public Coroutine CreateMatch(string matchName, uint matchSize, bool matchAdvertise, string matchPassword, string publicClientAddress, string privateClientAddress, int eloScoreForMatch, int requestDomain, DataResponseDelegate<MatchInfo> callback)
 		{
-			return StartCoroutine(NoMatch(callback));
+			return StartCoroutine(Created(callback));
+		}
+
+		IEnumerator Created(DataResponseDelegate<MatchInfo> callback)
+		{
+			yield return 0;
+			callback(true, string.Empty, new MatchInfo { networkId = (NetworkID)(ulong)Time.frameCount });
 		}
 
 		public Coroutine JoinMatch(NetworkID netId, string matchPassword, string publicClientAddress, string privateClientAddress, int eloScoreForClient, int requestDomain, DataResponseDelegate<MatchInfo> callback)

@@ -422,6 +422,7 @@ namespace Quariro.BambooBattle.Robot
             parseUser[Config.SCORE] = 1000 * UnityEngine.Random.value * winRate;
             parseUser[Config.COIN] = coin;
             parseUser[Config.DISPLAY_NAME] = desc.name;
+            parseUser["username"] = desc.name;
             parseUser[Config.NUM_BATTLES] = 100 * UnityEngine.Random.value * winRate;
             parseUser[Config.LAST_SCORE_CHANGED] = UnityEngine.Random.value >= 0.5f ? 1 : -1;
             parseUser[Config.ICON] = QuariroUtils.RandomIndex(Utils.frogImageDescs.Length);

@@ -18,11 +18,14 @@ namespace Quariro.Unity.Ads
 				return;
 			}
 			mProvider = manager.GetProvider(AdsHelper.AdsType.Banner);
-			mProvider.AdsReady += OnReady;
 			mProvider.init();
 			if (mProvider.isReady)
 			{
 				OnReady();
+			}
+			else
+			{
+				mProvider.AdsReady += OnReady;
 			}
 		}
 

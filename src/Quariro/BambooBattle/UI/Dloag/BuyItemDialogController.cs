@@ -35,12 +35,6 @@ namespace Quariro.BambooBattle.UI.Dloag
                 Price.text = Utils.GetMessageBundle().Get("item_price_warning", itemType.price.ToString());
                 PriceTag.text = Utils.GetMessageBundle().Get("item_dialog_price", itemType.price.ToString());
 
-                if (gameUser.coins < itemType.price && !mIsGift)
-                {
-                    Price.gameObject.SetActive(true);
-                    BuyButton.SetActive(false);
-                }
-
                 if (mIsGift)
                 {
                     BuyButton.GetComponentInChildren<Text>().text = messageBundle.Get("accept_gift_bn");
@@ -55,6 +49,13 @@ namespace Quariro.BambooBattle.UI.Dloag
                     Description.text = messageBundle.Get(itemType.descriptionKey);
                     Title.text = Utils.GetMessageBundle().Get(itemType.descriptionKey + "_name");
                     Title.fontSize = 90;
+                }
+
+                // Hidden last: the button's label is not found once it is inactive.
+                if (gameUser.coins < itemType.price && !mIsGift)
+                {
+                    Price.gameObject.SetActive(true);
+                    BuyButton.SetActive(false);
                 }
             }
         }
