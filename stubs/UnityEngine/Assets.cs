@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -101,10 +102,11 @@ namespace UnityEngine
 			return result;
 		}
 
-		// The repository root is the first folder up from the working or program directory holding Resources/ and Game.csproj.
-		static string FindRoot()
+		// The repository root is the first folder up from the working or program directory (or, for a build put
+		// elsewhere, this source file) holding Resources/ and Game.csproj.
+		static string FindRoot([CallerFilePath] string source = "")
 		{
-			foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+			foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory, Path.GetDirectoryName(source) })
 			{
 				for (DirectoryInfo dir = new DirectoryInfo(start); sRoot == null && dir != null; dir = dir.Parent)
 				{

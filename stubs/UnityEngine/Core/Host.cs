@@ -161,6 +161,7 @@ namespace UnityEngine
 				DoLoad(sPendingScene);
 			}
 			Drain();
+			Input.Clear();
 		}
 
 		// Objects destroyed during a pass are gone before the next one (so a second fixed step in the same frame skips them).
