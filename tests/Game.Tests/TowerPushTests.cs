@@ -18,19 +18,17 @@ namespace Game.Tests
 
 		static int Score => Utils.GetGameUser().GetScore(0);
 
-		// The scene started on its own: GameDebugger deploys a standalone host; waits for the countdown's "Go".
+		// The scene loaded after sign-in: GameDebugger deploys a standalone host; waits for the countdown's "Go".
 		static void StartRound(string scene, bool coldStart = true)
 		{
 			Config.isLocalGameMode = false;
 			Config.isOfflineBattle = false;
 			if (coldStart)
 			{
-				Program.Start(scene);
+				Program.Start("Home");
+				Assert.True(Host.RunUntil(() => Utils.GetGameUser() != null && Utils.GetGameUser().isLogin, 5));
 			}
-			else
-			{
-				Host.LoadScene(scene);
-			}
+			Host.LoadScene(scene);
 			Assert.True(Host.RunUntil(() => Utils.GetGameStates() != null && Utils.GetGameStates().GetState() == GameStates.STATE_STARTED, 10));
 		}
 

@@ -452,9 +452,6 @@ namespace Quariro.BambooBattle
 
 		public static bool isOfflineHostBattle {
 			get {
-				// Only an offline battle has a host; answered first, so it needs no signed-in user.
-				if (!Config.isOfflineBattle)
-					return false;
 				// The host defaults to the current user. Without match info, every offline battle
 				// counts as hosted here.
 				string hostUserId = GetGameUser().objectId;
