@@ -163,6 +163,7 @@ namespace Example
 			FadeInMask mask = Obj<Image>("FadeInMask", canvas).gameObject.AddComponent<FadeInMask>();
 			mask.Root = root;
 			mask.LogoImage = Obj<Image>("Logo", mask.gameObject).gameObject;
+			SocialHome(root, canvas, home);
 		}
 
 		// Settings: the sound, music and vibrate switches, the name dialog in settings mode, feedback mail, back to Home.
@@ -188,6 +189,7 @@ namespace Example
 			Email email = Obj<Email>("Email", canvas);
 			HomeButton("FeedbackButton", canvas, email.SendEmail);
 			Obj<SceneLoader>("BackButton", canvas).ListenBackKey = true;
+			FacebookLoginButton(canvas, root, false, false);
 		}
 
 		static PlayerPrefsToggle SettingsSwitch(GameObject parent, string name, string key, string toastKey)

@@ -34,7 +34,7 @@ namespace Example
 			fb.Root = root;
 			fb.InviteFriendsInLogin = invite;
 			fb.HideInLogin = hideInLogin;
-			fb.ButtonText = SocUi<Text>("Text", button.gameObject);
+			fb.ButtonText = SocUi<Text>("Label", button.gameObject);
 			fb.WarningAudioPlayer = AudioPlayerPrefab();
 			fb.ConfirmClip = new AudioClip();
 			button.onClick.AddListener(fb.Active);

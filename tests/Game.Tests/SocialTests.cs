@@ -23,9 +23,7 @@ namespace Game.Tests
 		static GameUser SignIn(System.Action users = null)
 		{
 			FB.LogOut();
-			Program.Start("Empty");
-			Host.SceneBuilder = n => { Scenes.Build(n); if (n == "Home") { GameObject r = GameObject.Find("Root"); Scenes.SocialHome(r, GameObject.Find("Canvas"), r.GetComponent<Quariro.BambooBattle.UI.Home.HomeController>()); } if (n == "Settings") Scenes.FacebookLoginButton(GameObject.Find("Canvas"), GameObject.Find("Root"), false, false); }; // DEV
-			Host.LoadScene("Home");
+			Program.Start("Home");
 			PlayerPrefs.SetString(Config.KEY_PLAYER_DISPLAY_NAME, "Me");
 			users?.Invoke();
 			Assert.True(Host.RunUntil(() => Utils.GetGameUser() != null && Utils.GetGameUser().isLogin, 5));
@@ -82,6 +80,23 @@ namespace Game.Tests
 			Click("searchButton");
 		}
 
+		static string[] Toasts => Object.FindObjectsOfType<ToastController>().Select(t => t.TextComponent.text).ToArray();
+
+		static string Scene => SceneManager.GetActiveScene().name;
+
+		static void ClickTag(PowerUI.HtmlTagHandler tag, string attribute = null, string value = null)
+		{
+			Host.Invoke(() =>
+			{
+				if (attribute != null)
+				{
+					tag.Element[attribute] = value;
+				}
+				tag.OnClick(new PowerUI.UIEvent());
+			});
+			Host.RunFrames(5);
+		}
+
 		// J33: search by name (an empty field keeps the list), add a friend (Friends row + relation), the friend list
 		// shows the friend ready to fight, and a user with an older protocol gets the upgrade reminder push.
 		[Fact]
@@ -94,8 +109,7 @@ namespace Game.Tests
 				User("Dan", 20);
 				old = User("Olaf", 5, "1.0");
 			});
-			Host.Invoke(() => Object.FindObjectOfType<Quariro.BambooBattle.UI.Dialog.PromoteFacebookLoginController>().Close());
-			Host.RunFrames(5);
+			Click("CloseButton");
 			Assert.Empty(Rows);
 			Search("an");
 			Assert.Equal(new[] { "Anna", "Dan" }, Names.OrderBy(n => n));
@@ -114,6 +128,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Anna", "Olaf" }, StoredFriends(me));
 			Assert.Equal(new[] { "Anna", "Olaf" }, Names);
 		}
+
 		// J33: with no friends and no Facebook the login prompt comes first; closing it offers robot users with a photo
 		// one at a time (oldest first, three on the first call); one is added, "don't ask again" stops the rest.
 		[Fact]
@@ -173,7 +188,7 @@ namespace Game.Tests
 			Assert.Same(GameObject.Find("Root").GetComponent<Quariro.BambooBattle.UI.Ranking.RankingController>().RedSprite, Row("Me").GetComponent<Image>().sprite);
 		}
 
-		// J35: each of the other six advertisement tags does its action when clicked and closes the window.
+		// J35: each of the other six advertisement tags does its action when clicked.
 		[Fact]
 		public void AdvertisementTagsDoTheirActionsWhenClicked()
 		{
@@ -201,19 +216,6 @@ namespace Game.Tests
 			Assert.True(ParseUser.Query.GetAsync(me.objectId).Result.Get<bool>("isSendItemGift"));
 		}
 
-		static void ClickTag(PowerUI.HtmlTagHandler tag, string attribute = null, string value = null)
-		{
-			Host.Invoke(() =>
-			{
-				if (attribute != null)
-				{
-					tag.Element[attribute] = value;
-				}
-				tag.OnClick(new PowerUI.UIEvent());
-			});
-			Host.RunFrames(5);
-		}
-
 		// J37: quoted fields keep their commas, doubled quotes inside a quoted field are dropped (every quote flips
 		// the quoted state), and an empty field between commas is read as "".
 		[Fact]
@@ -221,9 +223,6 @@ namespace Game.Tests
 		{
 			Assert.Equal(new[] { "id", "Smith, John", "say hi", "", "x" }, new CsvParser("id,\"Smith, John\",\"say \"\"hi\"\"\",,x").ToArray());
 		}
-		static string[] Toasts => Object.FindObjectsOfType<ToastController>().Select(t => t.TextComponent.text).ToArray();
-
-		static string Scene => SceneManager.GetActiveScene().name;
 
 		// J4: Facebook log-in turns the device account into the Facebook account named by /me; logged in, the friends
 		// page's button invites friends; log-out (Settings) leaves Facebook and goes Home under the device id.
