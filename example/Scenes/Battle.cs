@@ -105,9 +105,7 @@ namespace Example
 
 		static T BUi<T>(string name, GameObject parent, string text = null) where T : Component
 		{
-			GameObject go = Obj(name, parent);
-			go.AddComponent<RectTransform>();
-			T c = go.GetComponent<T>() ?? go.AddComponent<T>();
+			T c = Ui<T>(name, parent);
 			if (text != null)
 			{
 				((Text)(object)c).text = text;

@@ -33,14 +33,6 @@ namespace Example
 			return ads;
 		}
 
-		static T CoinUi<T>(string name, GameObject parent, bool active = true) where T : Component
-		{
-			GameObject go = Obj(name, parent);
-			go.AddComponent<RectTransform>();
-			go.SetActive(active);
-			return go.AddComponent<T>();
-		}
-
 		static RectTransform CoinRect(string name, GameObject parent, float y = 0)
 		{
 			RectTransform rect = Obj(name, parent).AddComponent<RectTransform>();
@@ -50,18 +42,18 @@ namespace Example
 
 		static Text CoinButton(string name, GameObject parent, UnityEngine.Events.UnityAction click)
 		{
-			Button button = CoinUi<Button>(name, parent);
+			Button button = Ui<Button>(name, parent);
 			button.onClick.AddListener(click);
-			return CoinUi<Text>("Text", button.gameObject);
+			return Ui<Text>("Text", button.gameObject);
 		}
 
 		static void BuildItemMenu()
 		{
 			Obj<CloudDeployer>("CloudDeployer").Cloud = CloudPrefab();
 			GameObject canvas = Obj("Canvas");
-			CoinUi<CoinBar>("Coins", Obj("Root", canvas)).gameObject.AddComponent<Text>();
+			Ui<CoinBar>("Coins", Obj("Root", canvas)).gameObject.AddComponent<Text>();
 			ItemStoreListController store = Obj<ItemStoreListController>("ItemStore", canvas);
-			store.Loading = CoinUi<Text>("Loading", canvas).gameObject;
+			store.Loading = Ui<Text>("Loading", canvas).gameObject;
 			store.ItemList = Obj("ItemList", canvas);
 			store.ItemList.SetActive(false);
 			store.BuyItemDialog = BuyItemDialogPrefab();
@@ -69,12 +61,12 @@ namespace Example
 			store.ItemIcons = new ItemIconController[Quariro.BambooBattle.Item.ItemObject.TypeMap.Count];
 			for (int i = 0; i < store.ItemIcons.Length; i++)
 			{
-				ItemIconController icon = CoinUi<ItemIconController>("Item" + (i + 1), store.ItemList);
+				ItemIconController icon = Ui<ItemIconController>("Item" + (i + 1), store.ItemList);
 				icon.ID = i + 1;
 				store.ItemIcons[i] = icon;
-				icon.Icon = CoinUi<Image>("Icon", icon.gameObject);
-				icon.Number = CoinUi<Text>("Number", icon.gameObject);
-				icon.StarIcon = CoinUi<Image>("StarIcon", icon.gameObject);
+				icon.Icon = Ui<Image>("Icon", icon.gameObject);
+				icon.Number = Ui<Text>("Number", icon.gameObject);
+				icon.StarIcon = Ui<Image>("StarIcon", icon.gameObject);
 				icon.LikeStar = Resources.Load<Sprite>("Item/like_star");
 				icon.UnlikeStar = Resources.Load<Sprite>("Item/unlike_star");
 				icon.BuyItemDialog = store.BuyItemDialog;
@@ -86,11 +78,11 @@ namespace Example
 		{
 			GameObject prefab = Host.CreatePrefab("BuyItemDialog");
 			BuyItemDialogController dialog = prefab.AddComponent<BuyItemDialogController>();
-			dialog.Icon = CoinUi<Image>("Icon", prefab);
-			dialog.Title = CoinUi<Text>("Title", prefab);
-			dialog.Description = CoinUi<Text>("Description", prefab);
-			dialog.Price = CoinUi<Text>("Price", prefab, false);
-			dialog.PriceTag = CoinUi<Text>("PriceTag", prefab);
+			dialog.Icon = Ui<Image>("Icon", prefab);
+			dialog.Title = Ui<Text>("Title", prefab);
+			dialog.Description = Ui<Text>("Description", prefab);
+			dialog.Price = Ui<Text>("Price", prefab, false);
+			dialog.PriceTag = Ui<Text>("PriceTag", prefab);
 			dialog.BuyButton = CoinButton("BuyButton", prefab, dialog.Buy).transform.parent.gameObject;
 			dialog.CancelButton = CoinButton("CancelButton", prefab, dialog.Cancel).transform.parent.gameObject;
 			return prefab;
@@ -103,7 +95,7 @@ namespace Example
 			dialog.Images = new Image[5];
 			for (int i = 0; i < 5; i++)
 			{
-				dialog.Images[i] = CoinUi<Image>("Image" + (i + 1), prefab);
+				dialog.Images[i] = Ui<Image>("Image" + (i + 1), prefab);
 			}
 			CoinButton("AcceptButton", prefab, dialog.Accept);
 			return prefab;
@@ -132,7 +124,7 @@ namespace Example
 			for (int i = 0; i < 3; i++)
 			{
 				// Four symbols a coin gap apart, from Start down to End one gap below the last.
-				CoinRollController roll = CoinUi<CoinRollController>("CoinRoll" + (i + 1), canvas);
+				CoinRollController roll = Ui<CoinRollController>("CoinRoll" + (i + 1), canvas);
 				roll.RollIndex = i;
 				roll.gameObject.AddComponent<AudioEffectPlayer>();
 				CoinRect("Start", roll.gameObject);
@@ -142,14 +134,14 @@ namespace Example
 					CoinRect("Image" + (j + 1), roll.gameObject, -j * Coin.COIN_GAP).gameObject.AddComponent<Image>();
 				}
 				int index = i;
-				Button stop = CoinUi<Button>("Stop" + (i + 1), canvas);
+				Button stop = Ui<Button>("Stop" + (i + 1), canvas);
 				stop.gameObject.AddComponent<ButtonController>().ButtonIndex = i;
 				stop.onClick.AddListener(() => slot.MacheinStop(index));
 			}
 			GameObject panel = Obj("Panel", canvas);
-			CoinUi<CoinBar>("Coins", panel).gameObject.AddComponent<Text>();
-			CoinUi<AddNumberEffect>("AddNumber", panel).gameObject.AddComponent<Text>();
-			WatchVideo watch = CoinUi<WatchVideo>("WatchVideo", panel);
+			Ui<CoinBar>("Coins", panel).gameObject.AddComponent<Text>();
+			Ui<AddNumberEffect>("AddNumber", panel).gameObject.AddComponent<Text>();
+			WatchVideo watch = Ui<WatchVideo>("WatchVideo", panel);
 			watch.gameObject.AddComponent<Button>().onClick.AddListener(() => watch.StartWatchVideo("Button"));
 			ShareToFacebookController share = Obj<ShareToFacebookController>("ShareToFacebook", canvas);
 			share.ShareFBWithCoins = CoinShareButton("ShareFBWithCoins", canvas);
@@ -158,7 +150,7 @@ namespace Example
 
 		static GameObject CoinShareButton(string name, GameObject parent)
 		{
-			ShareToFacebook share = CoinUi<ShareToFacebook>(name, parent);
+			ShareToFacebook share = Ui<ShareToFacebook>(name, parent);
 			share.gameObject.AddComponent<Button>().onClick.AddListener(share.Share);
 			return share.gameObject;
 		}

@@ -30,7 +30,7 @@ namespace Example
 		public static GameItemController GameItemButton(GameObject root)
 		{
 			GameItemController item = Obj<GameItemController>("GameItem", root);
-			item.TemporalAudioEffectPlayer = SoundPrefab();
+			item.TemporalAudioEffectPlayer = AudioPlayerPrefab();
 			item.AnimatorController = item.gameObject.AddComponent<Animator>();
 			item.Icon = Obj<Image>("Icon", item.gameObject);
 			item.gameObject.AddComponent<Button>().onClick.AddListener(item.Trigger);
@@ -124,7 +124,7 @@ namespace Example
 			target.AddComponent<Rigidbody>();
 			target.AddComponent<BoxCollider>();
 			target.AddComponent<AudioEffectPlayer>();
-			target.AddComponent<Detonate.TargetController>().TemporaryAudioEffectPlayer = SoundPrefab();
+			target.AddComponent<Detonate.TargetController>().TemporaryAudioEffectPlayer = AudioPlayerPrefab();
 			Obj<Renderer>("Image", target).gameObject.AddComponent<TPHelper>();
 			Obj<Renderer>("Explode", target);
 

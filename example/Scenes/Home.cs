@@ -55,7 +55,7 @@ namespace Example
 			WarningDialogController dialog = go.AddComponent<WarningDialogController>();
 			Obj<Text>("Title", go);
 			Obj<Text>("Text", go);
-			HomeButton("CloseButton", go, dialog.Destroy);
+			UiButton("CloseButton", go, dialog.Destroy);
 			go.AddComponent<ShownInLog>();
 			return go;
 		}
@@ -66,7 +66,7 @@ namespace Example
 			AvatarDialog dialog = go.AddComponent<AvatarDialog>();
 			dialog.TemporaryAudioPlayer = AudioPlayerPrefab();
 			dialog.ConfirmClip = new AudioClip();
-			dialog.ConfirmButton = HomeButton("ConfirmButton", go, dialog.Confirm).gameObject;
+			dialog.ConfirmButton = UiButton("ConfirmButton", go, dialog.Confirm).gameObject;
 			dialog.ConfirmButton.SetActive(false);
 			GameObject icon = Obj<RectTransform>("MainIcon", go).gameObject;
 			icon.AddComponent<Image>();
@@ -80,9 +80,9 @@ namespace Example
 			InputUserNameDialogController dialog = Obj<InputUserNameDialogController>("InputNameDialog", parent);
 			Obj<InputField>("username", dialog.gameObject);
 			Obj<Text>("Title", dialog.gameObject);
-			HomeButton("CancelButton", dialog.gameObject, dialog.Cancel);
+			UiButton("CancelButton", dialog.gameObject, dialog.Cancel);
 			dialog.FirstGroup = Obj("FirstGroup", dialog.gameObject);
-			HomeButton("ConfirmButton", dialog.FirstGroup, dialog.Confirm);
+			UiButton("ConfirmButton", dialog.FirstGroup, dialog.Confirm);
 			dialog.SettingsGroup = Obj("SettingsGroup", dialog.gameObject);
 			dialog.GenderToggles = Obj("GenderToggles", dialog.FirstGroup);
 			dialog.MaleToggle = Obj<Toggle>("MaleToggle", dialog.GenderToggles).gameObject;
@@ -117,13 +117,6 @@ namespace Example
 			return go;
 		}
 
-		static Button HomeButton(string name, GameObject parent, UnityAction click)
-		{
-			Button button = Obj<Button>(name, parent);
-			button.onClick.AddListener(click);
-			return button;
-		}
-
 		// Home: the Cloud comes from CloudDeployer after FB.Init; "Root" gets Ready, UpdateNumber and PlayerPrefsUpdated.
 		static void BuildHome()
 		{
@@ -150,7 +143,7 @@ namespace Example
 			{
 				Obj<RectTransform>("cloud" + i, canvas);
 			}
-			HomeButton("fightButton", canvas, home.Fight);
+			UiButton("fightButton", canvas, home.Fight);
 			Obj<Text>("CoinsLabel", canvas).gameObject.AddComponent<CoinsLabel>();
 			Obj<Text>("ScoreLabel", canvas).gameObject.AddComponent<ScoreLabel>();
 			Obj<Text>("UserName", canvas).gameObject.AddComponent<TextFromPlayerPrefs>();
@@ -177,7 +170,7 @@ namespace Example
 			VibrateToggleController vibrate = SettingsSwitch(canvas, "VibrateToggle", Config.Key_IS_VIBRATE_ENABLED, "vibrate").gameObject.AddComponent<VibrateToggleController>();
 			vibrate.GetComponent<Toggle>().onValueChanged.AddListener(vibrate.OnValueChanged);
 			InputUserNameDialogController dialog = NameDialog(canvas);
-			HomeButton("NameButton", canvas, dialog.Show);
+			UiButton("NameButton", canvas, dialog.Show);
 			PlayerPrefsWritter writer = Obj<PlayerPrefsWritter>("SaveButton", dialog.SettingsGroup);
 			UserDisplayNameUpdater updater = writer.gameObject.AddComponent<UserDisplayNameUpdater>();
 			writer.gameObject.AddComponent<Button>().onClick.AddListener(() =>
@@ -187,7 +180,7 @@ namespace Example
 				dialog.Cancel();
 			});
 			Email email = Obj<Email>("Email", canvas);
-			HomeButton("FeedbackButton", canvas, email.SendEmail);
+			UiButton("FeedbackButton", canvas, email.SendEmail);
 			Obj<SceneLoader>("BackButton", canvas).ListenBackKey = true;
 			FacebookLoginButton(canvas, root, false, false);
 		}

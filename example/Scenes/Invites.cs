@@ -23,29 +23,14 @@ namespace Example
 			push.OfflineMatchResultDialog = OfflineMatchReplyDialogPrefab();
 		}
 
-		static T InvUi<T>(string name, GameObject parent, bool active = true) where T : Component
-		{
-			GameObject go = Obj(name, parent);
-			go.AddComponent<RectTransform>();
-			go.SetActive(active);
-			return go.GetComponent<T>() ?? go.AddComponent<T>();
-		}
-
-		static Button InvButton(string name, GameObject parent, UnityAction click, bool active = true)
-		{
-			Button button = InvUi<Button>(name, parent, active);
-			button.onClick.AddListener(click);
-			return button;
-		}
-
 		// A game slot of the offline dialogs: an "Image" child and the named Text children.
 		static GameObject InvGame(string name, GameObject parent, bool active, params string[] texts)
 		{
-			GameObject game = InvUi<RectTransform>(name, parent, active).gameObject;
-			InvUi<Image>("Image", game);
+			GameObject game = Ui<RectTransform>(name, parent, active).gameObject;
+			Ui<Image>("Image", game);
 			foreach (string text in texts)
 			{
-				InvUi<Text>(text, game);
+				Ui<Text>(text, game);
 			}
 			return game;
 		}
@@ -55,11 +40,11 @@ namespace Example
 			GameObject go = Host.CreatePrefab("InviterDialog");
 			go.tag = "Invitation";
 			InviterDialogController dialog = go.AddComponent<InviterDialogController>();
-			dialog.Title = InvUi<Text>("Title", go).gameObject;
-			dialog.Countdown = InvUi<Text>("Countdown", go).gameObject;
+			dialog.Title = Ui<Text>("Title", go).gameObject;
+			dialog.Countdown = Ui<Text>("Countdown", go).gameObject;
 			dialog.PromoteOfflineDialog = PromoteOfflineDialogPrefab();
-			dialog.OfflineButton = InvButton("OfflineButton", go, dialog.OfflineBattle, false);
-			InvButton("Close", go, dialog.Close);
+			dialog.OfflineButton = UiButton("OfflineButton", go, dialog.OfflineBattle, false);
+			UiButton("Close", go, dialog.Close);
 			return go;
 		}
 
@@ -67,9 +52,9 @@ namespace Example
 		{
 			GameObject go = Host.CreatePrefab("PromoteOfflineDialog");
 			PromoteOfflineController dialog = go.AddComponent<PromoteOfflineController>();
-			InvUi<Text>("Description", go);
-			InvButton("Accept", go, dialog.Accept);
-			InvButton("Cancel", go, dialog.Cancel);
+			Ui<Text>("Description", go);
+			UiButton("Accept", go, dialog.Accept);
+			UiButton("Cancel", go, dialog.Cancel);
 			return go;
 		}
 
@@ -77,10 +62,10 @@ namespace Example
 		{
 			GameObject go = Host.CreatePrefab("InviteeDialog");
 			InviteeDialogController dialog = go.AddComponent<InviteeDialogController>();
-			dialog.Title = InvUi<Text>("Title", go).gameObject;
-			dialog.Countdown = InvUi<Text>("Countdown", go).gameObject;
-			InvButton("Accept", go, dialog.Accept);
-			InvButton("Cancel", go, dialog.Cancel);
+			dialog.Title = Ui<Text>("Title", go).gameObject;
+			dialog.Countdown = Ui<Text>("Countdown", go).gameObject;
+			UiButton("Accept", go, dialog.Accept);
+			UiButton("Cancel", go, dialog.Cancel);
 			return go;
 		}
 
@@ -90,16 +75,16 @@ namespace Example
 			GameObject go = Host.CreatePrefab("InviteFightDialog");
 			InviteFightDialogController dialog = go.AddComponent<InviteFightDialogController>();
 			dialog.UserIconInstance = SocUserIcon(go);
-			dialog.Name = InvUi<Text>("Name", go);
-			dialog.CoinsText = InvUi<Text>("Coins", go);
-			dialog.ScoreText = InvUi<Text>("Score", go);
-			dialog.NumBattles = InvUi<Text>("NumBattles", go);
-			dialog.WinRate = InvUi<Text>("WinRate", go);
-			dialog.FriendNumnBattles = InvUi<Text>("FriendNumBattles", go);
-			dialog.WinFriendBattles = InvUi<Text>("WinFriendBattles", go);
-			dialog.FightButton = InvButton("FightButton", go, dialog.Confirm);
+			dialog.Name = Ui<Text>("Name", go);
+			dialog.CoinsText = Ui<Text>("Coins", go);
+			dialog.ScoreText = Ui<Text>("Score", go);
+			dialog.NumBattles = Ui<Text>("NumBattles", go);
+			dialog.WinRate = Ui<Text>("WinRate", go);
+			dialog.FriendNumnBattles = Ui<Text>("FriendNumBattles", go);
+			dialog.WinFriendBattles = Ui<Text>("WinFriendBattles", go);
+			dialog.FightButton = UiButton("FightButton", go, dialog.Confirm);
 			dialog.FightButton.interactable = false;
-			InvButton("Close", go, dialog.Close);
+			UiButton("Close", go, dialog.Close);
 			return go;
 		}
 
@@ -107,13 +92,13 @@ namespace Example
 		{
 			GameObject go = Host.CreatePrefab("OfflineMatchDialog");
 			OfflineMatchDialogController dialog = go.AddComponent<OfflineMatchDialogController>();
-			dialog.Coins = InvUi<Text>("Coins", go);
+			dialog.Coins = Ui<Text>("Coins", go);
 			dialog.Game1 = InvGame("Game1", go, true, "GameName", "Score");
 			dialog.Game2 = InvGame("Game2", go, true, "GameName", "Score");
 			dialog.Game3 = InvGame("Game3", go, true, "GameName", "Score");
-			dialog.Description = InvUi<Text>("Description", go);
-			InvButton("Confirm", go, dialog.Confirm);
-			InvButton("Reject", go, dialog.Reject);
+			dialog.Description = Ui<Text>("Description", go);
+			UiButton("Confirm", go, dialog.Confirm);
+			UiButton("Reject", go, dialog.Reject);
 			return go;
 		}
 
@@ -124,15 +109,15 @@ namespace Example
 			dialog.Game1 = InvGame("Game1", go, true, "GameName", "HostScore", "ClientScore");
 			dialog.Game2 = InvGame("Game2", go, true, "GameName", "HostScore", "ClientScore");
 			dialog.Game3 = InvGame("Game3", go, true, "GameName", "HostScore", "ClientScore");
-			dialog.CoinsText = InvUi<Text>("CoinsText", go);
-			dialog.ScoreText = InvUi<Text>("ScoreText", go);
-			dialog.Win = InvUi<RectTransform>("Win", go, false).gameObject;
-			dialog.Lose = InvUi<RectTransform>("Lose", go, false).gameObject;
-			dialog.Even = InvUi<RectTransform>("Even", go, false).gameObject;
-			dialog.Description = InvUi<Text>("Description", go);
-			dialog.ButtonText = InvUi<Text>("Text", InvButton("Button", go, dialog.Confirm).gameObject);
+			dialog.CoinsText = Ui<Text>("CoinsText", go);
+			dialog.ScoreText = Ui<Text>("ScoreText", go);
+			dialog.Win = Ui<RectTransform>("Win", go, false).gameObject;
+			dialog.Lose = Ui<RectTransform>("Lose", go, false).gameObject;
+			dialog.Even = Ui<RectTransform>("Even", go, false).gameObject;
+			dialog.Description = Ui<Text>("Description", go);
+			dialog.ButtonText = Ui<Text>("Text", UiButton("Button", go, dialog.Confirm).gameObject);
 			dialog.TemporalAudioPlayer = AudioPlayerPrefab();
-			dialog.InformationTransform = InvUi<RectTransform>("Information", go);
+			dialog.InformationTransform = Ui<RectTransform>("Information", go);
 			return go;
 		}
 
@@ -143,8 +128,8 @@ namespace Example
 			page.Grade0 = InvGame("Grade0", page.gameObject, false, "GameName", "Score");
 			page.Grade1 = InvGame("Grade1", page.gameObject, false, "GameName", "Score");
 			page.Grade2 = InvGame("Grade2", page.gameObject, false, "GameName", "Score");
-			page.SendText = InvUi<Text>("SendText", page.gameObject, false);
-			page.Button = InvButton("Button", page.gameObject, page.Confirm, false).gameObject;
+			page.SendText = Ui<Text>("SendText", page.gameObject, false);
+			page.Button = UiButton("Button", page.gameObject, page.Confirm, false).gameObject;
 			page.Countdown = Obj<CountdownController>("Countdown", page.gameObject).gameObject;
 			page.TemporalAudioEffectPlayer = AudioPlayerPrefab();
 		}

@@ -52,13 +52,6 @@ namespace Example
 			return animator;
 		}
 
-		static GameObject SoundPrefab()
-		{
-			GameObject prefab = Host.CreatePrefab("TemporaryAudioEffectPlayer");
-			prefab.AddComponent<TemporalAudioEffectPlayer>();
-			return prefab;
-		}
-
 		// A button per game (<Game>Button) and per ranking (<Game>RankButton).
 		static void BuildLocalGameMenu()
 		{
@@ -66,7 +59,7 @@ namespace Example
 			GameObject canvas = Obj("Canvas");
 			LocalGameMenuController menu = Obj<LocalGameMenuController>("LocalGameMenu", canvas);
 			menu.SceneLoaderController = menu.gameObject.AddComponent<SceneLoader>();
-			menu.TemporaryAudioEffectPlayerObject = SoundPrefab();
+			menu.TemporaryAudioEffectPlayerObject = AudioPlayerPrefab();
 			foreach (string game in LocalGames)
 			{
 				string name = game;
@@ -86,7 +79,7 @@ namespace Example
 			page.ListViewTransform = Obj<RectTransform>("ListView", canvas);
 			page.GapPanel = Host.CreatePrefab("GapPanel");
 			page.RankItemTemplate = LocalRankItemPrefab();
-			page.TemporalAudioPlayerObject = SoundPrefab();
+			page.TemporalAudioPlayerObject = AudioPlayerPrefab();
 			Obj<Button>("PlayButton", canvas).onClick.AddListener(page.StartGame);
 		}
 

@@ -3,6 +3,8 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace Example
 {
@@ -38,6 +40,23 @@ namespace Example
 		public static T Obj<T>(string name, GameObject parent = null, string tag = null) where T : Component
 		{
 			return Obj(name, parent, tag).AddComponent<T>();
+		}
+
+		// A UI object (with a RectTransform), optionally inactive, with the component T.
+		public static T Ui<T>(string name, GameObject parent, bool active = true) where T : Component
+		{
+			GameObject go = Obj(name, parent);
+			go.AddComponent<RectTransform>();
+			go.SetActive(active);
+			return go.GetComponent<T>() ?? go.AddComponent<T>();
+		}
+
+		// A button whose click calls the script's own handler, as its onClick would in Unity.
+		public static Button UiButton(string name, GameObject parent, UnityAction click, bool active = true)
+		{
+			Button button = Ui<Button>(name, parent, active);
+			button.onClick.AddListener(click);
+			return button;
 		}
 	}
 }

@@ -18,23 +18,15 @@ namespace Example
 {
 	public static partial class Scenes
 	{
-		static T SocUi<T>(string name, GameObject parent, bool active = true) where T : Component
-		{
-			GameObject go = Obj(name, parent);
-			go.AddComponent<RectTransform>();
-			go.SetActive(active);
-			return go.GetComponent<T>() ?? go.AddComponent<T>();
-		}
-
 		// Logs in to Facebook; once logged in it invites friends (invite) or logs out, and hides itself if hideInLogin.
 		public static FacebookLoginController FacebookLoginButton(GameObject parent, GameObject root, bool invite, bool hideInLogin)
 		{
-			Button button = SocUi<Button>("FacebookButton", parent);
+			Button button = Ui<Button>("FacebookButton", parent);
 			FacebookLoginController fb = button.gameObject.AddComponent<FacebookLoginController>();
 			fb.Root = root;
 			fb.InviteFriendsInLogin = invite;
 			fb.HideInLogin = hideInLogin;
-			fb.ButtonText = SocUi<Text>("Label", button.gameObject);
+			fb.ButtonText = Ui<Text>("Label", button.gameObject);
 			fb.WarningAudioPlayer = AudioPlayerPrefab();
 			fb.ConfirmClip = new AudioClip();
 			button.onClick.AddListener(fb.Active);
@@ -49,18 +41,18 @@ namespace Example
 			mask.tag = "AdvertisementMask";
 			home.AdvertismentMask = mask;
 			FacebookLoginButton(Obj("LoginPanel", canvas), root, false, true);
-			SocUi<Text>("CoinBar", canvas).gameObject.AddComponent<CoinBar>();
+			Ui<Text>("CoinBar", canvas).gameObject.AddComponent<CoinBar>();
 		}
 
 		// A user's avatar: photo or Facebook picture, else a frog; a crown for ranks 1 and 2.
 		static UserIcon SocUserIcon(GameObject parent)
 		{
-			UserIcon icon = SocUi<UserIcon>("UserIcon", parent);
-			icon.AvatarBase = SocUi<RectTransform>("AvatarBase", icon.gameObject).gameObject;
-			icon.AvatarImage = SocUi<Image>("Avatar", icon.AvatarBase);
-			icon.FacebookBase = SocUi<RectTransform>("FacebookBase", icon.gameObject).gameObject;
-			icon.FacebookImage = SocUi<Image>("Photo", icon.FacebookBase);
-			icon.CrownImage = SocUi<Image>("Crown", icon.gameObject);
+			UserIcon icon = Ui<UserIcon>("UserIcon", parent);
+			icon.AvatarBase = Ui<RectTransform>("AvatarBase", icon.gameObject).gameObject;
+			icon.AvatarImage = Ui<Image>("Avatar", icon.AvatarBase);
+			icon.FacebookBase = Ui<RectTransform>("FacebookBase", icon.gameObject).gameObject;
+			icon.FacebookImage = Ui<Image>("Photo", icon.FacebookBase);
+			icon.CrownImage = Ui<Image>("Crown", icon.gameObject);
 			return icon;
 		}
 
@@ -72,36 +64,29 @@ namespace Example
 			row.AddComponent<Image>();
 			if (rank)
 			{
-				SocUi<Text>("Rank", row);
+				Ui<Text>("Rank", row);
 			}
 			SocUserIcon(row);
-			SocUi<Text>("username", row);
-			SocUi<Text>("grade", row);
+			Ui<Text>("username", row);
+			Ui<Text>("grade", row);
 			foreach (string button in new[] { "actionButton", "addFriendButton", "battleButton", "upgradeButton" })
 			{
-				PointerClickController click = SocUi<Button>(button, row).gameObject.AddComponent<PointerClickController>();
+				PointerClickController click = Ui<Button>(button, row).gameObject.AddComponent<PointerClickController>();
 				click.TemporaryAudioPlayer = AudioPlayerPrefab();
 				click.ClickClip = new AudioClip();
 			}
-			SocUi<Text>("Text", row.FindDescendant("addFriendButton")).gameObject.AddComponent<LocalizedTextHelper>().Key = "addfriend_bn";
+			Ui<Text>("Text", row.FindDescendant("addFriendButton")).gameObject.AddComponent<LocalizedTextHelper>().Key = "addfriend_bn";
 			return row;
 		}
 
 		// The scrolling list: ScrollView (pull down to reload Root) > Mask > "listview", and "Loading".
 		static ScrollRect SocList(GameObject canvas, GameObject root)
 		{
-			ScrollRect scroll = SocUi<ScrollRect>("ScrollView", canvas);
+			ScrollRect scroll = Ui<ScrollRect>("ScrollView", canvas);
 			scroll.gameObject.AddComponent<ReloadDrag>().Root = root;
-			scroll.content = SocUi<RectTransform>("listview", SocUi<RectTransform>("Mask", scroll.gameObject).gameObject);
-			SocUi<Text>("Loading", canvas);
+			scroll.content = Ui<RectTransform>("listview", Ui<RectTransform>("Mask", scroll.gameObject).gameObject);
+			Ui<Text>("Loading", canvas);
 			return scroll;
-		}
-
-		static Button SocButton(string name, GameObject parent, UnityEngine.Events.UnityAction click)
-		{
-			Button button = SocUi<Button>(name, parent);
-			button.onClick.AddListener(click);
-			return button;
 		}
 
 		static void BuildFriendList()
@@ -114,24 +99,24 @@ namespace Example
 			list.GraySprite = Resources.Load<Sprite>("Friends/gray_bg");
 			list.RedSprite = Resources.Load<Sprite>("Friends/red_bg");
 			SocList(canvas, root);
-			SocUi<InputField>("searchField", canvas);
-			SocButton("searchButton", canvas, list.DoSearch);
-			SocUi<Button>("clearButton", canvas);
+			Ui<InputField>("searchField", canvas);
+			UiButton("searchButton", canvas, list.DoSearch);
+			Ui<Button>("clearButton", canvas);
 			FacebookLoginButton(canvas, root, true, false);
 
 			GameObject promoteFb = Host.CreatePrefab("PromoteFacebookLoginDialog");
 			PromoteFacebookLoginController fbDialog = promoteFb.AddComponent<PromoteFacebookLoginController>();
 			fbDialog.FacebookLoginControllerInstance = FacebookLoginButton(promoteFb, root, false, true);
-			SocButton("CloseButton", promoteFb, fbDialog.Close);
+			UiButton("CloseButton", promoteFb, fbDialog.Close);
 			list.PromoteFacebookLoginController = promoteFb;
 
 			GameObject promoteFriend = Host.CreatePrefab("PromoteFriendDialog");
 			PromoteFriendController friendDialog = promoteFriend.AddComponent<PromoteFriendController>();
-			friendDialog.Name = SocUi<Text>("Name", promoteFriend);
+			friendDialog.Name = Ui<Text>("Name", promoteFriend);
 			friendDialog.UserIconInstance = SocUserIcon(promoteFriend);
-			friendDialog.ToggleInstance = SocUi<Toggle>("IgnoreToggle", promoteFriend);
-			SocButton("AddButton", promoteFriend, friendDialog.AddFriend);
-			SocButton("IgnoreButton", promoteFriend, friendDialog.Ignore);
+			friendDialog.ToggleInstance = Ui<Toggle>("IgnoreToggle", promoteFriend);
+			UiButton("AddButton", promoteFriend, friendDialog.AddFriend);
+			UiButton("IgnoreButton", promoteFriend, friendDialog.Ignore);
 			list.PromoteFriendController = promoteFriend;
 		}
 
@@ -145,9 +130,9 @@ namespace Example
 			rank.RankItemTemplate = UserRowPrefab("RankItem", true);
 			rank.GraySprite = Resources.Load<Sprite>("Friends/gray_bg");
 			rank.RedSprite = Resources.Load<Sprite>("Friends/red_bg");
-			rank.UserName = SocUi<Text>("UserName", canvas);
-			rank.UserCoin = SocUi<Text>("UserCoin", canvas);
-			rank.UserScore = SocUi<Text>("UserScore", canvas);
+			rank.UserName = Ui<Text>("UserName", canvas);
+			rank.UserCoin = Ui<Text>("UserCoin", canvas);
+			rank.UserScore = Ui<Text>("UserScore", canvas);
 			rank.ScrollRectInstance = SocList(canvas, root);
 			rank.ScrollView = rank.ScrollRectInstance.gameObject;
 			rank.MaskTransform = rank.ScrollRectInstance.content.parent as RectTransform;
@@ -156,10 +141,10 @@ namespace Example
 			Action[] shows = { rank.showFriendsRanking, rank.showTop10Ranking, rank.showMyWorldRanking };
 			for (int i = 0; i < 3; i++)
 			{
-				Toggle tab = tabs[i] = SocUi<Toggle>(names[i], canvas);
+				Toggle tab = tabs[i] = Ui<Toggle>(names[i], canvas);
 				tab.isOn = i == 0;
-				SocUi<Text>("Text", tab.gameObject);
-				SocUi<Text>("TextUp", tab.gameObject, false).gameObject.AddComponent<LocalizedTextHelper>().Key = names[i];
+				Ui<Text>("Text", tab.gameObject);
+				Ui<Text>("TextUp", tab.gameObject, false).gameObject.AddComponent<LocalizedTextHelper>().Key = names[i];
 				Action show = shows[i];
 				tab.onValueChanged.AddListener(on =>
 				{
