@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.World;
 
 namespace Game.Tests
 {
@@ -24,7 +25,7 @@ namespace Game.Tests
 		{
 			Program.Start("Home");
 			setup?.Invoke();
-			Assert.True(Host.RunUntil(() => Utils.GetGameUser() != null && Utils.GetGameUser().isLogin, 5));
+			SignedIn();
 			return Utils.GetGameUser();
 		}
 

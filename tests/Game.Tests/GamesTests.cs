@@ -10,6 +10,7 @@ using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.World;
 using CaveTarget = Quariro.BambooBattle.Cave.TargetController;
 using DetonateTarget = Quariro.BambooBattle.Detonate.TargetController;
 
@@ -153,13 +154,13 @@ namespace Game.Tests
 			Config.isLocalGameMode = false;
 			Config.isOfflineBattle = false;
 			Program.Start("SelectBet");
-			Assert.True(Host.RunUntil(() => Utils.GetGameUser() != null && Utils.GetGameUser().isLogin, 5));
+			SignedIn();
 			ParseObject item = new ParseObject("Item") { ["owner"] = Utils.GetGameUser().parseObject, ["type"] = 9, ["count"] = 2 };
 			item.SaveAsync().Wait();
 			// The app starts again: the stored player signs in and loads the item, then opens the Cave.
 			Host.Reset();
 			Host.LoadScene("SelectBet");
-			Assert.True(Host.RunUntil(() => Utils.GetGameUser() != null && Utils.GetGameUser().isLogin, 5));
+			SignedIn();
 			Host.RunFrames(5);
 			Host.LoadScene("Cave");
 			Assert.True(Host.RunUntil(() => Utils.GetGameStates().GetState() == GameStates.STATE_STARTED, 10));

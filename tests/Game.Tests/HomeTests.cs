@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.World;
 
 namespace Game.Tests
 {
@@ -23,7 +24,7 @@ namespace Game.Tests
 
 		static GameUser LoggedIn()
 		{
-			Assert.True(Host.RunUntil(() => Utils.GetGameUser() != null && Utils.GetGameUser().isLogin, 5));
+			SignedIn();
 			Host.RunFrames(5);
 			return Utils.GetGameUser();
 		}

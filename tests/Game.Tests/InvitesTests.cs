@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.World;
 
 namespace Game.Tests
 {
@@ -40,7 +41,7 @@ namespace Game.Tests
 				me.GetRelation<ParseObject>("friends").Add(Save(new ParseObject("Friends") { ["user"] = other }));
 				Save(me);
 			}
-			Assert.True(Host.RunUntil(() => Utils.GetGameUser() != null && Utils.GetGameUser().isLogin, 5));
+			SignedIn();
 			Host.RunFrames(5);
 			return Utils.GetGameUser();
 		}

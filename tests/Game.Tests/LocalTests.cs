@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.World;
 
 namespace Game.Tests
 {
@@ -25,7 +26,7 @@ namespace Game.Tests
 		static GameUser SignIn(string scene)
 		{
 			Program.Start(scene);
-			Assert.True(Host.RunUntil(() => Utils.GetGameUser() != null && Utils.GetGameUser().isLogin, 5));
+			SignedIn();
 			Host.RunFrames(5);
 			return Utils.GetGameUser();
 		}

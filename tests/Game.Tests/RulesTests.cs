@@ -6,6 +6,7 @@ using Quariro.Unity;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.World;
 
 namespace Game.Tests
 {
@@ -35,7 +36,7 @@ namespace Game.Tests
 		public void ActionQueuedFromAParseContinuationRunsNextFrame()
 		{
 			Program.Start("Home");
-			Assert.True(Host.RunUntil(() => Utils.GetGameUser() != null && Utils.GetGameUser().isLogin, 5));
+			SignedIn();
 			MainActionQueue queue = GameObject.FindGameObjectWithTag("Cloud").GetComponent<MainActionQueue>();
 			int queuedAt = -1, ranAt = -1;
 			Host.Invoke(() => ParseUser.CurrentUser.SaveAsync().ContinueWith(t =>

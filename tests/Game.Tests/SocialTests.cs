@@ -13,6 +13,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.World;
 
 namespace Game.Tests
 {
@@ -26,7 +27,7 @@ namespace Game.Tests
 			Program.Start("Home");
 			PlayerPrefs.SetString(Config.KEY_PLAYER_DISPLAY_NAME, "Me");
 			users?.Invoke();
-			Assert.True(Host.RunUntil(() => Utils.GetGameUser() != null && Utils.GetGameUser().isLogin, 5));
+			SignedIn();
 			Host.RunFrames(5);
 			return Utils.GetGameUser();
 		}

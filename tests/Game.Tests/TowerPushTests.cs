@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.World;
 
 namespace Game.Tests
 {
@@ -26,7 +27,7 @@ namespace Game.Tests
 			if (coldStart)
 			{
 				Program.Start("Home");
-				Assert.True(Host.RunUntil(() => Utils.GetGameUser() != null && Utils.GetGameUser().isLogin, 5));
+				SignedIn();
 			}
 			Host.LoadScene(scene);
 			Assert.True(Host.RunUntil(() => Utils.GetGameStates() != null && Utils.GetGameStates().GetState() == GameStates.STATE_STARTED, 10));
@@ -136,7 +137,7 @@ namespace Game.Tests
 			ParseUser me = new ParseUser { Username = QuariroUtils.userId, Password = "1234" };
 			me.SignUpAsync().Wait();
 			new ParseObject("Item") { ["owner"] = me, ["type"] = 5, ["count"] = 1 }.SaveAsync().Wait();
-			Assert.True(Host.RunUntil(() => Utils.GetGameUser() != null && Utils.GetGameUser().isLogin, 5));
+			SignedIn();
 			Host.RunFrames(5);
 			StartRound("Push", false);
 			Host.Invoke(() => GameObject.Find("GameItem").GetComponent<Button>().onClick.Invoke());
