@@ -3,7 +3,7 @@ using Quariro.Unity;
 
 public static class GameSettings
 {
-    public static string Key_IsVibrateEnable = Quariro.BambooBattle.Config.Key_IS_VIBRATE_ENABLED;
+    public static string Key_IsVibrateEnable = "IsVibrateEnable";
 
     /// <summary>
     /// A missing key reads as 0, so vibration is off until enabled.

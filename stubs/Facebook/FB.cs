@@ -1,4 +1,4 @@
-// Stand-in for the Facebook Unity SDK (Facebook.Unity): a local sign-in service that answers every call at once through its callback.
+// Stand-in for the Facebook Unity SDK (Facebook.Unity): a local sign-in service that answers each call through its callback on a later frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -81,8 +81,8 @@ namespace Facebook.Unity
 		static readonly string userId = (100000000000000L + new Random().Next()).ToString();
 		static int requestCount;
 
-		// As in Unity, the SDK keeps its own object in the scene: Init answers on the next frame, and a reset world
-		// (a fresh start) has no initialized SDK.
+		// As in Unity, the SDK keeps its own object in the scene: Init and every later call answer on a later frame,
+		// and a reset world (a fresh start) has no initialized SDK.
 		static SdkObject sSdk;
 
 		public static bool IsInitialized
@@ -94,11 +94,20 @@ namespace Facebook.Unity
 		{
 			internal bool ready;
 			internal InitDelegate onInitComplete;
+			internal readonly Queue<Action> answers = new Queue<Action>();
 
 			void Start()
 			{
 				ready = true;
 				onInitComplete?.Invoke();
+			}
+
+			void Update()
+			{
+				for (int n = answers.Count; n > 0; n--)
+				{
+					answers.Dequeue()();
+				}
 			}
 		}
 
@@ -180,7 +189,7 @@ namespace Facebook.Unity
 		{
 			if (callback != null)
 			{
-				callback(result);
+				sSdk.answers.Enqueue(() => callback(result));
 			}
 		}
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the TexturePacker Unity kit (global namespace): sprite-sheet helpers that record which frame an object shows (no art here), and the kit's CSV token.
+// Stand-in for the TexturePacker Unity kit (global namespace): sprite-sheet helpers that record which frame an object shows (no art here).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -34,16 +34,4 @@ public class TPFameInfo
 {
 	public string name;
 	public Rect rect;
-}
-
-public class Token
-{
-	public Token(TokenType type, string value)
-	{
-		Type = type;
-		Value = value;
-	}
-
-	public TokenType Type { get; private set; }
-	public string Value { get; private set; }
 }

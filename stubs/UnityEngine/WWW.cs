@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: WWW and WWWForm without a network (requests finish on a later frame, offline unless a canned response exists).
+// Stand-in for UnityEngine: WWW and WWWForm without a network (requests finish on a later frame and fail: offline).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -7,12 +7,7 @@ namespace UnityEngine
 {
 	public class WWW : IDisposable
 	{
-		// Canned bodies by URL for tests; any other URL fails with "offline".
-		public static readonly Dictionary<string, string> Responses = new Dictionary<string, string>();
-
 		readonly int mFrame;
-		readonly string mResponse;
-		Texture2D mTexture;
 
 		public WWW(string url) : this(url, null, null)
 		{
@@ -24,17 +19,16 @@ namespace UnityEngine
 			this.postData = postData;
 			requestHeaders = headers;
 			mFrame = Time.frameCount;
-			Responses.TryGetValue(url, out mResponse);
 		}
 
 		public string url { get; }
 		public byte[] postData { get; }
 		public Dictionary<string, string> requestHeaders { get; }
 		public bool isDone => Time.frameCount > mFrame;
-		public string error => isDone && mResponse == null ? "offline" : null;
-		public string text => isDone && mResponse != null ? mResponse : "";
-		public byte[] bytes => Encoding.UTF8.GetBytes(text);
-		public Texture2D texture => isDone && mResponse != null ? (mTexture ??= new Texture2D(128, 128) { name = url }) : null;
+		public string error => isDone ? "offline" : null;
+		public string text => "";
+		public byte[] bytes => new byte[0];
+		public Texture2D texture => null;
 
 		public static string EscapeURL(string s)
 		{

@@ -81,6 +81,7 @@ namespace Game.Tests
 			Click("ConfirmButton");
 			Assert.Equal("Ann", PlayerPrefs.GetString(Config.KEY_PLAYER_DISPLAY_NAME));
 			Assert.Equal("Ann", Stored(user).Get<string>("displayName"));
+			Assert.Equal("Ann", Find<Text>("UserName").text);
 			Assert.Null(GameObject.Find("InputNameDialog"));
 			Host.RunSeconds(6);
 			Click("ConfirmButton");
@@ -102,15 +103,29 @@ namespace Game.Tests
 			Assert.Equal("Bob", Stored(user).Get<string>("displayName"));
 		}
 
+		// J36: a text fills in its arguments; a Chinese device reads the Traditional Chinese sheet and stores that language.
 		[Fact]
-		public void LocalizedTextFillsInItsArguments()
+		public void LocalizedTextFillsInItsArgumentsInTheDevicesLanguage()
 		{
-			SignIn("Home");
 			ParseUser friend = new ParseUser();
 			friend["displayName"] = "Ann";
+			SignIn("Home");
 			Host.Invoke(() => Utils.GetFriendsCache().ShowAddFriendToast(friend));
 			Host.RunFrames(1);
 			Assert.Equal("Ann is now your friend.", Toast());
+			Application.systemLanguage = SystemLanguage.Chinese;
+			try
+			{
+				GameUser user = SignIn("Home");
+				Host.Invoke(() => Utils.GetFriendsCache().ShowAddFriendToast(friend));
+				Host.RunFrames(1);
+				Assert.Equal("Ann 已成為你的好友。", Toast());
+				Assert.Equal("ChineseTraditional", Stored(user).Get<string>("lang"));
+			}
+			finally
+			{
+				Application.systemLanguage = SystemLanguage.English;
+			}
 		}
 	}
 }

@@ -20,7 +20,6 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			Config.isLocalGameMode = false;
-			Application.isEditor = true;
 		}
 
 		static GameUser SignIn(string scene)
@@ -102,7 +101,6 @@ namespace Game.Tests
 		{
 			GameUser me = SignIn("LocalGameMenu");
 			Store(me.parseObject, "Tower", 1);
-			Application.isEditor = false;
 			Click("TowerButton");
 			Assert.True(Host.RunUntil(() => Scene == "Tower" && Utils.GetGameStates() != null && Utils.GetGameStates().GetState() == GameStates.STATE_STARTED, 10));
 			Assert.Equal(1, me.numLocalBattles);

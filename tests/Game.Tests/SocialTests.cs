@@ -225,18 +225,20 @@ namespace Game.Tests
 			Assert.Equal(new[] { "id", "Smith, John", "say hi", "", "x" }, new CsvParser("id,\"Smith, John\",\"say \"\"hi\"\"\",,x").ToArray());
 		}
 
-		// J4: Facebook log-in turns the device account into the Facebook account named by /me; logged in, the friends
-		// page's button invites friends; log-out (Settings) leaves Facebook and goes Home under the device id.
+		// J4: Facebook log-in on Home turns the device account into the Facebook account named by /me, and Home shows
+		// that name; logged in, the friends page's button invites friends; log-out (Settings) leaves Facebook and goes
+		// Home under the device id.
 		[Fact]
 		public void FacebookLoginUpgradesTheAccountInvitesAndLogsOut()
 		{
-			GameUser me = SignIn("Settings");
+			GameUser me = SignIn();
 			string device = QuariroUtils.userId;
 			Click("FacebookButton");
 			string fbId = AccessToken.CurrentAccessToken.UserId;
 			ParseObject stored = ParseUser.Query.GetAsync(me.objectId).Result;
 			Assert.Equal(QuariroUtils.FacebookPrefix + fbId, stored["username"]);
 			Assert.Equal("User " + fbId.Substring(fbId.Length - 4), stored["displayName"]);
+			Assert.Equal(stored["displayName"], GameObject.Find("UserName").GetComponent<Text>().text);
 			Assert.Equal(AccessToken.CurrentAccessToken.TokenString, stored["fbAccessToken"]);
 			Host.LoadScene("FriendList");
 			Host.RunFrames(5);
@@ -251,27 +253,32 @@ namespace Game.Tests
 			Assert.Equal(device, QuariroUtils.userId);
 		}
 
-		// J4: a Facebook account already in the cloud is logged into (not upgraded); log-out logs the device account in again.
+		// J1, J4: a start while the SDK keeps its Facebook session signs in to that Facebook account and shows its coins;
+		// log-out logs the device account in again, and a log-in then takes the Facebook account (not upgraded).
 		[Fact]
-		public void FacebookLoginUsesAnExistingAccountAndLogOutReturnsToTheDevice()
+		public void AKeptFacebookSessionSignsInAndLogOutAndInSwitchAccounts()
 		{
-			ParseUser fb = null;
+			ParseUser fb = null, device = null;
 			GameUser me = SignIn(() =>
 			{
+				device = new ParseUser { Username = QuariroUtils.userId, Password = "1234" };
+				device.SignUpAsync().Wait();
 				FB.LogInWithReadPermissions();
-				fb = new ParseUser { Username = QuariroUtils.FacebookPrefix + AccessToken.CurrentAccessToken.UserId, Password = "1234" };
-				FB.LogOut();
+				fb = new ParseUser { Username = QuariroUtils.FacebookPrefix + AccessToken.CurrentAccessToken.UserId, Password = "1234", ["coin"] = 2500 };
 				fb.SignUpAsync().Wait();
 			});
-			string device = me.objectId;
+			Assert.Equal(fb.ObjectId, me.objectId);
+			Assert.Equal("2500", GameObject.Find("CoinsLabel").GetComponent<Text>().text);
+			Host.LoadScene("Settings");
+			Host.RunFrames(5);
+			Click("FacebookButton");
+			Host.RunFrames(5);
+			Assert.Equal(device.ObjectId, me.objectId);
+			Assert.Equal("Home", Scene);
 			Host.LoadScene("Settings");
 			Host.RunFrames(5);
 			Click("FacebookButton");
 			Assert.Equal(fb.ObjectId, me.objectId);
-			Click("FacebookButton");
-			Host.RunFrames(5);
-			Assert.Equal(device, me.objectId);
-			Assert.Equal("Home", Scene);
 		}
 
 		// J35: Home shows the stored advertisement markup on its mask every third visit; <close addcoins> closes it and

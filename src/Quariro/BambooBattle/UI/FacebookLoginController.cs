@@ -86,6 +86,9 @@ namespace Quariro.BambooBattle.UI
 
 					gameUser.displayName = dict ["name"].ToString ();
 					gameUser.Save ();
+					GameObject root = GameObject.Find ("Root");
+					if (root != null)
+						root.BroadcastMessage ("PlayerPrefsUpdated", null, SendMessageOptions.DontRequireReceiver);
 				} else {
 					Debug.LogWarning ("Fail to get user name: " + result.Error);
 				}

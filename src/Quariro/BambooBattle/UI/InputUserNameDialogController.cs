@@ -92,16 +92,16 @@ namespace Quariro.BambooBattle.UI
 						Close ();
 
 
-						if(root != null){
-							root.BroadcastMessage("PlayerPrefsUpdated", null, SendMessageOptions.DontRequireReceiver);
-						}
-
 						if(gameUser != null){
 							// The user is fetched before saving, so the save happens only once the
 							// fetch callback runs. Its exception argument is not checked.
 							gameUser.Fetch(delegate(Exception Exception, Cloud.GameUser gameUser2) {
 								gameUser2.Save();
 							});
+						}
+
+						if(root != null){
+							root.BroadcastMessage("PlayerPrefsUpdated", null, SendMessageOptions.DontRequireReceiver);
 						}
 						BambooBattle.Cloud.GA.report ("Home", "Device", "Login");
 					}else{
