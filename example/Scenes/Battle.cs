@@ -5,6 +5,7 @@
 //   Scenes.UserPlayerPrefab()      tag "Player": NetworkIdentity + UserPlayer (GameMaster = GameMasterPrefab())
 //   Scenes.GameMasterPrefab()      tag "Master": GameMaster + Poker/Cave/DetonateGameServer
 //   Scenes.StandaloneModePrefab(), MatchTimeoutPrefab(), GameOverPrefab()
+//   Scenes.BetChips(parent)        the bet chips of SelectBet and the invitation dialog
 //   Scenes.RoundObjects(seconds)   the objects every mini-game scene shares; returns "Root". Under Root:
 //       "PlayerScore" (Text "0", Outline, LocalScoreController), "OtherScoreBase" (ShowOtherScoreAddedEffect; children
 //       "OtherScore" Text "0" and "AddNumber" AddNumberEffect); outside Root: "GameStates" (tag GameClient),
@@ -141,15 +142,12 @@ namespace Example
 			return root;
 		}
 
-		// A chip per bet; the "Panel" gets SelectBet and passes it to the chips, the coin bar and the Fight button.
-		static void BuildSelectBet()
+		// A chip per bet (CoinButton): a tap sends SelectBet to "Panel" and to the object tagged "Invitation".
+		public static void BetChips(GameObject parent)
 		{
-			Obj<CloudDeployer>("CloudDeployer").Cloud = CloudPrefab();
-			GameObject panel = Obj("Panel");
-			BUi<Text>("Coins", panel).gameObject.AddComponent<CoinBar>();
 			foreach (int cost in new[] { 100, 500, 1000, 5000 })
 			{
-				CoinButton chip = BUi<CoinButton>("Coin" + cost, panel);
+				CoinButton chip = BUi<CoinButton>("Coin" + cost, parent);
 				chip.gameObject.AddComponent<AudioEffectPlayer>().clip = new AudioClip();
 				chip.gameObject.AddComponent<Button>().onClick.AddListener(chip.Toggle);
 				BUi<Text>("Text", chip.gameObject, cost.ToString());
@@ -157,6 +155,15 @@ namespace Example
 				BUi<Image>("AcceptCover", chip.gameObject);
 				BUi<Image>("Lock", chip.gameObject);
 			}
+		}
+
+		// The "Panel" gets SelectBet from the chips and passes it to them, the coin bar and the Fight button.
+		static void BuildSelectBet()
+		{
+			Obj<CloudDeployer>("CloudDeployer").Cloud = CloudPrefab();
+			GameObject panel = Obj("Panel");
+			BUi<Text>("Coins", panel).gameObject.AddComponent<CoinBar>();
+			BetChips(panel);
 			FightButton fight = BUi<FightButton>("FightButton", panel);
 			Button button = fight.gameObject.AddComponent<Button>();
 			button.interactable = false;

@@ -12,6 +12,7 @@
 using Quariro.BambooBattle;
 using Quariro.BambooBattle.Cloud;
 using Quariro.BambooBattle.Localization;
+using Quariro.BambooBattle.Network;
 using Quariro.BambooBattle.UI;
 using Quariro.BambooBattle.UI.Dialog;
 using Quariro.BambooBattle.UI.Home;
@@ -117,7 +118,8 @@ namespace Example
 			return go;
 		}
 
-		// Home: the Cloud comes from CloudDeployer after FB.Init; "Root" gets Ready, UpdateNumber and PlayerPrefsUpdated.
+		// Home: the Cloud comes from CloudDeployer after FB.Init; "Root" gets Ready, UpdateNumber and PlayerPrefsUpdated;
+		// the NetworkCleaner tears down what a battle left (network manager, players, standalone mode).
 		static void BuildHome()
 		{
 			Obj<ParseInitializer>("ParseInitializer").hostURL = "https://parse.example/parse";
@@ -125,6 +127,7 @@ namespace Example
 			Obj<Quariro.BambooBattle.SleepTimeout>("SleepTimeout");
 			Obj<BackToExitGame>("BackToExitGame");
 			Obj<PlayerStateUpdater>("PlayerStateUpdater");
+			Obj<NetworkCleaner>("NetworkCleaner");
 			GameObject root = Obj("Root");
 			GameObject canvas = Obj("Canvas", root);
 			HomeController home = root.AddComponent<HomeController>();

@@ -69,10 +69,11 @@ namespace Example
 			return go;
 		}
 
-		// The bet chips call SelectBet(coins), which enables FightButton.
+		// The bet chips send SelectBet(coins) to the dialog (tag "Invitation"), which enables FightButton.
 		static GameObject InviteFightDialogPrefab()
 		{
 			GameObject go = Host.CreatePrefab("InviteFightDialog");
+			go.tag = "Invitation";
 			InviteFightDialogController dialog = go.AddComponent<InviteFightDialogController>();
 			dialog.UserIconInstance = SocUserIcon(go);
 			dialog.Name = Ui<Text>("Name", go);
@@ -84,6 +85,7 @@ namespace Example
 			dialog.WinFriendBattles = Ui<Text>("WinFriendBattles", go);
 			dialog.FightButton = UiButton("FightButton", go, dialog.Confirm);
 			dialog.FightButton.interactable = false;
+			BetChips(go);
 			UiButton("Close", go, dialog.Close);
 			return go;
 		}

@@ -197,7 +197,8 @@ namespace Game.Tests
 			Assert.True(Host.RunUntil(() => Scene == "SelectBet", 2));
 		}
 
-		// J18: pausing the app mid-round sends the player home with the penalty and the warning; on Home it does nothing.
+		// J18: pausing the app mid-round sends the player home with the penalty and the warning; on Home it does nothing,
+		// and the next battle is played to its result.
 		[Fact]
 		public void PausingMidRoundGoesHomeWithThePenalty()
 		{
@@ -215,6 +216,12 @@ namespace Game.Tests
 			Host.RunSeconds(1.5f);
 			Assert.Equal(coins - 1000, me.coins);
 			Assert.Single(Object.FindObjectsOfType<Quariro.BambooBattle.UI.Dialog.WarningDialogController>());
+			Host.Pause(false);
+			Host.LoadScene("SelectBet");
+			Host.RunFrames(5);
+			Click("Coin500");
+			Click("FightButton");
+			Assert.True(Host.RunUntil(() => Scene == "BattleResult", 400));
 		}
 
 		// The score change: by the rating gap (under or over 50) and the rounds won, lost or tied.

@@ -100,16 +100,23 @@ namespace Game.Tests
 			Loaded.Clear();
 		}
 
-		// Taps the fight button of the friend's row, bets 100 (the bet chip) and confirms.
+		// Taps the fight button of the friend's row, then the 100 chip, and confirms.
 		static void InviteWithBet(System.Action dialogShown = null)
 		{
-			Host.Invoke(() => GameObject.Find("actionButton").GetComponent<PointerClickController>().OnPointerUp(new PointerEventData()));
-			Host.RunFrames(5);
+			OpenInviteDialog();
 			dialogShown?.Invoke();
-			Host.Invoke(() => Find<InviteFightDialogController>("InviteFightDialog(Clone)").SelectBet(100));
+			Click("Coin100");
 			Click("FightButton");
 			Host.RunSeconds(1.5f);
 		}
+
+		static void OpenInviteDialog()
+		{
+			Host.Invoke(() => GameObject.Find("actionButton").GetComponent<PointerClickController>().OnPointerUp(new PointerEventData()));
+			Host.RunFrames(5);
+		}
+
+		static bool Locked(string chip) => GameObject.Find(chip).transform.Find("Lock").gameObject.activeSelf;
 
 		static ParseObject OfflineMatch(ParseObject host, ParseObject client, int state, params int[] clientScores)
 		{
@@ -124,15 +131,22 @@ namespace Game.Tests
 
 		static ParseObject Room(ParseUser host, GameUser me) => Save(new ParseObject("MatchRoom") { ["hostUser"] = host, ["clientUser"] = me.parseObject, ["isInvitation"] = true, ["bet"] = 200 });
 
+		// J19: the dialog shows the record against the friend and locks the chips above the friend's coins; the chip
+		// sets the bet.
 		[Fact]
 		public void J19_InviteAFriendCreatesTheRoomPushesTheInviteAndStartsTheMatchOnAccept()
 		{
 			ParseUser ann = Other("Ann");
+			ann["coin"] = 600;
 			GameUser me = SignIn(ann, true);
 			bool meFirst = string.CompareOrdinal(me.objectId, ann.ObjectId) < 0;
 			Save(new ParseObject("FriendBattleRecord") { ["firstUser"] = meFirst ? me.parseObject : ann, ["secondUser"] = meFirst ? ann : me.parseObject, ["numBattles"] = 3, ["winBattles"] = 1 });
 			FriendList();
-			InviteWithBet(() => Assert.Equal(new[] { "3", meFirst ? "1" : "2" }, new[] { Find<Text>("FriendNumBattles").text, Find<Text>("WinFriendBattles").text }));
+			InviteWithBet(() =>
+			{
+				Assert.Equal(new[] { "3", meFirst ? "1" : "2" }, new[] { Find<Text>("FriendNumBattles").text, Find<Text>("WinFriendBattles").text });
+				Assert.Equal(new[] { false, false, true }, new[] { "Coin100", "Coin500", "Coin1000" }.Select(Locked));
+			});
 			ParseObject room = Rows("MatchRoom").Single();
 			Assert.Equal(ann.ObjectId, room.Get<ParseUser>("clientUser").ObjectId);
 			Assert.True(room.Get<bool>("isInvitation"));
@@ -224,18 +238,39 @@ namespace Game.Tests
 			Assert.Null(GameObject.Find("OfflineMatchReplyDialog(Clone)"));
 		}
 
+		// J24: an invitation that arrives after the player closed an invite dialog without fighting is shown.
 		[Fact]
 		public void J24_AnInvitePushOnTheUsersChannelOpensTheInvitationAndARefusalIsPushedBack()
 		{
 			ParseUser bob = Other("Bob");
-			GameUser me = SignIn(bob);
+			GameUser me = SignIn(bob, true);
 			Assert.Contains("user_" + me.objectId, Rows("_Installation").Single().Get<IList<object>>("channels"));
+			FriendList();
+			OpenInviteDialog();
+			Click("Close");
 			Room(bob, me);
 			PushToMe(me, new Dictionary<string, object> { ["event"] = 1 });
 			Assert.NotNull(GameObject.Find("InviteeDialog(Clone)"));
 			Click("Cancel");
 			Assert.False((bool)LastPushTo(bob)["isOk"]);
 			Assert.Null(GameObject.Find("InviteeDialog(Clone)"));
+		}
+
+		// J20: a robot's invitation, accepted, is played against the robot for the bet it names.
+		[Fact]
+		public void ARobotsInvitationIsPlayedForItsBet()
+		{
+			ParseUser rob = Other("Rob", true);
+			GameUser me = SignIn(rob);
+			int coins = me.coins;
+			ParseObject room = Room(rob, me);
+			room["isRobot"] = true;
+			Save(room);
+			PushToMe(me, new Dictionary<string, object> { ["event"] = 1 });
+			Click("Accept");
+			Assert.True(Host.RunUntil(() => Scene == "BattleResult", 400));
+			Host.RunSeconds(2);
+			Assert.Equal(200, System.Math.Abs(me.coins - coins));
 		}
 
 		[Fact]

@@ -665,6 +665,7 @@ namespace Quariro.BambooBattle.Cloud {
 
 						mGameUser.preMatchInfo = obj;
 						mGameUser.isInvitation = true;
+						mGameUser.spentCoins = int.Parse(bet.ToString());
 						Debug.Log("Robot invite MatchInfo: "+obj.ToString());
 
 						GA.reportTiming ("Invitation", QuariroUtils.ToMilliSeconds(Time.fixedTime - mStartInvitationTime), "Robot Invite", "Accept");

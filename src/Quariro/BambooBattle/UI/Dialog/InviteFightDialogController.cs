@@ -121,6 +121,7 @@ namespace Quariro.BambooBattle.UI.Dialog
         public void Close()
         {
             GA.report("Invitation", "Dialog", "Close");
+            Utils.GetGameUser().state = 1;
             DelayDestroy();
         }
     }
