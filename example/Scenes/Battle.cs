@@ -317,7 +317,8 @@ namespace Example
 			}
 		}
 
-		// Result page: coins and score bars, share buttons, home/rematch, and the clean-up of the network objects.
+		// Result page: coins and score bars, share buttons, home (the ads manager gives its interstitial) and rematch,
+		// and the clean-up of the network objects.
 		static void BuildBattleResult()
 		{
 			GameObject root = Obj("Root");
@@ -325,6 +326,7 @@ namespace Example
 			BattleResultController page = BUi<BattleResultController>("BattleResult", root);
 			page.gameObject.AddComponent<AudioEffectPlayer>();
 			page.gameObject.AddComponent<ReturnHomeInterstitialController>();
+			AdsManager();
 			page.TextGroup = Obj("TextGroup", root);
 			BUi<Text>("Coins", page.TextGroup).gameObject.AddComponent<CoinBar>();
 			BUi<Text>("Score", page.TextGroup).gameObject.AddComponent<ScoreBar>();

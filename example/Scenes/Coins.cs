@@ -58,6 +58,7 @@ namespace Example
 			store.ItemList.SetActive(false);
 			store.BuyItemDialog = BuyItemDialogPrefab();
 			store.SendItemDialog = SendItemDialogPrefab();
+			BackKey(canvas);
 			store.ItemIcons = new ItemIconController[Quariro.BambooBattle.Item.ItemObject.TypeMap.Count];
 			for (int i = 0; i < store.ItemIcons.Length; i++)
 			{
@@ -106,6 +107,7 @@ namespace Example
 			Obj<CloudDeployer>("CloudDeployer").Cloud = CloudPrefab();
 			AdsManager();
 			GameObject canvas = Obj("Canvas");
+			BackKey(canvas);
 			SlotMachineController slot = Obj<SlotMachineController>("SlotMachine", canvas);
 			slot.gameObject.AddComponent<AudioEffectPlayer>();
 			slot.gameObject.AddComponent<BannerViewController>();

@@ -119,6 +119,7 @@ namespace Example
 		}
 
 		// Home: the Cloud comes from CloudDeployer after FB.Init; "Root" gets Ready, UpdateNumber and PlayerPrefsUpdated;
+		// a button leads to each page (the pages' back key leads Home);
 		// the NetworkCleaner tears down what a battle left (network manager, players, standalone mode).
 		static void BuildHome()
 		{
@@ -154,6 +155,12 @@ namespace Example
 			EarnCoinsController earn = Obj<Animator>("EarnCoinsButton", canvas).gameObject.AddComponent<EarnCoinsController>();
 			earn.AnimatorInstance = earn.GetComponent<Animator>();
 			earn.HighlightedAnimatorController = new RuntimeAnimatorController();
+			PageButton(earn.gameObject, "EarnCoins");
+			PageButton(Ui<RectTransform>("LocalGameButton", canvas).gameObject, "LocalGameMenu");
+			PageButton(Ui<RectTransform>("FriendsButton", canvas).gameObject, "FriendList");
+			PageButton(Ui<RectTransform>("RankingButton", canvas).gameObject, "Ranking");
+			PageButton(Ui<RectTransform>("ItemsButton", canvas).gameObject, "ItemMenu");
+			PageButton(Ui<RectTransform>("SettingsButton", canvas).gameObject, "Settings");
 			PopupInputNameDialog popup = Obj<PopupInputNameDialog>("PopupInputNameDialog", canvas);
 			popup.InputNameDialog = NameDialog(canvas).gameObject;
 			FadeInMask mask = Obj<Image>("FadeInMask", canvas).gameObject.AddComponent<FadeInMask>();
@@ -184,7 +191,7 @@ namespace Example
 			});
 			Email email = Obj<Email>("Email", canvas);
 			UiButton("FeedbackButton", canvas, email.SendEmail);
-			Obj<SceneLoader>("BackButton", canvas).ListenBackKey = true;
+			BackKey(canvas);
 			FacebookLoginButton(canvas, root, false, false);
 		}
 

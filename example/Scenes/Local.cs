@@ -19,7 +19,8 @@ namespace Example
 	{
 		public static readonly string[] LocalGames = { "Tower", "Push", "Poker", "Cave", "Detonate" };
 
-		// The lives (base and three hearts, hidden until local play starts), the Ready-Go countdown,
+		// The lives (base and five hearts, hidden until local play starts: the last three are the lives a game starts
+		// with, the first two show the extra lives of Extend and DoubleExtend), the Ready-Go countdown,
 		// the WatchVideo dialog prefab and the ads manager; returns the object with LocalGameLife.
 		public static GameObject LocalGameLifeObject()
 		{
@@ -27,7 +28,7 @@ namespace Example
 			life.LifeBase = Obj("LifeBase", life.gameObject);
 			life.LifeBaseAnimator = NormalAnimator(life.LifeBase);
 			life.LifeBaseAnimatiorEvent = life.LifeBase.AddComponent<AnimatorEvent>();
-			life.Lifes = new Animator[3];
+			life.Lifes = new Animator[5];
 			for (int i = 0; i < life.Lifes.Length; i++)
 			{
 				life.Lifes[i] = NormalAnimator(Obj("Life" + (i + 1), life.LifeBase));
@@ -60,6 +61,7 @@ namespace Example
 			LocalGameMenuController menu = Obj<LocalGameMenuController>("LocalGameMenu", canvas);
 			menu.SceneLoaderController = menu.gameObject.AddComponent<SceneLoader>();
 			menu.TemporaryAudioEffectPlayerObject = AudioPlayerPrefab();
+			BackKey(canvas);
 			foreach (string game in LocalGames)
 			{
 				string name = game;

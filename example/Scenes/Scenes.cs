@@ -2,6 +2,7 @@
 // components and inspector fields that the game's code looks up. One Build<Scene> method a scene.
 using System;
 using System.Reflection;
+using Quariro.BambooBattle.UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -57,6 +58,20 @@ namespace Example
 			Button button = Ui<Button>(name, parent, active);
 			button.onClick.AddListener(click);
 			return button;
+		}
+
+		// Makes the object a button that loads the scene through its SceneLoader.
+		public static void PageButton(GameObject go, string scene)
+		{
+			SceneLoader loader = go.AddComponent<SceneLoader>();
+			loader.mSceneName = scene;
+			go.AddComponent<Button>().onClick.AddListener(loader.LoadScene);
+		}
+
+		// The back key (Android's back button) leads Home.
+		public static void BackKey(GameObject parent)
+		{
+			Obj<SceneLoader>("BackButton", parent).ListenBackKey = true;
 		}
 	}
 }

@@ -103,6 +103,7 @@ namespace Example
 			UiButton("searchButton", canvas, list.DoSearch);
 			Ui<Button>("clearButton", canvas);
 			FacebookLoginButton(canvas, root, true, false);
+			BackKey(canvas);
 
 			GameObject promoteFb = Host.CreatePrefab("PromoteFacebookLoginDialog");
 			PromoteFacebookLoginController fbDialog = promoteFb.AddComponent<PromoteFacebookLoginController>();
@@ -127,6 +128,7 @@ namespace Example
 			GameObject root = Obj("Root");
 			GameObject canvas = Obj("Canvas", root);
 			RankingController rank = root.AddComponent<RankingController>();
+			BackKey(canvas);
 			rank.RankItemTemplate = UserRowPrefab("RankItem", true);
 			rank.GraySprite = Resources.Load<Sprite>("Friends/gray_bg");
 			rank.RedSprite = Resources.Load<Sprite>("Friends/red_bg");

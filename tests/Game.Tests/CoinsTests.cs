@@ -180,10 +180,12 @@ namespace Game.Tests
 			}
 		}
 
+		// J31: a share a month after the last one pays; a second share the same day does not.
 		[Fact]
 		public void ShareToFacebookPaysOnceADay()
 		{
 			GameUser user = SignIn();
+			user.lastShareToFBTime = DateTime.Now.AddMonths(-1);
 			Open("EarnCoins");
 			ShareToFacebookController share = UnityEngine.Object.FindObjectOfType<ShareToFacebookController>();
 			Click("ShareFBWithCoins");

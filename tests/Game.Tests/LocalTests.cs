@@ -69,8 +69,11 @@ namespace Game.Tests
 			Host.RunFrames(5);
 		}
 
-		// J25: the menu opens Tower's ranking (stored rows by score, own row pinned on top with its rank),
-		// and the ranking starts the game in local mode.
+		static string[] RankRows() => GameObject.Find("ListView").transform.Cast<Transform>()
+			.Select(t => t.childCount == 0 ? "-" : t.Find("Rank").GetComponent<Text>().text + " " + t.Find("grade").GetComponent<Text>().text).ToArray();
+
+		// J25: the menu opens Tower's ranking (stored rows by score, own row pinned on top with its rank; further down,
+		// a page around the player that the cloud numbers from rankIndex), and the ranking starts the game in local mode.
 		[Fact]
 		public void LocalRankingListsStoredScoresAndStartsTheGame()
 		{
@@ -81,9 +84,14 @@ namespace Game.Tests
 			Store(OtherUser("Cid"), "Push", 7);
 			Click("TowerRankButton");
 			Assert.True(Host.RunUntil(() => Scene == "LocalGameRank" && !GameObject.Find("LocalGame").GetComponent<LocalGameController>().Loading.activeSelf, 5));
-			string[] rows = GameObject.Find("ListView").transform.Cast<Transform>()
-				.Select(t => t.childCount == 0 ? "-" : t.Find("Rank").GetComponent<Text>().text + " " + t.Find("grade").GetComponent<Text>().text).ToArray();
-			Assert.Equal(new[] { "2 5", "-", "1 9", "2 5", "3 2" }, rows);
+			Assert.Equal(new[] { "2 5", "-", "1 9", "2 5", "3 2" }, RankRows());
+			for (int k = 0; k < 120; k++)
+			{
+				Store(OtherUser("U" + k), "Tower", 100 + k);
+			}
+			Host.Invoke(() => GameObject.Find("LocalGame").GetComponent<LocalGameController>().Reload());
+			Host.RunFrames(5);
+			Assert.Equal(new[] { "122 5", "122 5" }, RankRows().Where(r => r.EndsWith(" 5")));
 
 			Click("PlayButton");
 			Host.RunFrame();
@@ -117,23 +125,35 @@ namespace Game.Tests
 			Assert.True(Host.RunUntil(() => !life.isPaused, 4));
 			Drop();
 			Drop(true);
-			Assert.Equal(new[] { "Dead", "Dead", "Dead" }, life.Lifes.Select(l => l.stateName));
+			Assert.Equal(new[] { "Normal", "Normal", "Dead", "Dead", "Dead" }, life.Lifes.Select(l => l.stateName));
 			Assert.True(Host.RunUntil(() => Scene == "LocalGameRank", 5));
 			Host.RunFrames(5);
 			Assert.Equal(3, StoredScore());
 		}
 
-		// Declining the video at the last life ends the game at once; a score below the stored best is not saved.
+		// With the extra-life item (id 3) the game has four lives, lost one at a time; declining the video at the last
+		// life ends the game at once; a score below the stored best is not saved.
 		[Fact]
 		public void DecliningTheVideoEndsTheGameAndKeepsAHigherStoredScore()
 		{
-			Config.isLocalGameMode = true;
-			GameUser me = SignIn("Tower");
-			Store(me.parseObject, "Tower", 5);
-			Assert.True(Host.RunUntil(() => Utils.GetGameStates().GetState() == GameStates.STATE_STARTED, 10));
+			Program.Start("LocalGameMenu");
+			ParseUser me = new ParseUser { Username = Quariro.Unity.QuariroUtils.userId, Password = "1234" };
+			me.SignUpAsync().Wait();
+			new ParseObject("Item") { ["owner"] = me, ["type"] = 3, ["count"] = 1 }.SaveAsync().Wait();
+			Store(me, "Tower", 5);
+			SignedIn();
+			Host.RunFrames(5);
+			Click("TowerButton");
+			Assert.True(Host.RunUntil(() => Scene == "Tower" && Utils.GetGameStates() != null && Utils.GetGameStates().GetState() == GameStates.STATE_STARTED, 10));
+			Click("GameItem");
+			LocalGameLife life = UnityEngine.Object.FindObjectOfType<LocalGameLife>();
+			Assert.Equal(4, life.LifeCount);
 			Drop();
-			Drop(true);
-			Drop(true);
+			for (int lives = 3; lives > 0; lives--)
+			{
+				Drop(true);
+				Assert.Equal(lives, life.LifeCount);
+			}
 			Click("CancelButton");
 			Assert.True(Host.RunUntil(() => Scene == "LocalGameRank", 5));
 			Assert.Equal(5, StoredScore());

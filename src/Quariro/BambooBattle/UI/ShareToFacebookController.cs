@@ -31,9 +31,8 @@ namespace Quariro.BambooBattle.UI
                 ShareFBWithCoins.SetActive(false);
                 ShareFBWithoutCoins.SetActive(false);
 
-                // Compares only the day of month, so a share on the same date of a different month
-                // still counts as today.
-                if (gameUser.lastShareToFBTime.Day != DateTime.Now.Day)
+                // A share on an earlier date leaves today's share with coins.
+                if (gameUser.lastShareToFBTime.Date != DateTime.Now.Date)
                 {
                     ShareFBWithCoins.SetActive(true);
                     var shareTwitterController = ShareFBWithCoins.GetComponent<Quariro.BambooBattle.UI.EarnCoins.ShareToFacebook>();

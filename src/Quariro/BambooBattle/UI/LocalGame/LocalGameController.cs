@@ -134,9 +134,9 @@ public class LocalGameController : PageController {
 
 						if(user != null){
 							if(String.Compare(user.ObjectId, mGameUser.objectId)==0){
-								// The player's position in this list, counting from 1, or -1 if
-								// not listed.
-								selfIndex = i+1;
+								// The player's rank as the list below numbers it, or -1 if not
+								// listed.
+								selfIndex = secondUserIndex+users.Count+1;
 							}
 							user["localScore"] = scoreList[i];
 							users.Add(user);
