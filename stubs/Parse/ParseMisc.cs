@@ -94,13 +94,7 @@ namespace Parse
 
 		public bool TryGetValue<T>(string key, out T result)
 		{
-			object v;
-			if (values.TryGetValue(key, out v))
-			{
-				return Conv.TryTo(v, out result);
-			}
-			result = default(T);
-			return false;
+			return Conv.TryGet(values, key, out result);
 		}
 	}
 

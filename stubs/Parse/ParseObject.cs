@@ -63,13 +63,7 @@ namespace Parse
 
 		public bool TryGetValue<T>(string key, out T result)
 		{
-			object v;
-			if (fields.TryGetValue(key, out v))
-			{
-				return Conv.TryTo(v, out result);
-			}
-			result = default(T);
-			return false;
+			return Conv.TryGet(fields, key, out result);
 		}
 
 		public bool ContainsKey(string key)

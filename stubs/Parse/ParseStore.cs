@@ -285,6 +285,18 @@ namespace Parse
 			throw new InvalidCastException(v.GetType().Name + " is not " + t.Name);
 		}
 
+		// The key's value as T; false when the key is missing or its value does not convert.
+		public static bool TryGet<T>(Dictionary<string, object> map, string key, out T value)
+		{
+			object v;
+			if (map.TryGetValue(key, out v))
+			{
+				return TryTo(v, out value);
+			}
+			value = default(T);
+			return false;
+		}
+
 		public static bool TryTo<T>(object v, out T value)
 		{
 			try
