@@ -90,6 +90,7 @@ public class FriendListController : PageController
 			ParseCloud.CallFunctionAsync<IEnumerable>("search", param).ContinueWith(t => {
 				if (t.IsFaulted) {
 					Debug.Log("Failed");
+					mActionQueue.InvokeLater(() => mLoading.SetActive(false));
 					foreach (var e in t.Exception.InnerExceptions) {
 						ParseException pe = (ParseException)e;
 						Debug.Log(pe.Message);
@@ -138,7 +139,7 @@ public class FriendListController : PageController
 		Utils.GetFriendsCache().FetchIfNeeded(delegate(IEnumerable<ParseUser> friends) {
 			bool hasFriends = false;
 
-			foreach(var user in friends) {
+			foreach(var user in friends ?? new List<ParseUser>()) {
 				if (string.Compare(mGameUser.objectId, user.ObjectId) != 0) {
 					Utils.AddUserItem((ParseUser)user, user.Get<int>("state"), mGameUser, FriendItemTemplate, mListViewRoot.GetComponent<RectTransform>(), mUsers, GraySprite, RedSprite);
 					hasFriends = true;

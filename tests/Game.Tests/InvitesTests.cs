@@ -307,6 +307,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnOfflineMatchWithFewerThanThreeGamesIsDeletedNotShown()
+		{
+			ParseUser bob = Other("Bob");
+			GameUser me = SignIn(bob);
+			ParseObject match = OfflineMatch(bob, me.parseObject, 0);
+			match["games"] = new List<object> { "Tower", "Push" };
+			Save(match);
+			PushToMe(me, new Dictionary<string, object> { ["event"] = 5 });
+			Assert.Empty(Rows("OfflineMatch"));
+			Assert.Null(Object.FindObjectOfType<OfflineMatchDialogController>());
+		}
+
+		[Fact]
 		public void ARejectedOfflineMatchRefundsTheHostsBet()
 		{
 			ParseUser cid = Other("Cid");

@@ -607,7 +607,7 @@ namespace Quariro.BambooBattle
 			bool result = true;
 			IList<object> games = null;
 
-			// False when hostUser or the games list is missing.
+			// False when hostUser or the games list is missing, or the list has fewer than three games.
 			if (matchInfo.ContainsKey("hostUser")) {
 				if (matchInfo.TryGetValue<IList<object>> ("games", out games)) {
 					if (games.Count >= 3) {
@@ -617,6 +617,8 @@ namespace Quariro.BambooBattle
 								break;
 							}
 						}
+					} else {
+						result = false;
 					}
 				} else {
 					result = false;

@@ -240,7 +240,12 @@ namespace Quariro.BambooBattle.Cloud {
                             // A Friends record is created only when the relation has no entry for
                             // this user yet, which avoids duplicate records.
                             relation.Query.WhereEqualTo("user", u2).CountAsync().ContinueWith(t_cnt => {
-                                if(t_cnt.Result == 0) {
+                                if(t_cnt.IsFaulted || t_cnt.IsCanceled) {
+                                    mActionQueue.InvokeLater(delegate() {
+                                        Debug.LogWarning("Fail to count friends relation: " + t_cnt.Exception);
+                                        GA.exception(t_cnt.Exception);
+                                    });
+                                }else if(t_cnt.Result == 0) {
                                     mActionQueue.InvokeLater(delegate() {
                                         ParseObject friendBattleRecord = new ParseObject("Friends");
                                         friendBattleRecord["user"] = u2;
@@ -255,9 +260,15 @@ namespace Quariro.BambooBattle.Cloud {
                                                     // own save succeeds, so the relation never points to
                                                     // an unsaved object.
                                                     relation.Add(friendBattleRecord);
-                                                    u1.SaveAsync();
-                                                    mActionQueue.InvokeLater(delegate() {
-                                                        ShowAddFriendToast(u2);
+                                                    u1.SaveAsync().ContinueWith(ts => {
+                                                        mActionQueue.InvokeLater(delegate() {
+                                                            if(ts.IsFaulted || ts.IsCanceled) {
+                                                                Debug.Log("Fail to save friends relation: " + ts.Exception);
+                                                                GA.exception(ts.Exception);
+                                                            }else {
+                                                                ShowAddFriendToast(u2);
+                                                            }
+                                                        });
                                                     });
                                                 }
                                             });

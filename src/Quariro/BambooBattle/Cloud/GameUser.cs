@@ -60,6 +60,8 @@ namespace Quariro.BambooBattle.Cloud
 									Debug.Log("Login again");
 									mActionQueue.InvokeLater(()=>DoLogIn());
 								});
+							} else if (action != null) {
+								action(this);
 							}
 						});
 						Debug.Log("Fail to save user: " + t.Exception);
@@ -82,7 +84,7 @@ namespace Quariro.BambooBattle.Cloud
 	   
 		public void QueryAdvertisement() {
 			if (mAdvertismeHtml == null) {
-				bool isNewDay = lastLoginTime.ToLocalTime().Day != DateTime.Now.ToLocalTime().Day;
+				bool isNewDay = lastLoginTime.ToLocalTime().Date != DateTime.Now.ToLocalTime().Date;
 				lastLoginTime = DateTime.Now.ToUniversalTime();
 				Quariro.Unity.MainActionQueue queue = Utils.GetActionQueue();
 				IDictionary<string, object> call_params = new Dictionary<string, object>() {
@@ -154,7 +156,7 @@ namespace Quariro.BambooBattle.Cloud
             if (user.TryGetValue("displayName", out displayName)) {
             	return String.Format("{0}", displayName);
             } else {
-            	return String.Format("User {0}]", userId);
+            	return String.Format("User {0}", userId);
             }
 		}
 		
@@ -497,7 +499,7 @@ namespace Quariro.BambooBattle.Cloud
 		public string minObjectId
 		{
 			get {
-				string uid = mCurrentUser != null ? objectId : "none";
+				string uid = mCurrentUser != null && objectId != null ? objectId : "none";
 				return TrimToLastFourDigits(uid);
 			}
 		}

@@ -44,7 +44,11 @@ namespace Quariro.BambooBattle.Cloud
 				if (mMatchRoom != null) {
 					mMatchRoom.DeleteAsync().ContinueWith(t => mActionQueue.InvokeLater(
 						() => {
-							Debug.Log("MatchRoom " + mMatchRoom.ObjectId + " was deleted");
+							if (t.IsFaulted || t.IsCanceled) {
+								Debug.LogWarning("Fail to delete MatchRoom " + mMatchRoom.ObjectId + ": " + t.Exception);
+							} else {
+								Debug.Log("MatchRoom " + mMatchRoom.ObjectId + " was deleted");
+							}
 							if (QuariroUtils.activeSceneName.Equals("Match")) {
 								OnMatchTimeout();
 							}

@@ -325,7 +325,10 @@ namespace Quariro.BambooBattle.Cloud
 					} else
 					{
 						Debug.LogWarning("Fail to get user object: " + t.Exception);
-						callback(new UnityException("Fail to get user object: " + t.Exception));
+						mActionQueue.InvokeLater(() =>
+							{
+								callback(new UnityException("Fail to get user object: " + t.Exception));
+							});
 					}
 				});
 			if (isInvitation)
@@ -537,9 +540,9 @@ namespace Quariro.BambooBattle.Cloud
 										});
 								} else
 								{
-									callback(t.Exception);
 									mActionQueue.InvokeLater (() => 
 										{
+											callback(t.Exception);
 											if (isInvitation)
 											{
 												GA.report ("Invitation", mClient ? "Client" : "Server", "CreateMatchFail");
@@ -723,9 +726,8 @@ namespace Quariro.BambooBattle.Cloud
 			headers["Content-Type"] = "application/json";
 			string body = "{\"id\":\"" + mGameUser.username + "\", \"bundleVersion\":\"" + Config.networkProtocolVersion + "\"}";
 			System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
-			// Content-Length counts characters, which equals the byte count only while the
-			// username and version are ASCII.
-			headers["Content-Length"] = body.Length.ToString();
+			// Content-Length is the byte count of the UTF-8 body.
+			headers["Content-Length"] = encoding.GetByteCount(body).ToString();
 			var request = new WWW("https://api.parse.com/1/functions/match", encoding.GetBytes(body), headers);
 			return request;
 		}

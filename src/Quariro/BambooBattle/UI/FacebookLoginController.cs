@@ -79,7 +79,7 @@ namespace Quariro.BambooBattle.UI
 				locale = "zh_TW";
 			}
 			FB.API ("/me?fields=name&locale=" + locale, HttpMethod.GET, result => {
-				if (result.Error == null) {
+				if (string.IsNullOrEmpty (result.Error)) {
 					IDictionary<string,object> dict = result.ResultDictionary;
 					gameUser.parseObject ["accessTokenExpireTime"] = AccessToken.CurrentAccessToken.ExpirationTime;
 					gameUser.parseObject ["fbAccessToken"] = AccessToken.CurrentAccessToken.TokenString;
@@ -216,7 +216,7 @@ namespace Quariro.BambooBattle.UI
 						null,
 						null,
 						delegate(IAppRequestResult IAppRequestResult) {
-							if (!IAppRequestResult.Cancelled && IAppRequestResult.Error == null) {
+							if (!IAppRequestResult.Cancelled && string.IsNullOrEmpty (IAppRequestResult.Error)) {
 								QuariroUtils.ShowToast (mMessageBundle.Get ("frinvitation"));
 							}
 						}
