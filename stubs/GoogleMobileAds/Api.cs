@@ -1,4 +1,5 @@
-// Stand-in for the Google Mobile Ads (AdMob) Unity plugin: ads that load at once and, when shown, open and close straight away.
+// Stand-in for the Google Mobile Ads (AdMob) Unity plugin: ads that load at once and, when shown, open and close straight away
+// (a rewarded video rewards first unless a test sets it closed early).
 using System;
 using System.Collections.Generic;
 
@@ -162,18 +163,31 @@ namespace GoogleMobileAds.Api
 
 		public event EventHandler<Reward> OnAdRewarded;
 
+		// The unit of the last request.
+		public string AdUnitId { get; private set; }
+
+		// False: the user closes the video before it earns the reward (what a test sets).
+		public static bool watchedToEnd = true;
+
 		RewardBasedVideoAd()
 		{
 		}
 
 		public void LoadAd(AdRequest request, string adUnitId)
 		{
+			AdUnitId = adUnitId;
 			Load();
 		}
 
 		public void Show()
 		{
-			Present(() => OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 }));
+			Present(() =>
+			{
+				if (watchedToEnd)
+				{
+					OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+				}
+			});
 		}
 	}
 }

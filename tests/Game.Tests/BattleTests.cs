@@ -164,12 +164,13 @@ namespace Game.Tests
 			Assert.Equal(1, me.turnIndex);
 		}
 
-		// J16: two rounds of three won against the robot: the score change comes from the game's rule (the
-		// cloud does not compute it), the battle is counted with an item star, then BattleResult.
+		// J16: two rounds of three won against a higher-rated robot: the score change comes from the game's rule (the
+		// cloud does not compute it), the battle is counted as won with an item star, then BattleResult.
 		[Fact]
 		public void RankAppliesTheScoreChangeAndCountsTheBattle()
 		{
 			GameUser me = AfterRounds(new[] { 5, 1, 7 }, new[] { 2, 4, 3 }, 100, 500, "Rank");
+			Utils.GetRobotPlayer().score = 900;
 			int robotScore = Utils.GetRobotPlayer().score;
 			Assert.True(Host.RunUntil(() => me.numBattles == 1, 2));
 			Host.RunSeconds(1);
@@ -195,6 +196,18 @@ namespace Game.Tests
 			Assert.Null(GameObject.FindGameObjectWithTag("Player"));
 			Click("RematchButton");
 			Assert.True(Host.RunUntil(() => Scene == "SelectBet", 2));
+		}
+
+		// J17 after an online match, where no robot player exists: the page still clears the network objects.
+		[Fact]
+		public void BattleResultAfterAnOnlineMatchCleansUp()
+		{
+			GameUser me = SignIn("SelectBet");
+			me.oppUserObject = new ParseObject("_User") { ["displayName"] = "Ann" };
+			Host.LoadScene("BattleResult");
+			Host.RunSeconds(1);
+			Assert.NotNull(GameObject.Find("NetworkCleaner(Clone)"));
+			Assert.NotNull(GameObject.Find("AddFriendButton"));
 		}
 
 		// J18: pausing the app mid-round sends the player home with the penalty and the warning; on Home it does nothing,

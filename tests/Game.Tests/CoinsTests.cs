@@ -9,6 +9,8 @@ using Quariro.BambooBattle.UI.Dloag;
 using Quariro.BambooBattle.UI.EarnCoins;
 using Quariro.BambooBattle.UI.Item;
 using Quariro.Unity;
+using Quariro.Unity.Ads.AdsProvider.Intertitial;
+using GoogleMobileAds.Api;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
@@ -87,6 +89,11 @@ namespace Game.Tests
 			Open("ItemMenu");
 			Assert.Equal(1, Icon(3).count);
 			Assert.Equal(0, Icon(4).count);
+			// The item is used up on another device (its row goes), then the list reloads.
+			new ParseQuery<ParseObject>("Item").FirstAsync().Result.DeleteAsync().Wait();
+			Host.Invoke(() => Find<ItemStoreListController>("ItemStore").Reload());
+			Host.RunFrames(5);
+			Assert.Equal(0, Icon(3).count);
 		}
 
 		[Fact]
@@ -121,6 +128,8 @@ namespace Game.Tests
 			Open("EarnCoins");
 			Spin(0, 0, 0);
 			Assert.Equal("+1500", Find<Text>("AddNumber").text);
+			Click("Stop3");
+			Host.RunSeconds(3);
 			Assert.Equal(2500, Stored(user).Get<int>("coin"));
 		}
 
@@ -155,6 +164,35 @@ namespace Game.Tests
 			Spin(3, 0, 0);
 			Assert.Equal(QuariroUtils.GetMessageBundle().Get("watch_video_fail"), Find<Text>("AddNumber").text);
 			Assert.Equal(1000, user.coins);
+		}
+
+		// AdMob on an iPhone asks for its iOS units; a video closed before its reward pays nothing.
+		[Fact]
+		public void AdMobOnIPhoneLoadsTheIOSUnitsAndPaysOnlyAWatchedVideo()
+		{
+			try
+			{
+				Application.platform = RuntimePlatform.IPhonePlayer;
+				RewardBasedVideoAd.watchedToEnd = false;
+				GameUser user = SignIn(() =>
+				{
+					ParseConfig.Set("AdWeight_Reward_AdMob", 1);
+					ParseConfig.Set("Admob_Interstitial__IsEnable", true);
+				});
+				Open("EarnCoins");
+				Assert.Equal("YOUR_ADMOB_IOS_AD_UNIT_ID", RewardBasedVideoAd.Instance.AdUnitId);
+				AdmobAdsProvider interstitial = Find<AdmobAdsProvider>("AdsManager");
+				Host.Invoke(interstitial.init);
+				Assert.Equal("YOUR_ADMOB_IOS_AD_UNIT_ID", ((InterstitialAd)typeof(AdmobAdsProvider).GetField("interstitial", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(interstitial)).AdUnitId);
+				Assert.True(Find<Button>("WatchVideo").interactable);
+				Click("WatchVideo");
+				Assert.Equal(1000, Stored(user).Get<int>("coin"));
+			}
+			finally
+			{
+				Application.platform = RuntimePlatform.Android;
+				RewardBasedVideoAd.watchedToEnd = true;
+			}
 		}
 
 		[Fact]

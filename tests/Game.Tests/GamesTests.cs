@@ -147,7 +147,8 @@ namespace Game.Tests
 			Assert.Equal("frog_boom.png", frog.GetComponent<TPHelper>().textureName);
 		}
 
-		// J28: an owned Cave frog item, used once the round runs, fills every hole with frogs and is used up.
+		// J28: an owned Cave frog item, used once the round runs, fills every hole with frogs and is used up; the
+		// opponent's client 1.100 is newer than 1.37, so it takes items.
 		[Fact]
 		public void UsingAnItemSendsItsEventAndUsesItUp()
 		{
@@ -162,6 +163,7 @@ namespace Game.Tests
 			Host.LoadScene("SelectBet");
 			SignedIn();
 			Host.RunFrames(5);
+			Utils.GetGameUser().oppUserObject = new ParseObject("_User") { ["score"] = 0, ["bundleVersion"] = "1.100-200" };
 			Host.LoadScene("Cave");
 			Assert.True(Host.RunUntil(() => Utils.GetGameStates().GetState() == GameStates.STATE_STARTED, 10));
 			Host.Invoke(() => GameObject.Find("GameItem").GetComponent<Button>().onClick.Invoke());

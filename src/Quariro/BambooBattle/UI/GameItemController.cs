@@ -38,8 +38,8 @@ namespace Quariro.BambooBattle.UI
 		}
 
 		/// <summary>
-		/// The version text before the first "-" is read as a number and compared with 1.37. Any
-		/// parse failure, including a version with no "-", counts as supported.
+		/// The version text before the first "-" is read as a version (major.minor) and compared
+		/// with 1.37. Any parse failure, including a version with no "-", counts as supported.
 		/// </summary>
 		private bool IsOppSupportItem() {
 			RobotPlayer robotPlayer = Utils.GetRobotPlayer();
@@ -50,7 +50,7 @@ namespace Quariro.BambooBattle.UI
 				} else {
 					string version = null;
 					if (robotPlayer.parseUser.TryGetValue("bundleVersion", out version)) {
-						if (float.Parse(version.Substring(0, version.IndexOf("-"))) >= 1.37f) {
+						if (new System.Version(version.Substring(0, version.IndexOf("-"))) >= new System.Version(1, 37)) {
 							support = true;
 						} else {
 							support = false;

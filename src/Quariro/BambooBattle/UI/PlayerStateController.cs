@@ -116,7 +116,7 @@ namespace Quariro.BambooBattle.UI {
 
 			if(num > 0) {
 				up.SetActive(true);
-			}else {
+			}else if(num < 0) {
 				down.SetActive(true);
 			}
 		}

@@ -86,9 +86,9 @@ namespace Quariro.BambooBattle.UI
 				FriendsCache friendsCache = Utils.GetFriendsCache ();
 				AvatarBase.SetActive (false);
 				FacebookBase.SetActive (true);
-				// With unloading on, no image loads here; Update loads it once the icon is on
-				// screen.
-				if (!mIsUnloadImageWhenInvisible) {
+				// With unloading on, an icon off screen loads no image here; Update loads it once the
+				// icon is on screen.
+				if (!mIsUnloadImageWhenInvisible || mIsLastVisible) {
 					friendsCache.DownloadImage (photo, FacebookImage);
 				}
 			} else if (!string.IsNullOrEmpty (username) && username.StartsWith ("facebook-")) {
@@ -104,7 +104,7 @@ namespace Quariro.BambooBattle.UI
 					iconSize = FriendsCache.IconSize.normal;
 				}
 
-				if (!mIsUnloadImageWhenInvisible) {
+				if (!mIsUnloadImageWhenInvisible || mIsLastVisible) {
 					friendsCache.LoadFacebookUserIcon (facebookId, iconSize, FacebookImage);
 				}
 			} else {

@@ -153,7 +153,7 @@ namespace Quariro.BambooBattle.UI.BattleResult {
             share2FBCtl.PhotoUrl = "http://game.example/assets/images/share/" + sharePhoto;
             share2FBCtl.CheckShareToFBState();
 
-            if (robotPlayer.isFakePlayer || Utils.GetFriendsCache().IsFriend(remoteUser))
+            if ((robotPlayer != null && robotPlayer.isFakePlayer) || Utils.GetFriendsCache().IsFriend(remoteUser))
             {
                 AddFriendButton.SetActive(false);
             }

@@ -145,10 +145,10 @@ namespace Quariro.BambooBattle.UI.EarnCoins
             CoinRollController coinRoll = mCoinRolls[index];
             if (coinRoll.isRolling) {
                 coinRoll.RollStop();
-            }
 
-            if (!this.isRolling) {
-                StartCoroutine(CountCoins());
+                if (!this.isRolling) {
+                    StartCoroutine(CountCoins());
+                }
             }
             mAudioEffectPlayer.Stop();
 

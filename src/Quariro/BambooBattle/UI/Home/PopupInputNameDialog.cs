@@ -14,7 +14,7 @@ namespace Quariro.BambooBattle.UI.Home
 		override protected void ReadyStart() {
 			string playerDisplayName = Config.playerDisplayName;
 			// Only when there is no name and no Facebook login: settings are reset and the name
-			// dialog can't be cancelled. The cancel button is always looked up on InputNameDialog.
+			// dialog can't be cancelled. The cancel button is looked up on the dialog shown.
 			if ((playerDisplayName == null || playerDisplayName.Trim().Length <= 0) && !QuariroUtils.IsFBLoggedIn) {
 				Config.Reset();
 				QuariroUtils.CheckAudioOnOff ();
@@ -23,7 +23,7 @@ namespace Quariro.BambooBattle.UI.Home
 				} else {
 					NoFacebookInputNameDialog.SetActive(true);
 				}
-				QuariroUtils.FindDescendant(InputNameDialog, "CancelButton").GetComponent<Button>().interactable = false;
+				QuariroUtils.FindDescendant(Config.isFacebookEnabled ? InputNameDialog : NoFacebookInputNameDialog, "CancelButton").GetComponent<Button>().interactable = false;
 			} else {
 				Utils.GetGameUser().QueryAdvertisement();
 			}

@@ -53,7 +53,7 @@ namespace Quariro.BambooBattle.UI.Item
 			Loading.GetComponent<Text>().text = mMessageBundle.Get("loading");
 			Loading.SetActive(true);
 
-			// Items with count 0 are not fetched, so their icons keep the count they had before.
+			// Items with count 0 are not fetched, so every icon is set to 0 before the results are applied.
 			var query = new ParseQuery<ParseObject>("Item")
 				.WhereEqualTo("owner", mGameUser.parseObject)
 				.WhereGreaterThanOrEqualTo("count", 1);
@@ -75,6 +75,10 @@ namespace Quariro.BambooBattle.UI.Item
 
 						    int type;
 						    int count;
+						    foreach (var icon in mItecIconMaps.Values)
+						    {
+							    icon.count = 0;
+						    }
 						    foreach (var item in items)
 						    {
 							    type = item.Get<int>("type");
@@ -105,7 +109,11 @@ namespace Quariro.BambooBattle.UI.Item
 						}
 					});
 				}else{
-					Loading.GetComponent<Text>().text = mMessageBundle.Get("no_network_title");
+					mActionQueue.InvokeLater(()=>{
+						if(qid == mQueryId){
+							Loading.GetComponent<Text>().text = mMessageBundle.Get("no_network_title");
+						}
+					});
 				}
 			});
 		}

@@ -65,12 +65,9 @@ namespace Quariro.BambooBattle.UI.Rank {
             this.ShowWinLoseImage(GameObject.Find("OppStateBase"), mGameUser.oppUserObject, this.mRemoteScore-this.mLocalScore);
 
             if(this.mGameUser != null) {
-                int score = this.mGameUser.parseObject.Get<int>("score");
-                int remoteScore = remoteParseUser == null ? 0 : remoteParseUser.Get<int>("score");
-
                 this.mGameUser.numBattles++;
 
-                if(score > remoteScore) {
+                if(this.mLocalScore > this.mRemoteScore) {
                     this.mGameUser.winBattles ++;
                 }
 
@@ -132,7 +129,7 @@ namespace Quariro.BambooBattle.UI.Rank {
                                 robotScoreDelta = 0;
                             }
 
-                            dictJson = new Dictionary<string, object>();
+                            Dictionary<string, object> dictJson = new Dictionary<string, object>();
                             dictJson.Add("objectId", remoteUser.objectId);
                             dictJson.Add("numBattles", 1);
                             dictJson.Add("score", remoteScoreChanged);

@@ -44,7 +44,7 @@ namespace Quariro.Unity.Ads.AdsProvider.Banner{
 		
 		public void LoadInterstitial(){
 			MainActionQueue mainAQ = BambooBattle.Utils.GetActionQueue();
-			string id = AndroidId;
+			string id = Application.platform == RuntimePlatform.IPhonePlayer ? iOSId : AndroidId;
 
 			// Cleared before the enable check, so a disabled provider reports not ready.
 			isLoaded = false;

@@ -49,7 +49,7 @@ namespace Quariro.Unity.Ads.AdsProvider.Intertitial{
 				return;
 			}
 			
-			string id = AndroidId;
+			string id = Application.platform == RuntimePlatform.IPhonePlayer ? iOSId : AndroidId;
 			
 			// Created once; later loads reuse the same InterstitialAd.
 			if(interstitial == null)

@@ -12,6 +12,7 @@ namespace Quariro.Unity.Ads.AdsProvider.Reward{
 		
 		RewardBasedVideoAd interstitial;
 		bool isLoaded = false;
+		bool isRewarded = false;
 		
 		public override string provider {
 			get {
@@ -79,12 +80,22 @@ namespace Quariro.Unity.Ads.AdsProvider.Reward{
 				Debug.Log ("Interstitial ad clicked.");
 			};
 			
+			// Raised when the video has been watched far enough to earn the reward.
+			interstitial.OnAdRewarded += (object sender, GoogleMobileAds.Api.Reward e) => {
+				isRewarded = true;
+			};
+			
 			// Raised when the ad is closed.
 			interstitial.OnAdClosed += (object sender, System.EventArgs e) => {
 				mainAQ.InvokeLater(() => {
-					// The next request goes out before subscribers hear of completion.
+					// The next request goes out before subscribers hear of completion, or of a skip
+					// when the video was closed before its reward.
 					RequestNextAd();
-					OnAdsViewCompleted();
+					if (isRewarded) {
+						OnAdsViewCompleted();
+					} else {
+						OnAdsUserSkip();
+					}
 				});
 			};
 			
@@ -97,7 +108,7 @@ namespace Quariro.Unity.Ads.AdsProvider.Reward{
 			AdRequest request = new AdRequest.Builder().Build();
 			
 			// The unit id goes with each LoadAd call, not with construction.
-			string id = AndroidId;
+			string id = Application.platform == RuntimePlatform.IPhonePlayer ? iOSId : AndroidId;
 			// Cleared before each request, so isReady stays false until the new video arrives.
 			isLoaded = false;
 			// Load the interstitial with the request.
@@ -107,6 +118,7 @@ namespace Quariro.Unity.Ads.AdsProvider.Reward{
 		public void ShowInterstitial(){
 			// Checks the SDK's own load state, not the isLoaded flag.
 			if (interstitial != null && interstitial.IsLoaded()) {
+				isRewarded = false;
 				interstitial.Show ();
 			} else {
 				Debug.LogWarning ("Admod is not loaded!");
