@@ -164,6 +164,17 @@ namespace Game.Tests
 			Assert.Equal(1, me.turnIndex);
 		}
 
+		// After the last of the three turns the server loads no further mini-game, though games are still queued.
+		[Fact]
+		public void NoMiniGameLoadsAfterTheLastTurn()
+		{
+			GameUser me = StartBattle();
+			me.turnIndex = 2;
+			Host.Invoke(() => Utils.GetLocalGamePlayer().LoadNextScene());
+			Host.RunFrames(5);
+			Assert.Equal("Home", Scene);
+		}
+
 		// J16: two rounds of three won against a higher-rated robot: the score change comes from the game's rule (the
 		// cloud does not compute it), the battle is counted as won with an item star, then BattleResult.
 		[Fact]

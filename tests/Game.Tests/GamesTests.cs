@@ -3,7 +3,9 @@ using System.Linq;
 using Example;
 using Parse;
 using Quariro.BambooBattle;
+using Quariro.BambooBattle.Cave;
 using Quariro.BambooBattle.Cloud;
+using Quariro.BambooBattle.Detonate;
 using Quariro.BambooBattle.Network;
 using Quariro.BambooBattle.Poker;
 using SimpleJSON;
@@ -83,12 +85,15 @@ namespace Game.Tests
 			public void BroadcastEvent(JSONClass me, NetworkEvent.QosType type) => Sent.Add(me);
 		}
 
-		// J12 rule: when both slap a match, the faster side gets 3 and the slower 1.
-		[Fact]
-		public void PokerServerGivesTheFasterSlapThreeAndTheSlowerOne()
+		// J12 rule: when both slap a match, the faster side gets 3 and the slower 1. Offline the first slap resolves
+		// the card at once (the side yet to slap gets 0), and a later slap does not resolve it again.
+		[Theory]
+		[InlineData(false, 1)]
+		[InlineData(true, 0)]
+		public void PokerServerGivesTheFasterSlapThreeAndTheSlowerOne(bool offline, int slower)
 		{
 			Config.isLocalGameMode = false;
-			Config.isOfflineBattle = false;
+			Config.isOfflineBattle = offline;
 			Host.Reset();
 			Broadcast sent = new Broadcast();
 			Host.Invoke(() =>
@@ -103,10 +108,34 @@ namespace Game.Tests
 					server.OnPlayerEvent(slap, isServer);
 				}
 			});
-			JSONClass result = sent.Sent.Last();
-			Assert.Equal(2, result["."].AsInt);
-			Assert.Equal(1, result["("].AsInt);
+			Config.isOfflineBattle = false;
+			JSONClass result = Assert.Single(sent.Sent, e => e["."].AsInt == 2);
+			Assert.Equal(slower, result["("].AsInt);
 			Assert.Equal(3, result[")"].AsInt);
+		}
+
+		// J13 rule: a pause and a resume of the round within one interval leave one target loop, and its ids go on.
+		[Fact]
+		public void CaveServerResumedAtOnceKeepsOneLoopAndNewIds()
+		{
+			Host.Reset();
+			Broadcast sent = new Broadcast();
+			CaveGameServer server = null;
+			Host.Invoke(() =>
+			{
+				server = new GameObject("Master").AddComponent<CaveGameServer>();
+				server.SetEventBroadcaster(sent);
+			});
+			Host.RunFrame();
+			Host.Invoke(() =>
+			{
+				foreach (csUserZoneMessages m in new[] { csUserZoneMessages.RESUME, csUserZoneMessages.PAUSE, csUserZoneMessages.RESUME })
+				{
+					server.OnPlayerEvent(new UserPlayerEvent((int)m), true);
+				}
+			});
+			Host.RunSeconds(2);
+			Assert.Equal(new[] { 0, 1, 2 }, sent.Sent.Select(e => e["#"].AsInt));
 		}
 
 		// J13: a tap on a frog scores by reaction (3 at once, 2 after half a second); a lizard costs 2.
@@ -147,8 +176,19 @@ namespace Game.Tests
 			Assert.Equal("frog_boom.png", frog.GetComponent<TPHelper>().textureName);
 		}
 
+		// J14 robot: told to lose the turn, the robot leaves the coins alone while the player has scored nothing.
+		[Fact]
+		public void DetonateRobotPlayingToLoseTakesNoCoins()
+		{
+			Play("Detonate");
+			Host.Invoke(() => Object.FindObjectOfType<DetonateGameRobot>().StartGame(0, false));
+			Host.RunSeconds(10);
+			Assert.Equal(0, Utils.GetRobotPlayer().GetScore(0));
+		}
+
 		// J28: an owned Cave frog item, used once the round runs, fills every hole with frogs and is used up; the
-		// opponent's client 1.100 is newer than 1.37, so it takes items.
+		// opponent's client 1.100 is newer than 1.37, so it takes items. When it ends its frogs go down as no misses:
+		// the master then awaits answers only for the targets it sent.
 		[Fact]
 		public void UsingAnItemSendsItsEventAndUsesItUp()
 		{
@@ -170,6 +210,11 @@ namespace Game.Tests
 			Host.RunFrames(3);
 			Assert.Equal(9, Object.FindObjectsOfType<CaveTarget>().Count(t => !t.isDown));
 			Assert.Equal(1, new ParseQuery<ParseObject>("Item").GetAsync(item.ObjectId).Result.Get<int>("count"));
+			Host.RunSeconds(5.5f);
+			CaveGameServer server = Object.FindObjectOfType<CaveGameServer>();
+			IEnumerable<int> Ids(string map) => ((System.Collections.IDictionary)typeof(CaveGameServer)
+				.GetField(map, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(server)).Keys.Cast<int>();
+			Assert.Empty(Ids("mSyncMap").Except(Ids("mTargetMap")));
 		}
 	}
 }

@@ -128,6 +128,13 @@ namespace Quariro.BambooBattle.Cave
 
                 tc.Destroy();
 
+                // The camouflage item's own frogs were never sent by the master, so taking them
+                // down is no miss.
+                if(mItemState == (int)usUserPlayerItems.CAMOUFLAGE)
+                {
+                    return;
+                }
+
                 // A miss costs a life only in local mode, only for positive-score targets and
                 // never while paused. Letting a lizard (score -2) escape is free.
                 if(Config.isLocalGameMode && tc.score > 0 && !LocalGameLifeInstance.isPaused)

@@ -89,6 +89,9 @@ namespace Quariro.BambooBattle.Cave
         public const string NAME_SCORE = ">";
         public const string NAME_TIMEOUT = "~";
         private Dictionary<int, TargetState> mSyncMap = new Dictionary<int, TargetState>();
+        // Target ids go on from run to run, so a resumed loop never reuses the id of a target still
+        // waiting for its responses.
+        private int mNextTargetId;
 
         /// <summary>
         /// Lizards sit at the end of mTargets, so cutting off MaxLizardCount - LizardCount entries
@@ -211,15 +214,13 @@ namespace Quariro.BambooBattle.Cave
         private System.Collections.IEnumerator RunGame()
         {
             float startTime = Time.realtimeSinceStartup;
-            // Target ids restart from 0 each time this loop is started.
-            int count = 0;
 
-            // Only the flag stops the loop. After PAUSE it ends after the current wait.
+            // The flag stops the loop after its current wait; a new RESUME stops it at once.
             while(mGameStarted)
             {
                 // Lerp clamps t to 0..1, so after 30 seconds both times stay at their minimum. At
                 // level 0, 15 seconds in gives 2 seconds alive and 1 second between targets.
-                ShowNextTarget(count ++, Mathf.Lerp(MaxAliveTime, MinAliveTime, (Time.realtimeSinceStartup - startTime) / 30f));
+                ShowNextTarget(mNextTargetId ++, Mathf.Lerp(MaxAliveTime, MinAliveTime, (Time.realtimeSinceStartup - startTime) / 30f));
                 yield return new WaitForSeconds(Mathf.Lerp(MaxDeployTime, MinDeployTime, (Time.realtimeSinceStartup - startTime) / 30));
             }
 
@@ -351,9 +352,10 @@ namespace Quariro.BambooBattle.Cave
             {
                 switch(msgId)
                 {
-                    // Every RESUME starts a new RunGame coroutine.
+                    // Every RESUME starts a new RunGame coroutine in place of any earlier one.
                     case (int)csUserZoneMessages.RESUME:
                         mGameStarted = true;
+                        StopAllCoroutines();
                         StartCoroutine(RunGame());
                         break;
 

@@ -28,7 +28,7 @@ namespace Quariro.BambooBattle.Detonate
             mLocalPlayerScore = 0;
             mScore = 0;
             mTurnIndex = turnIndex;
-            mStartTime = Time.fixedTime;
+            mStartTime = Time.realtimeSinceStartup;
             mNetworkManager = Utils.GetNetworkManager();
             mLocalPlayer = Utils.GetLocalGamePlayer();
         }

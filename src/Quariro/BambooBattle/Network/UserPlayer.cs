@@ -162,7 +162,8 @@ namespace Quariro.BambooBattle.Network
 
         /// <summary>
         /// Only the server changes scenes; clients get false and nothing happens. When the queue is
-        /// empty or turnIndex has reached Config.maxTurns, the server goes to "Home" instead.
+        /// empty or turnIndex has reached the last turn, Config.maxTurns - 1, the server goes to
+        /// "Home" instead.
         /// </summary>
         public bool LoadNextScene()
         {
@@ -170,7 +171,7 @@ namespace Quariro.BambooBattle.Network
 
             if (isServer)
             {
-                if(mSceneQueue.Count > 0 && this.turnIndex < Config.maxTurns)
+                if(mSceneQueue.Count > 0 && this.turnIndex < Config.maxTurns - 1)
                 {
                     // Take the head and remove it before changing scene, so the same game is never
                     // loaded twice from the queue.

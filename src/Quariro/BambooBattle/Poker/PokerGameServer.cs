@@ -214,8 +214,9 @@ namespace Quariro.BambooBattle.Poker {
                 }
             }
 
-            // Local and offline modes resolve at once; any missing side becomes infinity.
-            if (Config.isLocalGameMode || Config.isOfflineBattle) {
+            // Local and offline modes resolve at once; any missing side becomes infinity. A card
+            // already resolved goes to the check below, which only logs it.
+            if ((Config.isLocalGameMode || Config.isOfflineBattle) && !state.isTrigger) {
                 SendSelectCardEvent (id);
             } else {
                 CheckPlayerSelectCardReady (id, isEcho);
