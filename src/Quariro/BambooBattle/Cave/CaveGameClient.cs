@@ -326,7 +326,7 @@ namespace Quariro.BambooBattle.Cave
                         GameObject go = Object.Instantiate(Target);
                         TargetController tc = go.GetComponent<TargetController>();
 
-                        ImageDesc<Sprite> image = Utils.frogImageDescs[Random.Range(0, Utils.frogImageDescs.Length - 1)];
+                        ImageDesc<Sprite> image = Utils.frogImageDescs[Random.Range(0, Utils.frogImageDescs.Length)];
 
                         go.transform.position = mHoles[i].transform.position;
 

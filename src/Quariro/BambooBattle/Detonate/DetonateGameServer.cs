@@ -85,6 +85,8 @@ namespace Quariro.BambooBattle.Detonate
         private float CoinsProb = 0.75f;
 
         Dictionary<int, JSONClass> mTargetMap = new Dictionary<int, JSONClass>();
+        // Target ids go on from run to run, so a new run never reuses the id of a pending target.
+        int mNextTargetId;
         /// <summary>
         /// Index 0 is the coin and 1 the bomb. ShowNextTarget picks an index by CoinsProb and
         /// GetTargetScore looks it up via "-", so the order matters.
@@ -199,12 +201,10 @@ namespace Quariro.BambooBattle.Detonate
         IEnumerator RunGame()
         {
             float startTime = Time.realtimeSinceStartup;
-            int count = 0;
 
             while (mGameStarted)
             {
-                // Ids restart at 0 on each run; Reset clears mTargetMap beforehand.
-                ShowNextTarget(count++, startTime);
+                ShowNextTarget(mNextTargetId++, startTime);
                 Debug.Log("MaxDeployTime" + MaxDeployTime);
 
                 yield return new WaitForSeconds(Mathf.Lerp(MaxDeployTime, MinDeployTime, (Time.realtimeSinceStartup - startTime) / 30));
@@ -250,6 +250,8 @@ namespace Quariro.BambooBattle.Detonate
                 {
                     case PlayerEvent.TYPE_START_GAME:
                         mGameStarted = true;
+                        // A new run takes the place of any earlier one still in its wait.
+                        StopAllCoroutines();
                         StartCoroutine(RunGame());
                         break;
                     case PlayerEvent.TYPE_END_GAME:

@@ -107,9 +107,8 @@ namespace Quariro.BambooBattle.Network
         node[JSONShortKeys.ClientScoreKey].AsInt = mGetScoreFunc(id, HitState.Hit);
         Debug.Log("Client win");
       }else{
-        // Both times equal; when both are infinite neither side hit, so both score 0. The NaN
-        // check can never be true here, because NaN was replaced above.
-        int score = !float.IsNaN(s.serverTime) ? mGetScoreFunc(id, HitState.Draw) : 0 ;
+        // Both times equal; when both are infinite neither side hit, so both score 0.
+        int score = !float.IsPositiveInfinity(s.serverTime) ? mGetScoreFunc(id, HitState.Draw) : 0 ;
         node[JSONShortKeys.ServerScoreKey].AsInt = node[JSONShortKeys.ClientScoreKey].AsInt = score;
       }
       // Marks the target settled so late reports and the pending timeout do nothing.
@@ -226,6 +225,10 @@ namespace Quariro.BambooBattle.Network
     }
 
     public void Reset(){
+      // Settles what is left, so a timeout still pending finds its target settled.
+      foreach(TargetState state in mSyncMap.Values){
+        state.isTrigger = true;
+      }
       mSyncMap.Clear();
     }
   }

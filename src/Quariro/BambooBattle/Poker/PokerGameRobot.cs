@@ -195,13 +195,13 @@ namespace Quariro.BambooBattle.Poker
 
 		private IEnumerator Process () {
 
-			// StopGame ends this loop by clearing mStarted. Each 3 s there is a one-in-two chance
-			// of sending event 7.
+			// StopGame ends this loop by clearing mStarted, also during the wait. Each 3 s there is
+			// a one-in-two chance of sending event 7.
 			while (mStarted && !Config.isLocalGameMode && !Config.isOfflineBattle) {
 
 				yield return new WaitForSeconds (3);
 
-				if (mNetworkManager.isStandalone && Random.value >= 0.5f) {
+				if (mStarted && mNetworkManager.isStandalone && Random.value >= 0.5f) {
 					mLocalPlayer.BroadcastRemoteEvent(new UserPlayerEvent(7));
 
 				}

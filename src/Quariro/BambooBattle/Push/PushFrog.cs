@@ -47,14 +47,14 @@ namespace Quariro.BambooBattle.Push
             if (Input.GetMouseButtonDown(0))
             {
                 mouseDownPosition = Input.mousePosition;
-                mouseDownTime = Time.fixedTime;
+                mouseDownTime = Time.time;
                 
             } else if (Input.GetMouseButtonUp(0))
             {
                 Rigidbody rigidbody = GetComponent<Rigidbody>();
                 Vector2 moveDirection = new Vector2(Input.mousePosition.x - mouseDownPosition.x, Input.mousePosition.y - mouseDownPosition.y);
                 Vector2 pushDirection = new Vector2(0, 1);
-                float gestureTime = Time.fixedTime - mouseDownTime;
+                float gestureTime = Time.time - mouseDownTime;
                 mouseDownTime = -1;
 
                 // Sideways travel counts at half weight, so a diagonal swipe pushes less sideways
