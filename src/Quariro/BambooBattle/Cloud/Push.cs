@@ -782,14 +782,15 @@ namespace Quariro.BambooBattle.Cloud {
 					OnReceiveNotification(args.Payload);
 				});
 
-#if UNITY_ANDROID
+				if (Application.platform != RuntimePlatform.Android) {
+					return;
+				}
 				GA.report("Push", "RegisterReceiver:Android", "RegisterForNotifications");
 				AndroidJavaClass helper = new AndroidJavaClass("com.parse.ParseUnityHelper");
 				AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 				AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
 
 				helper.CallStatic("handleParsePushNotificationReceived", new object[] {currentActivity, args.StringPayload});
-#endif
 			};
 		}
 	}
