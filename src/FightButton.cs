@@ -12,7 +12,7 @@ public class FightButton : GameBehaviour {
         mGameUser = Utils.GetGameUser();
         mButton = GetComponent<Button>();
 
-        if(mGameUser.state == 5){
+        if(mGameUser.state == GameUser.STATE_INVITING){
             GetComponent<SceneLoader>().mSceneName = mGameUser.inviteSceneName;
         }
     }
@@ -27,7 +27,7 @@ public class FightButton : GameBehaviour {
         GA.report("SelectBet", "Fight", string.Empty, mGameUser.spentCoins);
 
         GetComponent<SceneLoader>().LoadScene();
-        if(mGameUser.state == 5){ 
+        if(mGameUser.state == GameUser.STATE_INVITING){ 
             var push = Utils.GetPushService();
             if(push != null){
                 push.BetSelected(mGameUser.oppUserObject);

@@ -105,7 +105,7 @@ public class FriendListController : PageController
 							// passed is always 1, while the friend list uses each user's stored
 							// "state".
 							if (user != null && string.Compare(mGameUser.objectId, user.ObjectId) != 0) {
-								Utils.AddUserItem((ParseUser)user, 1, mGameUser, FriendItemTemplate, mListViewRoot.GetComponent<RectTransform>(), mUsers, GraySprite, RedSprite);
+								Utils.AddUserItem(user, 1, mGameUser, FriendItemTemplate, mListViewRoot.GetComponent<RectTransform>(), mUsers, GraySprite, RedSprite);
 							}
 						}
 						StartCoroutine(DelayToHideLoading());
@@ -141,7 +141,7 @@ public class FriendListController : PageController
 
 			foreach(var user in friends ?? new List<ParseUser>()) {
 				if (string.Compare(mGameUser.objectId, user.ObjectId) != 0) {
-					Utils.AddUserItem((ParseUser)user, user.Get<int>("state"), mGameUser, FriendItemTemplate, mListViewRoot.GetComponent<RectTransform>(), mUsers, GraySprite, RedSprite);
+					Utils.AddUserItem(user, user.Get<int>("state"), mGameUser, FriendItemTemplate, mListViewRoot.GetComponent<RectTransform>(), mUsers, GraySprite, RedSprite);
 					hasFriends = true;
 				}
 			}

@@ -12,13 +12,13 @@ public class ParseInitializer : Parse.ParseInitializeBehaviour
         var parseAssembly = Assembly.GetAssembly(typeof(ParseInitializeBehaviour));
 
         //fix to the host
-        var parseBrideType = parseAssembly.GetType("Parse.ParseClient");
+        var parseClientType = parseAssembly.GetType("Parse.ParseClient");
         // HostName is a non-public static property, so it is set through reflection.
-        PropertyInfo hostProp = parseBrideType.GetProperty("HostName", BindingFlags.NonPublic | BindingFlags.Static);
+        PropertyInfo hostProp = parseClientType.GetProperty("HostName", BindingFlags.NonPublic | BindingFlags.Static);
 
         // hostURL must be an absolute URI or this throws.
         var hosturi = new Uri(hostURL);
-        hostProp.SetValue(parseBrideType, hosturi, null);
+        hostProp.SetValue(parseClientType, hosturi, null);
 
         // Runs last, so the client starts with the host set above.
         base.Awake();

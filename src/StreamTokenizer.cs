@@ -24,13 +24,12 @@ public class StreamTokenizer : IEnumerable<Token>
     public IEnumerator<Token> GetEnumerator()
     {
         StringBuilder chunk = new StringBuilder();
-        string next;
+        string line;
 
         // ReadLine drops line breaks and the chunk is not cleared at the end of a line, so "a\nb"
         // yields a single value "ab".
-        while((next = _reader.ReadLine()) != null)
+        while((line = _reader.ReadLine()) != null)
         {
-            string line = next;
             for(int i = 0; i < line.Length; i++)
             {
                 char read = line[i];

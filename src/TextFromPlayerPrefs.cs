@@ -26,8 +26,7 @@ public class TextFromPlayerPrefs : GameBehaviour {
 			Text text = GetComponent<Text> ();
 
 			if (text != null) {
-				string username = userObject.displayName;
-				text.text = username;
+				text.text = userObject.displayName;
 			}
 		
 		}

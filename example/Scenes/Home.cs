@@ -176,7 +176,7 @@ namespace Example
 			GameObject root = Obj("Root");
 			GameObject canvas = Obj("Canvas", root);
 			SettingsSwitch(canvas, "SoundToggle", Config.KEY_IS_AUDIO_EFFECT_ENABLED, "sound");
-			SettingsSwitch(canvas, "MusicToggle", Config.KEY_IS_MSUIC_ENABLED, "music");
+			SettingsSwitch(canvas, "MusicToggle", Config.KEY_IS_MUSIC_ENABLED, "music");
 			VibrateToggleController vibrate = SettingsSwitch(canvas, "VibrateToggle", Config.Key_IS_VIBRATE_ENABLED, "vibrate").gameObject.AddComponent<VibrateToggleController>();
 			vibrate.GetComponent<Toggle>().onValueChanged.AddListener(vibrate.OnValueChanged);
 			InputUserNameDialogController dialog = NameDialog(canvas);

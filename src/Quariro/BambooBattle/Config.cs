@@ -13,7 +13,7 @@ namespace Quariro.BambooBattle
     {
         public const string KEY_PLAYER_DISPLAY_NAME = "username";
         public const string KEY_IS_AUDIO_EFFECT_ENABLED = "isAudioEffectEnabled";
-        public const string KEY_IS_MSUIC_ENABLED = "isMusicEnabled";
+        public const string KEY_IS_MUSIC_ENABLED = "isMusicEnabled";
         public const string Key_IS_VIBRATE_ENABLED = "isVibrateEnabled";
         public const string KEY_PLAYER_GENDER = "gender";
         //是否允许推广好友
@@ -39,7 +39,7 @@ namespace Quariro.BambooBattle
         // Parse _User field names as GameUser writes them (read by RobotPlayer); the robot keeps one score per turn.
         public const string PLAYER_STATE = "state", COIN = "coin", SCORE = "score", NUM_BATTLES = "numBattles", WIN_BATTLES = "winBattles", WINING_STREAK = "winingStreak";
         public const string LAST_SCORE_CHANGED = "lastScoreChanged", RANK = "rank", ICON = "icon", DISPLAY_NAME = "displayName", GENDER = "gender";
-        public const int PLAYER_STATE_FREE = Cloud.GameUser.STATE_MENU, NUM_BIBGAME_TURNS = 3, NUM_SMALLGAME_TURN = 0;
+        public const int PLAYER_STATE_FREE = Cloud.GameUser.STATE_MENU, NUM_BIGGAME_TURNS = 3, NUM_SMALLGAME_TURN = 0;
 
         // Begin LocalGame Constants
         public static float MatchDoneWaitTime
@@ -135,11 +135,11 @@ namespace Quariro.BambooBattle
         {
             get
             {
-                return PlayerPrefs.GetInt(KEY_IS_MSUIC_ENABLED) != 0;
+                return PlayerPrefs.GetInt(KEY_IS_MUSIC_ENABLED) != 0;
             }
             set
             {
-                PlayerPrefs.SetInt(KEY_IS_MSUIC_ENABLED, value ? 1 : 0);
+                PlayerPrefs.SetInt(KEY_IS_MUSIC_ENABLED, value ? 1 : 0);
             }
         }
 
@@ -232,19 +232,19 @@ namespace Quariro.BambooBattle
         public static bool isGenderPromotionEnabled
         {
             // Returns false when no remote config is current. Otherwise the result is whatever
-            // TryGetValue leaves in flag.
+            // TryGetValue leaves in enabled.
             get 
             {
-              bool flag = false;
+              bool enabled = false;
               ParseConfig config = ParseConfig.CurrentConfig;
               if (config != null)
               {
-                config.TryGetValue<bool>("Gender_Promotion_Enabled", out flag);
+                config.TryGetValue<bool>("Gender_Promotion_Enabled", out enabled);
               }
               else {
-                flag = false;
+                enabled = false;
               }
-              return flag; 
+              return enabled; 
             }
         }
 
@@ -319,7 +319,7 @@ namespace Quariro.BambooBattle
                 mIsOfflineBattle = value;
                 if (!mIsOfflineBattle)
                 {
-                    offlienMatchInfo = null;
+                    offlineMatchInfo = null;
                 }
             }
         }
@@ -328,7 +328,7 @@ namespace Quariro.BambooBattle
         /// Holds data only while isOfflineBattle is true; clearing that flag nulls it.
         /// </summary>
         private static ParseObject mOfflienMatchInfo;
-        public static ParseObject offlienMatchInfo
+        public static ParseObject offlineMatchInfo
         {
             get
             {

@@ -110,7 +110,7 @@ namespace Quariro.BambooBattle
             if (mNetworkManager.isServer)
             {
                 UserPlayer player = Utils.GetLocalGamePlayer();
-                UserPlayerEvent evt = new UserPlayerEvent(10);
+                UserPlayerEvent evt = new UserPlayerEvent(UserPlayerEvent.EVENT_GAME_STARTED);
                 JSONShortKeys.SetScene(evt, QuariroUtils.activeSceneName);
                 player.SendEventToMaster(evt);
             }
@@ -137,7 +137,7 @@ namespace Quariro.BambooBattle
                     // Only the server reports the end, as event 11 tagged with the scene name.
                     if (player.isServer)
                     {
-                        UserPlayerEvent evt = new UserPlayerEvent(11);
+                        UserPlayerEvent evt = new UserPlayerEvent(UserPlayerEvent.EVENT_GAME_STOPPED);
                         JSONShortKeys.SetScene(evt, QuariroUtils.activeSceneName);
                         player.SendEventToMaster(evt);
                     }
@@ -160,7 +160,7 @@ namespace Quariro.BambooBattle
             int eventId = node[JSONShortKeys.NAME_EVENT_ID].AsInt;
             // Event 4 is the scene-ready event. It starts the game only if it names the active
             // scene and the game has not started yet.
-            if (eventId == 4)
+            if (eventId == GameMasterEvent.EVENT_CLIENT_SCENE_DATA_READY)
             {
                 string sceneName = node[JSONShortKeys.NAME_SCENE].Value;
                 if (sceneName.Equals(SceneManager.GetActiveScene().name))

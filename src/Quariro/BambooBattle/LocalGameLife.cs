@@ -66,8 +66,8 @@ namespace Quariro.BambooBattle
     {
       if (Config.isLocalGameMode)
       {
-        // A sleep timeout of -1 keeps the screen on during local play.
-        Screen.sleepTimeout = -1;
+        // The screen stays on during local play.
+        Screen.sleepTimeout = UnityEngine.SleepTimeout.NeverSleep;
 
         LifeBase.SetActive(true);
         PickNextProvider();
@@ -79,13 +79,13 @@ namespace Quariro.BambooBattle
       int eventId = node[JSONShortKeys.EventIdKey].AsInt;
       switch (eventId)
       {
-        // Only event 14 with target 3 is handled; it grants one extra life on top of the current
+        // Only the extend-life item is handled; it grants one extra life on top of the current
         // count.
-        case 14:
-            int tagetId = node[JSONShortKeys.TargetIdKey].AsInt;
-            switch (tagetId)
+        case Network.UserPlayerEvent.EVENT_USE_ITEM:
+            int itemId = node[JSONShortKeys.TargetIdKey].AsInt;
+            switch (itemId)
             {
-                case 3:
+                case Item.TypeLocalExtendLife.ID:
                     LifeCount++;
                     ShowExtendLife();
                     break;

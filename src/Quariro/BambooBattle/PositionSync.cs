@@ -18,8 +18,8 @@ public class PositionSync : MultiPlayerBehaviour {
 		Vector3 lastUpdatedPos = Vector3.zero;
 		// Event 4 carries position; noBroadcast is set once, and the event object is reused on
 		// every tick.
-		UserPlayerEvent mEvent = new UserPlayerEvent (4);
-		mEvent ["noBroadcast"].AsBool = true;
+		UserPlayerEvent positionEvent = new UserPlayerEvent (UserPlayerEvent.EVENT_UPDATE_POSITION);
+		positionEvent ["noBroadcast"].AsBool = true;
 		while (this.isActiveAndEnabled) 
 		{
 			yield return new WaitForSeconds(Config.REAL_TIME_EVENT_INTERVAL);
@@ -27,13 +27,13 @@ public class PositionSync : MultiPlayerBehaviour {
 			// REAL_TIME_EVENT_INTERVAL.
 			if(!lastUpdatedPos.Equals(this.transform.position))
 			{
-				mEvent["x"].AsFloat = this.transform.position.x;
-				mEvent["y"].AsFloat = this.transform.position.y;
-				mEvent["z"].AsFloat = this.transform.position.z;
+				positionEvent["x"].AsFloat = this.transform.position.x;
+				positionEvent["y"].AsFloat = this.transform.position.y;
+				positionEvent["z"].AsFloat = this.transform.position.z;
 				lastUpdatedPos = this.transform.position;
 				// Sent unreliably because each update replaces the previous one, so a lost packet
 				// is covered by the next.
-				mPlayer.SendEvent(mEvent , Network.NetworkEvent.QosType.Unreliable);
+				mPlayer.SendEvent(positionEvent , Network.NetworkEvent.QosType.Unreliable);
 			}
 
 		}
@@ -74,7 +74,7 @@ public class PositionSync : MultiPlayerBehaviour {
 	 */
 	void ResetPosition()
 	{
-		UserPlayerEvent e = new UserPlayerEvent (4);
+		UserPlayerEvent e = new UserPlayerEvent (UserPlayerEvent.EVENT_UPDATE_POSITION);
 		e ["reset"].AsBool = true;
 		// Sent reliably, unlike the position updates, so the reset is not lost.
 		mPlayer.SendEvent (e , NetworkEvent.QosType.Reliable);

@@ -199,13 +199,13 @@ namespace Quariro.BambooBattle
 		public static void BroadcastMatchDone()
 		{
 			GameObject root = GameObject.Find("Root");
-			GameObject to = GameObject.FindGameObjectWithTag("MatchTimeout");
+			GameObject matchTimeout = GameObject.FindGameObjectWithTag("MatchTimeout");
 			
 			// The match timeout object is removed before the broadcast, so it does not outlast the
 			// finished match.
-			if (to != null)
+			if (matchTimeout != null)
 			{
-				UnityEngine.Object.Destroy(to);
+				UnityEngine.Object.Destroy(matchTimeout);
 			}
 			
 			if (root != null)
@@ -297,20 +297,20 @@ namespace Quariro.BambooBattle
 		/// Local behind by 20: a win gives 15+20/4 = 20, a loss gives -15+20/5 = -11. At a gap of
 		/// 50 or more the results are fixed: 3, -30, -3 and 30. A draw always gives 3.
 		/// </summary>
-		public static int GetScoreChange(int localTotalScore, int remoteTotalScore, int mLocalScore, int mRemoteScore)
+		public static int GetScoreChange(int localTotalScore, int remoteTotalScore, int localScore, int remoteScore)
 		{
 			int diff;
 			
 			if (localTotalScore >= remoteTotalScore)
 			{
-				if (mLocalScore > mRemoteScore)
+				if (localScore > remoteScore)
 				{
 					if (localTotalScore - remoteTotalScore >= 50)
 						diff = 3;
 					else
 						diff = 15 - (localTotalScore - remoteTotalScore)/5;
 				}
-				else if (mLocalScore < mRemoteScore)
+				else if (localScore < remoteScore)
 				{
 					if (localTotalScore - remoteTotalScore >= 50)
 						diff = -30;
@@ -324,14 +324,14 @@ namespace Quariro.BambooBattle
 			}
 			else if (remoteTotalScore > localTotalScore)
 			{
-				if (mRemoteScore > mLocalScore)
+				if (remoteScore > localScore)
 				{
 					if (remoteTotalScore - localTotalScore >= 50)
 						diff = -3;
 					else
 						diff = -15 - (localTotalScore - remoteTotalScore)/5;
 				}
-				else if (mRemoteScore < mLocalScore)
+				else if (remoteScore < localScore)
 				{
 					if (remoteTotalScore - localTotalScore >= 50)
 						diff = 30;
@@ -370,10 +370,10 @@ namespace Quariro.BambooBattle
 			return user.ContainsKey("isRobot") && user.Get<bool>("isRobot") == true;
 		}
 
-		public static bool IsQualifyForFight(ParseObject u2) {
+		public static bool IsQualifyForFight(ParseObject user) {
 			// A matching protocol version or a robot opponent is enough to fight.
-			return (GameUser.GetNetowrkProtocolVersion(u2).Equals(Config.networkProtocolVersion))
-				|| IsRobotPlayer(u2);
+			return (GameUser.GetNetworkProtocolVersion(user).Equals(Config.networkProtocolVersion))
+				|| IsRobotPlayer(user);
 		}
 
 		public static int GetGameHardnessLevel() {
@@ -440,14 +440,14 @@ namespace Quariro.BambooBattle
 			return username.StartsWith(FacebookPrefix) || !String.IsNullOrEmpty(photo);
 		}
 
-		public static bool HasHigherNetworkPortocol(ParseUser friend) {
-			string globalAppVersion = "0";
-			float friendAppVersion = 0;
-			((ParseObject)friend).TryGetValue("networkProtocolVersion", out globalAppVersion);
+		public static bool HasHigherNetworkProtocol(ParseUser friend) {
+			string friendVersionText = "0";
+			float friendVersion = 0;
+			friend.TryGetValue("networkProtocolVersion", out friendVersionText);
 			// A missing or unparseable friend version becomes 0, so any positive local version
 			// counts as higher.
-			float.TryParse(globalAppVersion, out friendAppVersion);
-			return ((float)float.Parse(Config.networkProtocolVersion) > friendAppVersion);
+			float.TryParse(friendVersionText, out friendVersion);
+			return (float.Parse(Config.networkProtocolVersion) > friendVersion);
 		}
 
 		public static bool isOfflineHostBattle {
@@ -456,8 +456,8 @@ namespace Quariro.BambooBattle
 				// counts as hosted here.
 				string hostUserId = GetGameUser().objectId;
 				ParseUser user = null;
-				if (Config.offlienMatchInfo != null
-				   && Config.offlienMatchInfo.TryGetValue<ParseUser> ("hostUser", out user)) {
+				if (Config.offlineMatchInfo != null
+				   && Config.offlineMatchInfo.TryGetValue<ParseUser> ("hostUser", out user)) {
 					hostUserId = user.ObjectId;
 				}
 				return Config.isOfflineBattle && String.Compare(hostUserId, GetGameUser().objectId) == 0;
@@ -466,23 +466,23 @@ namespace Quariro.BambooBattle
 
 
 		/// <summary>
-		/// Builds one list row per user. A user already in mUsers is skipped and null is returned.
+		/// Builds one list row per user. A user already in users is skipped and null is returned.
 		/// An index below 0 shows the not-in-rank text.
 		/// </summary>
 		public static GameObject AddUserItem(ParseUser user, int state, 
-		                                      GameUser mGameUser, GameObject FriendItemTemplate,
-		                                      RectTransform root, Dictionary<string, ParseObject> mUsers,
+		                                      GameUser gameUser, GameObject itemTemplate,
+		                                      RectTransform root, Dictionary<string, ParseObject> users,
 		                                      Sprite graySprite, Sprite redSprite, int index = 0)
 		{
 			GameObject go = null;
 			// If user is not already in the list
-			if (!mUsers.ContainsKey(user.ObjectId)) {
-				go = (GameObject)UnityEngine.Object.Instantiate(FriendItemTemplate);
+			if (!users.ContainsKey(user.ObjectId)) {
+				go = UnityEngine.Object.Instantiate(itemTemplate);
 				Image background = go.GetComponent<Image>();
 				Transform rank = go.transform.FindChild("Rank");
 				UserIcon portrait = go.FindDescendant("UserIcon").GetComponent<UserIcon>();
 				
-				mUsers[user.ObjectId] = user;
+				users[user.ObjectId] = user;
 				portrait.isUnloadImageWhenInvisible = true;
 				portrait.user = user;
 				
@@ -496,12 +496,12 @@ namespace Quariro.BambooBattle
 				
 				go.transform.FindChild("username").GetComponent<Text>().text = GameUser.GetDisplayNameWithId(user);
 				// If in the local game mode
-				if (Config.isLocalGameMode && ((ParseObject)user).ContainsKey ("localScore")) {
+				if (Config.isLocalGameMode && user.ContainsKey ("localScore")) {
 					go.transform.FindChild ("grade").GetComponent<Text> ().text = 
-						System.Convert.ToString (((ParseObject)user).Get<int> ("localScore"));
+						System.Convert.ToString (user.Get<int> ("localScore"));
 				} else {
 					go.transform.FindChild ("grade").GetComponent<Text> ().text = 
-						System.Convert.ToString(((ParseObject)user).Get<int>("score"));
+						System.Convert.ToString(user.Get<int>("score"));
 				}
 				// false keeps the template's local layout instead of its world position.
 				go.transform.SetParent(root, false);
@@ -511,9 +511,7 @@ namespace Quariro.BambooBattle
 				Button battleButton = go.transform.FindChild("battleButton").GetComponent<Button>();
 				Button upgradeButton = go.transform.FindChild("upgradeButton").GetComponent<Button>();
 
-				// This is important otherwise closure would fail
-				ParseUser u2 = user;
-				bool isFriend = Utils.GetFriendsCache().IsFriend(u2);
+				bool isFriend = Utils.GetFriendsCache().IsFriend(user);
 
 				// Disable all buttons
 				actionButton.gameObject.SetActive(false);
@@ -522,7 +520,7 @@ namespace Quariro.BambooBattle
 				upgradeButton.gameObject.SetActive(false);
 
 				// The current user's own row gets the red background.
-				if (String.Compare(user.ObjectId, mGameUser.objectId) == 0) {
+				if (String.Compare(user.ObjectId, gameUser.objectId) == 0) {
 					background.sprite = redSprite;
 				}
 
@@ -533,20 +531,20 @@ namespace Quariro.BambooBattle
 						// Invite when the player can fight. Otherwise, if the friend's protocol is
 						// older, the row is grayed and one upgrade reminder is offered, hidden
 						// after a tap.
-						if (Utils.IsQualifyForFight(u2))
+						if (Utils.IsQualifyForFight(user))
 						{
 							actionButton.gameObject.SetActive(true);
 							actionButton.gameObject.GetComponent<PointerClickController>().action = () => {
-								GetPushService().InviteFight(u2);
+								GetPushService().InviteFight(user);
 							};
 						}
-						else if (Utils.HasHigherNetworkPortocol(u2)) 
+						else if (Utils.HasHigherNetworkProtocol(user)) 
 						{
 							UnityEngine.Object.Destroy(addFriendButton.gameObject.GetComponentInChildren<LocalizedTextHelper>());
 							background.sprite = graySprite;
 							upgradeButton.gameObject.SetActive(true);
 							upgradeButton.gameObject.GetComponent<PointerClickController>().action = () => {
-								GetPushService().SendRemindUpgrade(u2);
+								GetPushService().SendRemindUpgrade(user);
 								upgradeButton.gameObject.SetActive(false);
 							};
 							
@@ -558,7 +556,7 @@ namespace Quariro.BambooBattle
 				};
 
 				// If user is current user. Do nothing
-				if (u2.ObjectId == ParseUser.CurrentUser.ObjectId) {
+				if (user.ObjectId == ParseUser.CurrentUser.ObjectId) {
 				}
 				// If user is not a friend
 				else if (!isFriend) {
@@ -567,7 +565,7 @@ namespace Quariro.BambooBattle
 
 					addFriendButton.gameObject.GetComponent<PointerClickController>().action = () => {
 						// Add as friend
-						GetFriendsCache().AddFriend(u2);
+						GetFriendsCache().AddFriend(user);
 
 						AfterAddedFriendAction();
 					};
@@ -631,13 +629,13 @@ namespace Quariro.BambooBattle
 		}
 		
 		public static void PurchaseItems(List<ItemObject> items, int price, 
-		                                 bool mIsGift, ItemIconController mItemIconController,
+		                                 bool isGift, ItemIconController itemIconController,
 		                                 Action action = null) {
 			List<int> itemIds = new List<int>();
 			
-			GameUser mGameUser = GetGameUser();
-			MainActionQueue mActionQueue = GetActionQueue();
-			MessageBundle mMessageBundle = QuariroUtils.GetMessageBundle();
+			GameUser gameUser = GetGameUser();
+			MainActionQueue actionQueue = GetActionQueue();
+			MessageBundle messageBundle = QuariroUtils.GetMessageBundle();
 			Dictionary<string, object> param = new Dictionary<string, object>();
 			
 			for (int i = 0; i < items.Count; i++)
@@ -647,12 +645,12 @@ namespace Quariro.BambooBattle
 			// Coins are deducted only after the cloud call succeeds. price is the total the caller
 			// charges.
 			ParseCloud.CallFunctionAsync<string>("BuyItems",param).ContinueWith(t => {
-				mActionQueue.InvokeLater(delegate {
+				actionQueue.InvokeLater(delegate {
 					if (!t.IsCanceled && !t.IsFaulted)
 					{
 						GameObject root = GameObject.Find("Root");
 						
-						mGameUser.coins -= price;
+						gameUser.coins -= price;
 						
 						if (root != null)
 						{
@@ -660,7 +658,7 @@ namespace Quariro.BambooBattle
 						}
 						foreach (ItemObject item in items)
 						{
-							if (mIsGift)
+							if (isGift)
 							{
                                 GA.report("ItemMenu", "Send", item.id.ToString());
 							}
@@ -671,10 +669,10 @@ namespace Quariro.BambooBattle
 						}
 						
 						// Reload items
-						mGameUser.LoadItems();
+						gameUser.LoadItems();
 						
 						// Runs after the item reload starts. action runs only on success.
-						mGameUser.Save();
+						gameUser.Save();
 						
 						if(action != null)
 							action();
@@ -683,18 +681,18 @@ namespace Quariro.BambooBattle
 					{
 						// On failure a gift gets back 4 item stars, the icon count drops by one,
 						// and coins are left unchanged.
-						if (mIsGift)
+						if (isGift)
 						{
 							GetGameUser().numItemStars += 4;
 						}
 
-						if (mItemIconController != null)
+						if (itemIconController != null)
 						{
-							mItemIconController.count--;
+							itemIconController.count--;
 						}
 
                         Debug.LogWarning(t.Exception);
-                        QuariroUtils.ShowToast(mMessageBundle.Get("no_network_desc"));
+                        QuariroUtils.ShowToast(messageBundle.Get("no_network_desc"));
 					}
 				});
 			});

@@ -162,15 +162,13 @@ namespace Quariro.BambooBattle.Cloud {
                     }else {
                         mActionQueue.InvokeLater(delegate() {
                             try {
-                                List<ParseUser> lis = ToParseUsers(t.Result);
-                                lis.Sort(delegate(ParseUser u1, ParseUser u2) { 
-                                    string str1 = GameUser.GetDisplayName(u1);
-                                    string str2 = GameUser.GetDisplayName(u2);
-                                    return string.Compare(str1, str2);
+                                List<ParseUser> friends = ToParseUsers(t.Result);
+                                friends.Sort(delegate(ParseUser u1, ParseUser u2) { 
+                                    return string.Compare(GameUser.GetDisplayName(u1), GameUser.GetDisplayName(u2));
                                  });
-                                SetFriendsListCache(lis);
+                                SetFriendsListCache(friends);
                                 if(callback != null) {
-                                    callback(lis);
+                                    callback(friends);
                                 }
                             }catch(Exception e) {
                                 Debug.LogError(e);
@@ -219,27 +217,27 @@ namespace Quariro.BambooBattle.Cloud {
         public void ShowAddFriendToast(ParseObject user){
 			GameObject add_friend_Diag_prefab = Resources.Load ("UI/Toast") as GameObject;
 			GameObject add_friend_Diag = QuariroUtils.ShowDialog (add_friend_Diag_prefab);
-			ToastController tostController = add_friend_Diag.GetComponent<ToastController> ();
-			tostController.text = mMessageBundle.Get("addfr_success", user.Get<string>("displayName"));
+			ToastController toastController = add_friend_Diag.GetComponent<ToastController> ();
+			toastController.text = mMessageBundle.Get("addfr_success", user.Get<string>("displayName"));
 		}
 
-        public void AddFriend(ParseUser u2) {
-            if(!IsFriend(u2)) {
-                Debug.Log("add friends: " + GameUser.GetDisplayName(u2));
+        public void AddFriend(ParseUser friend) {
+            if(!IsFriend(friend)) {
+                Debug.Log("add friends: " + GameUser.GetDisplayName(friend));
                 ParseQuery<ParseUser> query = ParseUser.Query;
                 MainActionQueue queue = Utils.GetActionQueue();
                 // The user is added to the local cache right away, before the server confirms, so
                 // calling this again for the same user does nothing even if the save later fails.
-                mFriends.Add(u2);
-                query.GetAsync(u2.ObjectId).ContinueWith(r => {
+                mFriends.Add(friend);
+                query.GetAsync(friend.ObjectId).ContinueWith(r => {
                     queue.InvokeLater(delegate() {
                         if(!r.IsFaulted && !r.IsCanceled) {
-                            u2 = r.Result;
-                            ParseUser u1 = ParseUser.CurrentUser;
-                            ParseRelation<ParseObject> relation = u1.GetRelation<ParseObject>("friends");
+                            friend = r.Result;
+                            ParseUser currentUser = ParseUser.CurrentUser;
+                            ParseRelation<ParseObject> relation = currentUser.GetRelation<ParseObject>("friends");
                             // A Friends record is created only when the relation has no entry for
                             // this user yet, which avoids duplicate records.
-                            relation.Query.WhereEqualTo("user", u2).CountAsync().ContinueWith(t_cnt => {
+                            relation.Query.WhereEqualTo("user", friend).CountAsync().ContinueWith(t_cnt => {
                                 if(t_cnt.IsFaulted || t_cnt.IsCanceled) {
                                     mActionQueue.InvokeLater(delegate() {
                                         Debug.LogWarning("Fail to count friends relation: " + t_cnt.Exception);
@@ -248,9 +246,8 @@ namespace Quariro.BambooBattle.Cloud {
                                 }else if(t_cnt.Result == 0) {
                                     mActionQueue.InvokeLater(delegate() {
                                         ParseObject friendBattleRecord = new ParseObject("Friends");
-                                        friendBattleRecord["user"] = u2;
-                                        Task task = friendBattleRecord.SaveAsync();
-                                        task.ContinueWith(tr => {
+                                        friendBattleRecord["user"] = friend;
+                                        friendBattleRecord.SaveAsync().ContinueWith(tr => {
                                             mActionQueue.InvokeLater(delegate() {
                                                 if(tr.IsFaulted) {
                                                     Debug.Log("Fail to create friendBattleRecord: " + tr.Exception);
@@ -260,13 +257,13 @@ namespace Quariro.BambooBattle.Cloud {
                                                     // own save succeeds, so the relation never points to
                                                     // an unsaved object.
                                                     relation.Add(friendBattleRecord);
-                                                    u1.SaveAsync().ContinueWith(ts => {
+                                                    currentUser.SaveAsync().ContinueWith(ts => {
                                                         mActionQueue.InvokeLater(delegate() {
                                                             if(ts.IsFaulted || ts.IsCanceled) {
                                                                 Debug.Log("Fail to save friends relation: " + ts.Exception);
                                                                 GA.exception(ts.Exception);
                                                             }else {
-                                                                ShowAddFriendToast(u2);
+                                                                ShowAddFriendToast(friend);
                                                             }
                                                         });
                                                     });

@@ -555,7 +555,7 @@ namespace Quariro.BambooBattle.Cloud
 			}
 		}
 
-		public static string GetNetowrkProtocolVersion(ParseObject ob)
+		public static string GetNetworkProtocolVersion(ParseObject ob)
 		{
 			string result;
 			ob.TryGetValue("networkProtocolVersion", out result);

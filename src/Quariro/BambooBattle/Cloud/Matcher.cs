@@ -102,9 +102,9 @@ namespace Quariro.BambooBattle.Cloud
 		{
 			var messageBundle = QuariroUtils.GetMessageBundle();
 			yield return new WaitForSeconds (1);
-			var ct = QuariroUtils.ShowDialog(WarningDialog).GetComponent<WarningDialogController>();
-			ct.SetTitle(messageBundle.Get("invite_match_fail_title"));
-			ct.SetText(messageBundle.Get("invite_match_fail_desc"));
+			var warningDialog = QuariroUtils.ShowDialog(WarningDialog).GetComponent<WarningDialogController>();
+			warningDialog.SetTitle(messageBundle.Get("invite_match_fail_title"));
+			warningDialog.SetText(messageBundle.Get("invite_match_fail_desc"));
 		}
 
 		/// <summary>
@@ -119,7 +119,7 @@ namespace Quariro.BambooBattle.Cloud
 			// advance the index.
 			if (Config.isOfflineBattle && !Utils.isOfflineHostBattle)
 			{
-				var scores = Config.offlienMatchInfo.Get<IEnumerable<object>>("hostScores");
+				var scores = Config.offlineMatchInfo.Get<IEnumerable<object>>("hostScores");
 				int scoreIdx = 0;
 				int score;
 				var robotPlayer = Utils.GetRobotPlayer();
@@ -240,7 +240,7 @@ namespace Quariro.BambooBattle.Cloud
 		/// Room name combines the user id with the frame count so repeated attempts by the same
 		/// user get distinct names; size 2 means one host and one client.
 		/// </summary>
-		void Host(Action<Exception> callback, JSONNode jsonClass, bool isInvitation)
+		void Host(Action<Exception> callback, JSONNode cloudMatchInfo, bool isInvitation)
 		{
 			InitNetworkManager ();
 			mNetworkManager.StartMatchMaker();
@@ -253,7 +253,7 @@ namespace Quariro.BambooBattle.Cloud
 				string.Empty,
 				0,
 				0,
-				(success, extendedInfo, matchInfo) => OnMatchCreate(success, extendedInfo, matchInfo, callback, jsonClass, isInvitation)
+				(success, extendedInfo, matchInfo) => OnMatchCreate(success, extendedInfo, matchInfo, callback, cloudMatchInfo, isInvitation)
 			);
 		}
 
@@ -371,17 +371,16 @@ namespace Quariro.BambooBattle.Cloud
 				// Each shine fades forever (int.MaxValue) with a period tied to half the scanner
 				// rotation speed; the random start delays up to one second keep the four shines
 				// out of step.
-				var mRadarFadeInOut = new FadeInOut(new GraphicColorUpdater(shine), int.MaxValue, mScanImage.GetComponent<ImageRotation>().RotationSpeed * 0.5f, 0.05f);
-				mRadarFadeInOut.Start(this);
-				mRadarAnimationList.Add(mRadarFadeInOut);
+				var fadeInOut = new FadeInOut(new GraphicColorUpdater(shine), int.MaxValue, mScanImage.GetComponent<ImageRotation>().RotationSpeed * 0.5f, 0.05f);
+				fadeInOut.Start(this);
+				mRadarAnimationList.Add(fadeInOut);
 			}
 			GA.reportTiming("Match", ReportMilliSeconds(), mClient?"Client":"Server", "OnPrepared");
 		}
 
 		public void UpdateMatchText()
 		{
-			Text uiMatchText = GameObject.Find ("Countdown").GetComponent<Text> ();
-			mCountdownText = uiMatchText;
+			mCountdownText = GameObject.Find ("Countdown").GetComponent<Text> ();
 			mCountdownText.text = mMatchStatus;
 		}
 
@@ -461,7 +460,7 @@ namespace Quariro.BambooBattle.Cloud
 		/// The server-started hook is installed before the network manager is told about the match,
 		/// so OnServerStarted finds it.
 		/// </summary>
-		void OnMatchCreate(bool success, string extendedInfo, MatchInfo matchInfo, Action<Exception> callback, JSONNode jsonClass, bool isInvitation)
+		void OnMatchCreate(bool success, string extendedInfo, MatchInfo matchInfo, Action<Exception> callback, JSONNode cloudMatchInfo, bool isInvitation)
 		{
 			mActionQueue.InvokeLater (
 				()=>
@@ -470,7 +469,7 @@ namespace Quariro.BambooBattle.Cloud
 					{
 						var query = ParseObject.GetQuery("MatchRoom");
 						Debug.Log("Create match succeeded: " + matchInfo.networkId);
-						query.GetAsync(jsonClass["id"]).ContinueWith(t =>
+						query.GetAsync(cloudMatchInfo["id"]).ContinueWith(t =>
 							{
 								if(!t.IsFaulted && !t.IsCanceled)
 								{
@@ -728,8 +727,7 @@ namespace Quariro.BambooBattle.Cloud
 			System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
 			// Content-Length is the byte count of the UTF-8 body.
 			headers["Content-Length"] = encoding.GetByteCount(body).ToString();
-			var request = new WWW("https://api.parse.com/1/functions/match", encoding.GetBytes(body), headers);
-			return request;
+			return new WWW("https://api.parse.com/1/functions/match", encoding.GetBytes(body), headers);
 		}
 
 		/// <summary>
@@ -743,7 +741,7 @@ namespace Quariro.BambooBattle.Cloud
 				mClient = false;
 				InitNetworkManager ();
 				mNetworkManager.StartHost ();
-				OnOpponentFound (Config.offlienMatchInfo, Utils.isOfflineHostBattle, OnMatch, false, true);
+				OnOpponentFound (Config.offlineMatchInfo, Utils.isOfflineHostBattle, OnMatch, false, true);
 			} else
 			{
 
@@ -850,7 +848,7 @@ namespace Quariro.BambooBattle.Cloud
 					}
 				} else
 				{
-					mGameUser.state = 2;
+					mGameUser.state = GameUser.STATE_WAIT_MATCH;
 					StartCoroutine(RequestMatch(callback));
 					mGameUser.Save();
 				}

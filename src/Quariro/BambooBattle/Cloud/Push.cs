@@ -155,7 +155,7 @@ namespace Quariro.BambooBattle.Cloud {
 			var matchQuery = new ParseQuery<ParseObject>("OfflineMatch");
 			matchQuery = matchQuery
 				.WhereEqualTo("clientUser", Utils.GetGameUser().parseObject)
-				.WhereEqualTo("state", 0);
+				.WhereEqualTo("state", Config.OFFLINE_MATCH_STATE_WAIT);
 
 			var actionQueue = Utils.GetActionQueue();
 
@@ -173,7 +173,7 @@ namespace Quariro.BambooBattle.Cloud {
 							var info = t.Result;
 
 							if(Utils.IsValidOfflineMatch(info)) {
-								if (mGameUser.state == 1) {
+								if (mGameUser.state == GameUser.STATE_MENU) {
 									(info.Get<ParseUser>("hostUser")).FetchIfNeededAsync().ContinueWith(r => {
 										actionQueue.InvokeLater(delegate {
 											QuariroUtils.ShowDialog(OfflineMatchInviteeDialog).GetComponent<OfflineMatchDialogController>().SetMatchInfo(info);
@@ -193,7 +193,7 @@ namespace Quariro.BambooBattle.Cloud {
 			var matchQuery = new ParseQuery<ParseObject>("OfflineMatch");
 			matchQuery = matchQuery
 				.WhereEqualTo("hostUser", Utils.GetGameUser().parseObject)
-				.WhereGreaterThanOrEqualTo("state", 2);
+				.WhereGreaterThanOrEqualTo("state", Config.OFFLINE_MATCH_STATE_REJECT);
 
 			var actionQueue = Utils.GetActionQueue();
 
@@ -207,7 +207,7 @@ namespace Quariro.BambooBattle.Cloud {
 						var info = t.Result;
 
 						if(Utils.IsValidOfflineMatch(info)) {
-							if (mGameUser.state == 1) {
+							if (mGameUser.state == GameUser.STATE_MENU) {
 								mGameUser.coins += info.Get<int>("coins");
 								(info.Get<ParseUser>("clientUser")).FetchIfNeededAsync().ContinueWith(r => {
 									actionQueue.InvokeLater(delegate {
@@ -229,8 +229,8 @@ namespace Quariro.BambooBattle.Cloud {
 		private void QueryOfflineMatchReplyFromCloud(){
 			var matchQuery = new ParseQuery<ParseObject>("OfflineMatch")
 				.WhereEqualTo("hostUser", Utils.GetGameUser().parseObject)
-				.WhereGreaterThanOrEqualTo("state", 1)
-				.WhereNotEqualTo("state", 2);
+				.WhereGreaterThanOrEqualTo("state", Config.OFFLINE_MATCH_STATE_COMPLETE)
+				.WhereNotEqualTo("state", Config.OFFLINE_MATCH_STATE_REJECT);
 
 			Quariro.Unity.MainActionQueue actionQueue = Utils.GetActionQueue();
 
@@ -241,18 +241,18 @@ namespace Quariro.BambooBattle.Cloud {
 					actionQueue.InvokeLater(delegate {
 						var infos = t.Result;
 						var validInfos = new List<ParseObject>();
-						var hostUsers = new List<ParseUser>();
+						var clientUsers = new List<ParseUser>();
 						foreach(var info in infos) {
 							if(Utils.IsValidOfflineMatch(info)) {
 								validInfos.Add(info);
-								hostUsers.Add(info.Get<ParseUser>("clientUser"));
+								clientUsers.Add(info.Get<ParseUser>("clientUser"));
 							} else {
 								info.DeleteAsync();
 							}
 						}
 
 						if (validInfos.Count > 0 && FindObjectOfType<OfflineMatchReplyDialogController>() == null) {
-							ParseObject.FetchAllAsync(hostUsers).ContinueWith(r => {
+							ParseObject.FetchAllAsync(clientUsers).ContinueWith(r => {
 								actionQueue.InvokeLater(delegate {
 									QuariroUtils.ShowDialog(OfflineMatchResultDialog).GetComponent<OfflineMatchReplyDialogController>().matchInfos = validInfos;
 								});
@@ -298,7 +298,7 @@ namespace Quariro.BambooBattle.Cloud {
 												isRobot = true;
 											}
 
-		                                    if (mGameUser.state == 1 && !isWaitInvitation) {
+		                                    if (mGameUser.state == GameUser.STATE_MENU && !isWaitInvitation) {
 												ShowInviteeDialog(dic, isRobot);
 
 		                                    } else if(mWaitReplyMap.ContainsKey(user.ObjectId) && mWaitReplyMap[user.ObjectId]) {
@@ -464,12 +464,12 @@ namespace Quariro.BambooBattle.Cloud {
 			obj["hostUser"] = mGameUser.parseObject;
 			obj["clientUser"] = target;
 			obj["coins"] = mGameUser.spentCoins;
-			obj["state"] = 0;
+			obj["state"] = Config.OFFLINE_MATCH_STATE_WAIT;
 			if(target.ContainsKey("isRobot")) {
 				obj["clientRobot"] = target.Get<bool>("isRobot");
 			}
 
-			Config.offlienMatchInfo = obj;
+			Config.offlineMatchInfo = obj;
 
 			Config.isOfflineBattle = true;
 			mGameUser.spentCoins = obj.Get<int>("coins");
@@ -477,7 +477,7 @@ namespace Quariro.BambooBattle.Cloud {
 		}
 
 		public void InviteFight(ParseUser target) {
-			mGameUser.state = 5;
+			mGameUser.state = GameUser.STATE_INVITING;
 			mGameUser.inviteSceneName = QuariroUtils.activeSceneName;
 			mGameUser.oppUserObject = target;
 			QuariroUtils.ShowDialog(InviteFightDialog).GetComponent<InviteFightDialogController>().SetUser(target);
@@ -700,7 +700,7 @@ namespace Quariro.BambooBattle.Cloud {
 					QueryInvitationFromCloud();
 				break;
 				case EVENT_REPLY_INVITE:
-					if(mGameUser.state == 1 || mGameUser.state == 5) {
+					if(mGameUser.state == GameUser.STATE_MENU || mGameUser.state == GameUser.STATE_INVITING) {
 						if (bool.Parse(dic ["isOk"].ToString())) {
 							if(mWaitReplyMap.ContainsKey(dic ["invitee"].ToString())) {
 								objResult ["id"] = dic ["matchRoomId"].ToString();

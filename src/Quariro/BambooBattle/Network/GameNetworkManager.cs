@@ -114,7 +114,7 @@ public class GameNetworkManager : NetworkManager
 			}
 			Dictionary<string, object> dict = new Dictionary<string, object>{
 				{"state", 3},//break
-				{"id",Config.offlienMatchInfo.ObjectId},
+				{"id",Config.offlineMatchInfo.ObjectId},
 				{"clientScores",clientScores}
 
 			};

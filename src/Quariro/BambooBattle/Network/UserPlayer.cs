@@ -98,7 +98,7 @@ namespace Quariro.BambooBattle.Network
             // Add game scene to queue
             if ( Config.isOfflineBattle && !Utils.isOfflineHostBattle)
             {
-                IEnumerable<object> gameNames = Config.offlienMatchInfo.Get<IEnumerable<object>>("games");
+                IEnumerable<object> gameNames = Config.offlineMatchInfo.Get<IEnumerable<object>>("games");
 
                 foreach (object name in gameNames)
                 {

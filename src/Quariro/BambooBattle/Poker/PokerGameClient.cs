@@ -158,13 +158,13 @@ namespace Quariro.BambooBattle.Poker
                 // If parsing fails, the current deck stays.
                 if (Utils.isOfflineHostBattle)
                 {
-                    Config.offlienMatchInfo["pokerGameParam"] = cardGenerator.GetJsonCards().ToString();
+                    Config.offlineMatchInfo["pokerGameParam"] = cardGenerator.GetJsonCards().ToString();
                 }
-                else if (Config.offlienMatchInfo != null && Config.offlienMatchInfo.ContainsKey("pokerGameParam"))
+                else if (Config.offlineMatchInfo != null && Config.offlineMatchInfo.ContainsKey("pokerGameParam"))
                 {
                     try
                     {
-                        JSONArray array = JSONNode.Parse(Config.offlienMatchInfo.Get<string>("pokerGameParam")).AsArray;
+                        JSONArray array = JSONNode.Parse(Config.offlineMatchInfo.Get<string>("pokerGameParam")).AsArray;
                         cardGenerator.SetJsonCards(array);
                     }
                     catch (Exception e)

@@ -103,12 +103,12 @@ namespace Quariro.BambooBattle.Robot
     {
         static RobotDesc[] ROBOT_DESCS =
         {
-            new RobotDesc("Bram", 1),
-            new RobotDesc("Odell", 1),
-            new RobotDesc("Pip", 1),
-            new RobotDesc("Rafe", 1),
-            new RobotDesc("Wren", 2),
-            new RobotDesc("Elka", 2)
+            new RobotDesc("Bram", Config.GENDER_MALE),
+            new RobotDesc("Odell", Config.GENDER_MALE),
+            new RobotDesc("Pip", Config.GENDER_MALE),
+            new RobotDesc("Rafe", Config.GENDER_MALE),
+            new RobotDesc("Wren", Config.GENDER_FEMALE),
+            new RobotDesc("Elka", Config.GENDER_FEMALE)
         };
 
         Dictionary<string, GameRobot> mGameRobotMap = new Dictionary<string, GameRobot>();
@@ -124,7 +124,7 @@ namespace Quariro.BambooBattle.Robot
         /// <summary>
         /// One remote score slot per turn across the big and small games.
         /// </summary>
-        int [] mRemoteScores = new int[Config.NUM_BIBGAME_TURNS + Config.NUM_SMALLGAME_TURN];
+        int [] mRemoteScores = new int[Config.NUM_BIGGAME_TURNS + Config.NUM_SMALLGAME_TURN];
         
         public int DefaultCoins = 100000;
         public int MatchRandomScore = 25;
@@ -205,8 +205,7 @@ namespace Quariro.BambooBattle.Robot
                     // the action queue.
                     mActionQueue.InvokeLater(() =>
                     {
-                        var winRate = t.Result["winRate"];
-                        UpdateWinRate(winRate);
+                        UpdateWinRate(t.Result["winRate"]);
                     });
                 }
             });
@@ -413,30 +412,30 @@ namespace Quariro.BambooBattle.Robot
 
         ParseObject createRobotUser(float winRate)
         {
-            var parseUser = ParseObject.Create("_User");
+            var robotUser = ParseObject.Create("_User");
             // Stats scale with the player's win rate, while rank scales inversely. For example, at
             // 0.5 coins land between 50000 and 100000, and score and rank each stay under 500.
             var coin = 100000 * UnityEngine.Random.value * winRate + 50000;
             RobotDesc desc = ROBOT_DESCS[QuariroUtils.RandomIndex(ROBOT_DESCS.Length)];
 
-            parseUser[Config.SCORE] = 1000 * UnityEngine.Random.value * winRate;
-            parseUser[Config.COIN] = coin;
-            parseUser[Config.DISPLAY_NAME] = desc.name;
-            parseUser["username"] = desc.name;
-            parseUser[Config.NUM_BATTLES] = 100 * UnityEngine.Random.value * winRate;
-            parseUser[Config.LAST_SCORE_CHANGED] = UnityEngine.Random.value >= 0.5f ? 1 : -1;
-            parseUser[Config.ICON] = QuariroUtils.RandomIndex(Utils.frogImageDescs.Length);
-            parseUser[Config.GENDER] = desc.gender;
-            parseUser[Config.RANK] = 1000 * UnityEngine.Random.value * (1 - winRate);
-            parseUser[Config.WINING_STREAK] = 99 * UnityEngine.Random.value * winRate;
+            robotUser[Config.SCORE] = 1000 * UnityEngine.Random.value * winRate;
+            robotUser[Config.COIN] = coin;
+            robotUser[Config.DISPLAY_NAME] = desc.name;
+            robotUser["username"] = desc.name;
+            robotUser[Config.NUM_BATTLES] = 100 * UnityEngine.Random.value * winRate;
+            robotUser[Config.LAST_SCORE_CHANGED] = UnityEngine.Random.value >= 0.5f ? 1 : -1;
+            robotUser[Config.ICON] = QuariroUtils.RandomIndex(Utils.frogImageDescs.Length);
+            robotUser[Config.GENDER] = desc.gender;
+            robotUser[Config.RANK] = 1000 * UnityEngine.Random.value * (1 - winRate);
+            robotUser[Config.WINING_STREAK] = 99 * UnityEngine.Random.value * winRate;
             // isLocalFake marks records never fetched from the cloud. isFakePlayer and
             // isRobotFromCloud read it.
-            parseUser["isRobot"] = true;
-            parseUser["isLocalFake"] = true;
+            robotUser["isRobot"] = true;
+            robotUser["isLocalFake"] = true;
 
-            Debug.Log(parseUser.ToString());
+            Debug.Log(robotUser.ToString());
 
-            return parseUser;
+            return robotUser;
         }
 
         /// <summary>

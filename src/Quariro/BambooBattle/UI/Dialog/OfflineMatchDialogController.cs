@@ -44,7 +44,7 @@ namespace Quariro.BambooBattle.UI.Dialog {
                 if (mMatchInfo != null)
                 {
                     Config.isOfflineBattle = true;
-                    Config.offlienMatchInfo = mMatchInfo;
+                    Config.offlineMatchInfo = mMatchInfo;
                     Utils.GetGameUser().spentCoins = mMatchInfo.Get<int>("coins");
 
                     Utils.ChangeScene("Match");

@@ -42,7 +42,7 @@ namespace Quariro.BambooBattle.UI.Dialog
 			}
 
 			// reloadAction has to be set before Start runs, or a null callback is passed.
-			Utils.PurchaseItems (mItemTypes,0,mIsGift: true,mItemIconController:null,action: mReloadAction);
+			Utils.PurchaseItems (mItemTypes,0,isGift: true,itemIconController:null,action: mReloadAction);
 		}
 
 		public void Accept(){

@@ -163,7 +163,7 @@ namespace Quariro.BambooBattle.UI.Rank {
 
                     if(!remoteUser.isFakePlayer){
 
-                        ParseObject matchInfo = Config.offlienMatchInfo;
+                        ParseObject matchInfo = Config.offlineMatchInfo;
 
                         bool isLocalUserFirst = string.Compare(mGameUser.objectId, remoteUser.objectId) < 0 || Config.isOfflineBattle || remoteUser.isRobotFromCloud;
 

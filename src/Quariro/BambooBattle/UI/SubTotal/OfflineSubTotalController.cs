@@ -68,7 +68,7 @@ namespace Quariro.BambooBattle.UI.SubTotal
 
             MainActionQueue actionQueue = Utils.GetActionQueue();
 
-            ParseObject matchInfo = Config.offlienMatchInfo;
+            ParseObject matchInfo = Config.offlineMatchInfo;
             if(matchInfo != null)
             {
                 List<int> scores = new List<int> ();
