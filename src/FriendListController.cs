@@ -167,7 +167,7 @@ public class FriendListController : PageController
 	/// to ignore suggestions.
 	/// </summary>
 	private void ShowNextDialog() {
-		if (mPromotedFriends.Count > 0 && !Quariro.BambooBattle.Config.isPromoteFriendIgnored && string.Compare("FriendList", QuariroUtils.activeSceneName) == 0 && mGameUser.state == (long)Quariro.BambooBattle.Cloud.UserState.USER_STATE_IDLE) {
+		if (mPromotedFriends.Count > 0 && !Quariro.BambooBattle.Config.isPromoteFriendIgnored && string.Compare("FriendList", QuariroUtils.activeSceneName) == 0 && mGameUser.state == Quariro.BambooBattle.Cloud.GameUser.STATE_MENU) {
 			ParseUser user = mPromotedFriends[0];
 			mPromotedFriends.RemoveAt(0);
 			PromoteFriendController promoteFriendController = QuariroUtils.ShowDialog(PromoteFriendController).GetComponent<PromoteFriendController>();

@@ -18,13 +18,13 @@ namespace Game.Tests
 		public void GameEventSurvivesTheBinaryForm()
 		{
 			UserPlayerEvent sent = new UserPlayerEvent(UserPlayerEvent.EVENT_USER_READY);
-			sent[JSONShortKeys.SceneKey] = "Poker";
+			sent[JSONShortKeys.NAME_SCENE] = "Poker";
 			sent[JSONShortKeys.SceneData]["cards"].AsArray.Add(new JSONData("12"));
 			sent[JSONShortKeys.SceneData]["ratio"].AsFloat = 0.75f;
-			sent[JSONShortKeys.TargetIdKey].AsInt = -3;
+			sent[JSONShortKeys.NAME_ID].AsInt = -3;
 			JSONClass got = Utils.DeserializeToJSONClass(Utils.SerializeToBinary(sent));
 			Assert.Equal(UserPlayerEvent.EVENT_USER_READY, got[NetworkEvent.EVENT_KEY].AsInt);
-			Assert.Equal("Poker", got[JSONShortKeys.SceneKey].Value);
+			Assert.Equal("Poker", got[JSONShortKeys.NAME_SCENE].Value);
 			Assert.Equal(12, got[JSONShortKeys.SceneData]["cards"][0].AsInt);
 			Assert.Equal(0.75f, got[JSONShortKeys.SceneData]["ratio"].AsFloat);
 			Assert.Equal(-3, JSONShortKeys.GetId(got));

@@ -39,7 +39,7 @@ namespace Quariro.BambooBattle
         // Parse _User field names as GameUser writes them (read by RobotPlayer); the robot keeps one score per turn.
         public const string PLAYER_STATE = "state", COIN = "coin", SCORE = "score", NUM_BATTLES = "numBattles", WIN_BATTLES = "winBattles", WINING_STREAK = "winingStreak";
         public const string LAST_SCORE_CHANGED = "lastScoreChanged", RANK = "rank", ICON = "icon", DISPLAY_NAME = "displayName", GENDER = "gender";
-        public const int PLAYER_STATE_FREE = Cloud.GameUser.STATE_MENU, NUM_BIGGAME_TURNS = 3, NUM_SMALLGAME_TURN = 0;
+        public const int NUM_BIGGAME_TURNS = 3, NUM_SMALLGAME_TURN = 0;
 
         // Begin LocalGame Constants
         public static float MatchDoneWaitTime

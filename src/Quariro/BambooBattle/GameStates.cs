@@ -19,7 +19,6 @@ namespace Quariro.BambooBattle
         public const int STATE_IDLE = 0;
         public const int STATE_STARTED = 1;
         public const int STATE_ENDED = 2;
-        public const int GAME_STATE_PLAY = STATE_STARTED, GAME_PLAYING = STATE_STARTED;
 
         public GameObject BackgroundMusicDeployer;
         public AudioClip MsuciClip;

@@ -13,7 +13,6 @@ namespace Quariro.BambooBattle
         public const string NAME_SERVER_SCORE = "(";
         public const string NAME_CLIENT_SCORE = ")";
         public const string NAME_SCENE = "@";
-        public const string EventIdKey = NAME_EVENT_ID, TargetIdKey = NAME_ID, ServerScoreKey = NAME_SERVER_SCORE, ClientScoreKey = NAME_CLIENT_SCORE, SceneKey = NAME_SCENE;
         public const string TimeKey = "time", SceneData = "data";
 
         /// <summary>

@@ -76,13 +76,13 @@ namespace Quariro.BambooBattle
 
     public void OnLocalPlayerEvent(JSONClass node)
     {
-      int eventId = node[JSONShortKeys.EventIdKey].AsInt;
+      int eventId = node[JSONShortKeys.NAME_EVENT_ID].AsInt;
       switch (eventId)
       {
         // Only the extend-life item is handled; it grants one extra life on top of the current
         // count.
         case Network.UserPlayerEvent.EVENT_USE_ITEM:
-            int itemId = node[JSONShortKeys.TargetIdKey].AsInt;
+            int itemId = node[JSONShortKeys.NAME_ID].AsInt;
             switch (itemId)
             {
                 case Item.TypeLocalExtendLife.ID:

@@ -36,7 +36,7 @@ namespace Quariro.BambooBattle
     }
 
     public virtual void OnLocalPlayerEvent(JSONClass node){
-      if(node[JSONShortKeys.EventIdKey].AsInt == Network.UserPlayerEvent.EVENT_LOCAL_USER_PLAYER_READY){
+      if(node[JSONShortKeys.NAME_EVENT_ID].AsInt == Network.UserPlayerEvent.EVENT_LOCAL_USER_PLAYER_READY){
         OnLocalPlayerStarted();
       }
     }

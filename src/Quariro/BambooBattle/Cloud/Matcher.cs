@@ -818,7 +818,7 @@ namespace Quariro.BambooBattle.Cloud
 		/// </summary>
 		public void OnLocalPlayerEvent(JSONClass node)
 		{
-			if (node["."].AsInt == (int)PlayerEvents.Deployed)
+			if (node["."].AsInt == UserPlayerEvent.EVENT_LOCAL_USER_PLAYER_READY)
 			{
 				if (mLocalUserDeployedHook != null)
 				{

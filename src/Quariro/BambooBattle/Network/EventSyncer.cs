@@ -80,7 +80,7 @@ namespace Quariro.BambooBattle.Network
       TargetState s = mSyncMap[id];
 
       GameMasterEvent node = new GameMasterEvent(GameMasterEvent.EVENT_SELECT_SCORE_RESPONE);
-      node[JSONShortKeys.TargetIdKey].AsInt = id;
+      node[JSONShortKeys.NAME_ID].AsInt = id;
 
       Debug.Log("Server time: " + s.serverTime + ", client time: " + s.clientTime);
       // Missing times count as never, so either side with a real time wins the comparison.
@@ -88,28 +88,28 @@ namespace Quariro.BambooBattle.Network
       if(float.IsNaN(s.clientTime)) s.clientTime = float.PositiveInfinity;
       if(s.serverTime < s.clientTime)
       {
-        node[JSONShortKeys.ServerScoreKey].AsInt = mGetScoreFunc(id, HitState.Hit);
+        node[JSONShortKeys.NAME_SERVER_SCORE].AsInt = mGetScoreFunc(id, HitState.Hit);
         // A side that never selected scores Miss; a side that selected later scores Lose.
         if(float.IsNaN(s.clientTime) || s.clientTime >= float.PositiveInfinity){
-          node[JSONShortKeys.ClientScoreKey].AsInt = mGetScoreFunc(id, HitState.Miss);
+          node[JSONShortKeys.NAME_CLIENT_SCORE].AsInt = mGetScoreFunc(id, HitState.Miss);
         }else{
-          node[JSONShortKeys.ClientScoreKey].AsInt = mGetScoreFunc(id, HitState.Lose);
+          node[JSONShortKeys.NAME_CLIENT_SCORE].AsInt = mGetScoreFunc(id, HitState.Lose);
         }
         
         Debug.Log("Server win");
       }else if(s.clientTime < s.serverTime)
       {
         if(float.IsNaN(s.serverTime) || s.serverTime >= float.PositiveInfinity){
-          node[JSONShortKeys.ServerScoreKey].AsInt = mGetScoreFunc(id, HitState.Miss);
+          node[JSONShortKeys.NAME_SERVER_SCORE].AsInt = mGetScoreFunc(id, HitState.Miss);
         }else{
-          node[JSONShortKeys.ServerScoreKey].AsInt = mGetScoreFunc(id, HitState.Lose);
+          node[JSONShortKeys.NAME_SERVER_SCORE].AsInt = mGetScoreFunc(id, HitState.Lose);
         }
-        node[JSONShortKeys.ClientScoreKey].AsInt = mGetScoreFunc(id, HitState.Hit);
+        node[JSONShortKeys.NAME_CLIENT_SCORE].AsInt = mGetScoreFunc(id, HitState.Hit);
         Debug.Log("Client win");
       }else{
         // Both times equal; when both are infinite neither side hit, so both score 0.
         int score = !float.IsPositiveInfinity(s.serverTime) ? mGetScoreFunc(id, HitState.Draw) : 0 ;
-        node[JSONShortKeys.ServerScoreKey].AsInt = node[JSONShortKeys.ClientScoreKey].AsInt = score;
+        node[JSONShortKeys.NAME_SERVER_SCORE].AsInt = node[JSONShortKeys.NAME_CLIENT_SCORE].AsInt = score;
       }
       // Marks the target settled so late reports and the pending timeout do nothing.
       s.isTrigger = true;
@@ -122,7 +122,7 @@ namespace Quariro.BambooBattle.Network
 
     private void SendEchoEvent(int id, float time){
       GameMasterEvent node = new GameMasterEvent(GameMasterEvent.EVENT_ECHO);
-      node[JSONShortKeys.TargetIdKey].AsInt = id;
+      node[JSONShortKeys.NAME_ID].AsInt = id;
       node[JSONShortKeys.TimeKey].AsFloat = time;
       node["@" + mName].AsBool = true;
       mBroadcaster.BroadcastEvent(node);
@@ -170,9 +170,9 @@ namespace Quariro.BambooBattle.Network
     }
 
     private void OnPlayerResponseTarget(JSONClass me, bool isServer){
-      int id = me[JSONShortKeys.TargetIdKey].AsInt;
+      int id = me[JSONShortKeys.NAME_ID].AsInt;
       TargetState s;
-      bool isEcho = me[JSONShortKeys.EventIdKey].AsInt == GameMasterEvent.EVENT_ECHO;
+      bool isEcho = me[JSONShortKeys.NAME_EVENT_ID].AsInt == GameMasterEvent.EVENT_ECHO;
       if(!mSyncMap.ContainsKey(id)){
         s = new TargetState();
         mSyncMap[id] = s;
@@ -207,9 +207,9 @@ namespace Quariro.BambooBattle.Network
     }
 
     public void OnPlayerEvent(JSONClass me, bool isServer){
-      int eventType = me[JSONShortKeys.EventIdKey].AsInt;
+      int eventType = me[JSONShortKeys.NAME_EVENT_ID].AsInt;
       if(eventType == mTargetEventId){
-          if(me[JSONShortKeys.TargetIdKey] != null){
+          if(me[JSONShortKeys.NAME_ID] != null){
             OnPlayerResponseTarget(me, isServer);
           }else{
             Debug.Log("No target id: " + me);

@@ -119,7 +119,7 @@ namespace Quariro.BambooBattle.Network
       // Only fires if the client has still not reported.
       if(!flags.isClientReady){
         GameMasterEvent node = new GameMasterEvent(GameMasterEvent.EVENT_CLIENT_SCENE_DATA_READY);
-        node[JSONShortKeys.SceneKey] = sceneName;
+        node[JSONShortKeys.NAME_SCENE] = sceneName;
         Debug.LogWarning("Wait client timeout, send scene ready event immediately: " + sceneName);
         mSceneReadyMap.Remove(sceneName);
         ActiveGameServer(sceneName);
@@ -151,7 +151,7 @@ namespace Quariro.BambooBattle.Network
         if(flags.serverData != null){
           node["serverData"] = flags.serverData;
         }
-        node[JSONShortKeys.SceneKey] = sceneName;
+        node[JSONShortKeys.NAME_SCENE] = sceneName;
 
         Debug.Log("Broadcast scene ready event");
         // The entry is removed before broadcasting, so a repeat notification for this scene starts
@@ -186,16 +186,16 @@ namespace Quariro.BambooBattle.Network
     }
 
     private void OnPlayerNotify(JSONClass me, bool isServer){
-      int eventId = me[JSONShortKeys.EventIdKey].AsInt;
+      int eventId = me[JSONShortKeys.NAME_EVENT_ID].AsInt;
       switch(eventId){
       case 5:
-        NotifySceneReady((string)me[JSONShortKeys.SceneKey], isServer, me[JSONShortKeys.SceneData]);
+        NotifySceneReady((string)me[JSONShortKeys.NAME_SCENE], isServer, me[JSONShortKeys.SceneData]);
         break;
       case 8:
         // Event 8 is rewritten to client-scene-data-ready and rebroadcast after the matching game
         // server is activated.
-        me[JSONShortKeys.EventIdKey].AsInt = GameMasterEvent.EVENT_CLIENT_SCENE_DATA_READY;
-        ActiveGameServer((string)me[JSONShortKeys.SceneKey]);
+        me[JSONShortKeys.NAME_EVENT_ID].AsInt = GameMasterEvent.EVENT_CLIENT_SCENE_DATA_READY;
+        ActiveGameServer((string)me[JSONShortKeys.NAME_SCENE]);
         BroadcastEvent(me);
         break;
       case 10:

@@ -151,7 +151,7 @@ namespace Quariro.BambooBattle.Poker
         /// <param name="state"></param>
         private void OnGameStateChanged(int state)
         {
-            if (state == GameStates.GAME_STATE_PLAY)
+            if (state == GameStates.STATE_STARTED)
             {
                 localPlayer = Utils.GetLocalGamePlayer();
                 // The offline host publishes its deck, and other players rebuild theirs from it.
@@ -207,7 +207,7 @@ namespace Quariro.BambooBattle.Poker
                 // pause.
                 mLastPausedTime = Time.fixedTime;
             }
-            if (gameStates.GetState() == GameStates.GAME_STATE_PLAY && cards != null && !LocalGameLifeInstance.isPaused)
+            if (gameStates.GetState() == GameStates.STATE_STARTED && cards != null && !LocalGameLifeInstance.isPaused)
             {
                 float current = Time.realtimeSinceStartup - startTime;
                 // Draw new card
@@ -481,7 +481,7 @@ namespace Quariro.BambooBattle.Poker
         public void UserSelect()
         {
             // One slap per card until DelayToSetText re-arms it, and none while paused.
-            if (gameStates.GetState() == GameStates.GAME_STATE_PLAY && !localUserSelected && !LocalGameLifeInstance.isPaused)
+            if (gameStates.GetState() == GameStates.STATE_STARTED && !localUserSelected && !LocalGameLifeInstance.isPaused)
             {
                 UserPlayerEvent start = new UserPlayerEvent(UserPlayerEvent.POKER_HAND_IDLE);
                 localHand.SetState(HAND_SELECT);

@@ -39,7 +39,7 @@ namespace Quariro.BambooBattle.Push
         // Update is called once per frame
         void Update()
         {
-            if (gameStates.GetState() != GameStates.GAME_PLAYING || mLocalGameLife.isPaused)
+            if (gameStates.GetState() != GameStates.STATE_STARTED || mLocalGameLife.isPaused)
             {
                 return;
             }

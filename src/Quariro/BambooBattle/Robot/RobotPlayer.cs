@@ -255,7 +255,7 @@ namespace Quariro.BambooBattle.Robot
         {
             switch (JSONShortKeys.GetEventId(node))
             {
-                case MasterEvent.START_GAME:
+                case GameMasterEvent.EVENT_SERVER_PLAYER_GAME_STARTED:
                     var sceneName = JSONShortKeys.GetScene(node);
                     // Online play and offline battles not hosted here draw win targets from the
                     // list. Other local games always start a losing robot on turn 0.
@@ -306,7 +306,7 @@ namespace Quariro.BambooBattle.Robot
                         }
                     }
                     break;
-                case MasterEvent.QUIT_GAME:
+                case GameMasterEvent.EVENT_SERVER_PLAYER_GAME_STOPPED:
                     mRemotePlayerScore = null;
                     StopActiveGameRobot();
                 
@@ -399,7 +399,7 @@ namespace Quariro.BambooBattle.Robot
         /// </summary>
         void ResetRobotPlayer(ParseObject user)
         {
-            user[Config.PLAYER_STATE] = Config.PLAYER_STATE_FREE;
+            user[Config.PLAYER_STATE] = Cloud.GameUser.STATE_MENU;
             Utils.ResetProperty(user, Config.COIN, DefaultCoins);
             Utils.ResetProperty(user, Config.SCORE, 0);
             Utils.ResetProperty(user, Config.NUM_BATTLES, 0);

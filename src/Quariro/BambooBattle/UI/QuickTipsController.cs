@@ -38,7 +38,7 @@ namespace Quariro.BambooBattle.UI {
 		public void OnGameMasterEvent(SimpleJSON.JSONClass node){
 			int type = node["."].AsInt;
 
-			if(type == (int)GameMasterNotification.NoticeType.TipsUpdate){
+			if(type == Network.GameMasterEvent.EVENT_CLIENT_SCENE_DATA_READY){
 				StartCoroutine(DelayToDestroy());
 			}
 		}

@@ -106,7 +106,7 @@ namespace Quariro.BambooBattle.UI.Dialog
 
 			// In the surrender state a negative client score marks an unplayed game: it shows as a
 			// win with a dash, but isn't counted in winGames.
-			if (info.Get<int>("state") == (int)OfflineMatchInformation.State.clientHostSurrender) {
+			if (info.Get<int>("state") == Config.OFFLINE_MATCH_STATE_BREAK) {
 				// Assumes at most three games and score lists at least as long as the game list;
 				// more games overrun the games array.
 				foreach (object game in gameIds) {

@@ -194,7 +194,7 @@ namespace Quariro.BambooBattle.UI.Rank {
 
                             //update the offline battle match
                             dictJson = new Dictionary<string, object>();
-                            dictJson.Add("state", (int)GameMasterNotification.MatchState.OfflineBattleDone);
+                            dictJson.Add("state", Config.OFFLINE_MATCH_STATE_COMPLETE);
                             dictJson.Add("clientScores", userGetScores);
                             dictJson.Add("id", matchInfo.ObjectId);
                             dictJson.Add("hostGetScore", remoteScoreChanged);
