@@ -129,9 +129,9 @@ namespace Game.Tests
 			Host.RunFrame();
 			Host.Invoke(() =>
 			{
-				foreach (csUserZoneMessages m in new[] { csUserZoneMessages.RESUME, csUserZoneMessages.PAUSE, csUserZoneMessages.RESUME })
+				foreach (int m in new[] { UserPlayerEvent.EVENT_GAME_STARTED, UserPlayerEvent.EVENT_GAME_STOPPED, UserPlayerEvent.EVENT_GAME_STARTED })
 				{
-					server.OnPlayerEvent(new UserPlayerEvent((int)m), true);
+					server.OnPlayerEvent(new UserPlayerEvent(m), true);
 				}
 			});
 			Host.RunSeconds(2);

@@ -23,7 +23,7 @@ namespace Game.Tests
 			sent[JSONShortKeys.SceneData]["ratio"].AsFloat = 0.75f;
 			sent[JSONShortKeys.NAME_ID].AsInt = -3;
 			JSONClass got = Utils.DeserializeToJSONClass(Utils.SerializeToBinary(sent));
-			Assert.Equal(UserPlayerEvent.EVENT_USER_READY, got[NetworkEvent.EVENT_KEY].AsInt);
+			Assert.Equal(UserPlayerEvent.EVENT_USER_READY, got[JSONShortKeys.NAME_EVENT_ID].AsInt);
 			Assert.Equal("Poker", got[JSONShortKeys.NAME_SCENE].Value);
 			Assert.Equal(12, got[JSONShortKeys.SceneData]["cards"][0].AsInt);
 			Assert.Equal(0.75f, got[JSONShortKeys.SceneData]["ratio"].AsFloat);

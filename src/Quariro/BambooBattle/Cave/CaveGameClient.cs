@@ -122,7 +122,7 @@ namespace Quariro.BambooBattle.Cave
             // A target already down sends nothing. The map entry is removed before Destroy.
             if(!tc.isDown)
             {
-                var node = new UserPlayerEvent((ushort)usTargetStates.RESPONSE);
+                var node = new UserPlayerEvent(UserPlayerEvent.EVENT_USER_SELECT);
 
                 mTargetMap.Remove(id);
 
@@ -130,7 +130,7 @@ namespace Quariro.BambooBattle.Cave
 
                 // The camouflage item's own frogs were never sent by the master, so taking them
                 // down is no miss.
-                if(mItemState == (int)usUserPlayerItems.CAMOUFLAGE)
+                if(mItemState == Item.TypeCaveFrog.ID)
                 {
                     return;
                 }
@@ -173,16 +173,16 @@ namespace Quariro.BambooBattle.Cave
 
             switch(msgId)
             {
-                case (int)msStates.SELECT:
+                case GameMasterEvent.EVENT_TARGET_SHOW:
                     {
                         int id = node["#"].AsInt;
 
                         // Targets arriving within 2 seconds of a pause, or while mItemState equals
                         // CAMOUFLAGE, are not shown. They are answered at once as misses, so the
                         // master still gets a response for the id.
-                        if(((Time.fixedTime - mLastGamePausedTime) <= 2f) || (mItemState == (int)usUserPlayerItems.CAMOUFLAGE))
+                        if(((Time.fixedTime - mLastGamePausedTime) <= 2f) || (mItemState == Item.TypeCaveFrog.ID))
                         {
-                            var me = new UserPlayerEvent((ushort)usTargetStates.RESPONSE);
+                            var me = new UserPlayerEvent(UserPlayerEvent.EVENT_USER_SELECT);
 
                             me["#"].AsInt = id;
                             me["time"].AsFloat = float.PositiveInfinity;
@@ -199,7 +199,7 @@ namespace Quariro.BambooBattle.Cave
 
                             // While the rival's lizard is active, every target is shown as a
                             // lizard scoring -2, whatever the master sent.
-                            if(mItemState == (int)usUserPlayerItems.LIZARD)
+                            if(mItemState == Item.TypeCaveLizard.ID)
                             {
                                 tc.SetParameter(LocalGameLifeInstance, "lizard", 0.9135338f, 1, node["#"].AsInt, -2);
                             }
@@ -233,13 +233,13 @@ namespace Quariro.BambooBattle.Cave
 
             var msgId = node["."].AsInt;
 
-            if((int)usUserPlayerEvents.ITEM == msgId)
+            if(UserPlayerEvent.EVENT_USE_ITEM == msgId)
             {
                 var code = node["#"].AsInt;
 
                 switch(code)
                 {
-                    case (int)usUserPlayerItems.CAMOUFLAGE:
+                    case Item.TypeCaveFrog.ID:
                         {
                             // Targets on screen are cleared first, each reported as a miss. Then
                             // frogs fill every hole for 5 seconds.
@@ -256,13 +256,13 @@ namespace Quariro.BambooBattle.Cave
         {
             var msgId = node["."].AsInt;
 
-            if((int)usUserPlayerEvents.ITEM == msgId)
+            if(UserPlayerEvent.EVENT_USE_ITEM == msgId)
             {
                 var code = node["#"].AsInt;
 
                 switch(code)
                 {
-                    case (int)usUserPlayerItems.LIZARD:
+                    case Item.TypeCaveLizard.ID:
                         {
                             // The rival's lizard turns new targets into lizards for 5 seconds and
                             // clears what is on screen.

@@ -50,11 +50,11 @@ namespace Quariro.BambooBattle.Cave
 
                 switch(msgId)
                 {
-                    case (int)(usTargetStates.RESPONSE):
+                    case UserPlayerEvent.EVENT_USER_SELECT:
                         {
                             var me = new SimpleJSON.JSONClass();
                             me["#"].AsInt = JSONShortKeys.GetId(node);
-                            JSONShortKeys.SetEventId(me, (int)usTargetStates.RESPONSE);
+                            JSONShortKeys.SetEventId(me, UserPlayerEvent.EVENT_USER_SELECT);
 
                             // Lizards (score not above zero) and offline battles are always
                             // answered as misses.
@@ -138,7 +138,7 @@ namespace Quariro.BambooBattle.Cave
                                         var evt = new SimpleJSON.JSONClass();
                                         mScore += s;
 
-                                        JSONShortKeys.SetEventId(evt, (int)(usUserPlayerEvents.NTFY_SCORE));
+                                        JSONShortKeys.SetEventId(evt, UserPlayerEvent.EVENT_UPDATE_SCORE);
                                         evt["turnIndex"].AsInt = mTurnIndex;
                                         // Sends the running total, not the points just won.
                                         evt["score"].AsInt = mScore;
@@ -169,7 +169,7 @@ namespace Quariro.BambooBattle.Cave
 
             switch(msgId)
             {
-                case (int)(usUserPlayerEvents.NTFY_SCORE):
+                case UserPlayerEvent.EVENT_UPDATE_SCORE:
                     // A remote score notification replaces the robot's own total.
                     mScore = node["score"].AsInt;
                     break;
@@ -187,17 +187,17 @@ namespace Quariro.BambooBattle.Cave
 
             switch(msgId)
             {
-                case (int)(usUserPlayerEvents.NTFY_SCORE):
+                case UserPlayerEvent.EVENT_UPDATE_SCORE:
                     mLocalPlayerScore = node["score"].AsInt;
                     break;
 
-                case (int)(usUserPlayerEvents.ITEM):
+                case UserPlayerEvent.EVENT_USE_ITEM:
                     {
                         var code = node["#"].AsInt;
 
                         switch(code)
                         {
-                            case (int)(usUserPlayerItems.LIZARD):
+                            case Item.TypeCaveLizard.ID:
                                 // Starts the 5-second window in which the robot misses every
                                 // target.
                                 mLizardStartTime = Time.fixedTime;

@@ -241,7 +241,7 @@ namespace Quariro.BambooBattle.Cave
             // With all nine holes taken the turn is skipped, but the id is still used up.
             if(list.Count > 0)
             {
-                var node = new GameMasterEvent((ushort)msStates.SELECT);
+                var node = new GameMasterEvent(GameMasterEvent.EVENT_TARGET_SHOW);
 
                 int targetIndex = QuariroUtils.RandomIndex(getTargetLength());
 
@@ -353,17 +353,17 @@ namespace Quariro.BambooBattle.Cave
                 switch(msgId)
                 {
                     // Every RESUME starts a new RunGame coroutine in place of any earlier one.
-                    case (int)csUserZoneMessages.RESUME:
+                    case UserPlayerEvent.EVENT_GAME_STARTED:
                         mGameStarted = true;
                         StopAllCoroutines();
                         StartCoroutine(RunGame());
                         break;
 
-                    case (int)csUserZoneMessages.PAUSE:
+                    case UserPlayerEvent.EVENT_GAME_STOPPED:
                         mGameStarted = false;
                         break;
 
-                    case (int)usTargetStates.RESPONSE:
+                    case UserPlayerEvent.EVENT_USER_SELECT:
                         if(me["#"] != null)
                         {
                             OnPlayerResponseTarget(me, isServer);
@@ -379,7 +379,7 @@ namespace Quariro.BambooBattle.Cave
             {
                 switch(msgId)
                 {
-                    case (int)usTargetStates.RESPONSE:
+                    case UserPlayerEvent.EVENT_USER_SELECT:
                         if(me["#"] != null)
                         {
                             OnPlayerResponseTarget(me, isServer);

@@ -101,7 +101,7 @@ namespace Quariro.BambooBattle.Cave {
                 // Scoring runs only on the hit that brings the count to exactly zero; later calls
                 // fail the check above, so a target can never score twice.
                 if((--mHitCount) == 0) {
-					UserPlayerEvent evt = new UserPlayerEvent(UserEventTypes.EventHit);
+					UserPlayerEvent evt = new UserPlayerEvent(UserPlayerEvent.EVENT_USER_SELECT);
                     evt["#"].AsInt = mId;
                     float time = Time.fixedTime - mStartTime;
                     evt["time"].AsFloat = time;

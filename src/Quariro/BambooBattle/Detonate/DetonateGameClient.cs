@@ -69,7 +69,7 @@ namespace Quariro.BambooBattle.Detonate
                     int itemid = node["#"].AsInt;
                     switch (itemid)
                     {
-                        case PlayerEvent.USER_ITEM_SHOW_COIN:
+                        case Item.TypeDetonateCoins.ID:
                             StartCoroutine(ShowAllCoins());
                             break;
                     }
@@ -86,7 +86,7 @@ namespace Quariro.BambooBattle.Detonate
                     int itemid = node["#"].AsInt;
                     switch (itemid)
                     {
-                        case PlayerEvent.USER_ITEM_GIFT_BOMB:
+                        case Item.TypeDetonateBombs.ID:
                             StartCoroutine(ShowAllBombs());
                             break;
                     }
@@ -103,7 +103,7 @@ namespace Quariro.BambooBattle.Detonate
         {
             int id = 0;
             float startTime = Time.fixedTime;
-            mItemState = PlayerEvent.USER_ITEM_SHOW_COIN;
+            mItemState = Item.TypeDetonateCoins.ID;
 
             while (Time.fixedTime - startTime < 5.0f)
             {
@@ -138,7 +138,7 @@ namespace Quariro.BambooBattle.Detonate
         {
             int id = 0;
             float startTime = Time.fixedTime;
-            mItemState = PlayerEvent.USER_ITEM_SHOW_COIN;
+            mItemState = Item.TypeDetonateBombs.ID;
 
             while (Time.fixedTime - startTime < 5.0f)
             {
@@ -166,7 +166,7 @@ namespace Quariro.BambooBattle.Detonate
             int eventId = node["."].AsInt;
             switch (eventId)
             {
-                case GameMasterEvent.TYPE_TARGET_SHOW:
+                case GameMasterEvent.EVENT_TARGET_SHOW:
                     // Host targets are dropped while paused or during an item burst, so their ids
                     // never reach mTargetMap.
                     if (!LocalGameLifeInstance.isPaused && mItemState < 0)

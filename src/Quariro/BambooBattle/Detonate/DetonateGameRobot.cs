@@ -44,7 +44,7 @@ namespace Quariro.BambooBattle.Detonate
                 int eventId = JSONShortKeys.GetEventId(node);
                 switch (eventId)
                 {
-                    case GameMasterEvent.TYPE_TARGET_SHOW:
+                    case GameMasterEvent.EVENT_TARGET_SHOW:
                         {
                             // The target's score from the host: positive for a coin, negative for
                             // a bomb.
@@ -176,7 +176,7 @@ namespace Quariro.BambooBattle.Detonate
                     int type = node["#"].AsInt;
                     switch (type)
                     {
-                        case PlayerEvent.USER_ITEM_GIFT_BOMB:
+                        case Item.TypeDetonateBombs.ID:
                             {
                                 mBombStartTime = Time.fixedTime;
                                 break;

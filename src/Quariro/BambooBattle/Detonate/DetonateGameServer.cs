@@ -100,7 +100,7 @@ namespace Quariro.BambooBattle.Detonate
         {
             // SetEventBroadcaster may run before Start, so an earlier broadcaster is handed to the
             // new syncer here.
-            mEventSyncer = new EventSyncer("Detonate", GameMasterEvent.TYPE_TARGET_SHOW, GetTargetScore, OnTargetResponsed);
+            mEventSyncer = new EventSyncer("Detonate", GameMasterEvent.EVENT_TARGET_SHOW, GetTargetScore, OnTargetResponsed);
 
             if (mBroadcaster != null)
             {
@@ -213,7 +213,7 @@ namespace Quariro.BambooBattle.Detonate
 
         private void ShowNextTarget(int id, float startTime)
         {
-            GameMasterEvent me = new GameMasterEvent(GameMasterEvent.TYPE_TARGET_SHOW);
+            GameMasterEvent me = new GameMasterEvent(GameMasterEvent.EVENT_TARGET_SHOW);
             // A coin is chosen with probability CoinsProb, e.g. 0.65 at hardness 3.
             int datas = Random.value < CoinsProb ? 0 : 1;
 
@@ -248,13 +248,13 @@ namespace Quariro.BambooBattle.Detonate
                 int nid = me["."].AsInt;
                 switch (nid)
                 {
-                    case PlayerEvent.TYPE_START_GAME:
+                    case UserPlayerEvent.EVENT_GAME_STARTED:
                         mGameStarted = true;
                         // A new run takes the place of any earlier one still in its wait.
                         StopAllCoroutines();
                         StartCoroutine(RunGame());
                         break;
-                    case PlayerEvent.TYPE_END_GAME:
+                    case UserPlayerEvent.EVENT_GAME_STOPPED:
                         mGameStarted = false;
                         break;
                 }

@@ -42,7 +42,6 @@ namespace Quariro.BambooBattle.Network {
     /// Show a target on client.
     /// </summary>
     public const int EVENT_TARGET_SHOW = 6;
-    public const int TYPE_TARGET_SHOW = EVENT_TARGET_SHOW;
 
     /// <summary>
     /// Fire to destroy a target.

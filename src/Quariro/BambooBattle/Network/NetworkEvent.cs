@@ -5,9 +5,6 @@ namespace Quariro.BambooBattle.Network {
 
 	public abstract class NetworkEvent : JSONClass {
 
-		public const string EVENT_KEY = JSONShortKeys.NAME_EVENT_ID;
-		public const int UserStickerEvent = UserPlayerEvent.EVENT_STICKER, SubTotalReady = UserPlayerEvent.EVENT_USER_READY, RemotePlayerNameUpdate = UserPlayerEvent.EVENT_UPDATE_USER_PROPERTY;
-
 		public enum QosType : int {
 			Reliable,
 			Unreliable,

@@ -36,12 +36,6 @@ namespace Quariro.BambooBattle.Network
         /// </summary>
         public const int EVENT_ECHO = int.MaxValue;
 
-        // Names other parts use for the ids above (Push, Robot, Poker), and the Poker item ids carried in "#".
-        public const int REMOTE_PLAYER_SCORE_UPDATE = EVENT_UPDATE_SCORE, REMOTE_PLAYER_POSITION_UPDATE = EVENT_UPDATE_POSITION;
-        public const int PUSH_EVENT_ID = EVENT_USE_ITEM, CUSTOM_EVENT = EVENT_USE_ITEM, POKER_HAND_IDLE = EVENT_USER_SELECT, POKER_HAND_FAKE = EVENT_POKER_USER_FAKE;
-        public const int POKER_CARDS_DATA = GameMasterEvent.EVENT_SCENE_READY, POKER_ECHO_EVENT_ID = GameMasterEvent.EVENT_SELECT_SCORE_RESPONE, POKER_MASTER_ECHO_EVENT = GameMasterEvent.EVENT_ECHO;
-        public const int ITEM_UNLOCK_NUMBER_SET = Item.TypePokerMaxScore.ID, ITEM_UNLOCK_NUMBER_WITH_BUG = Item.TypePokerJoker.ID;
-
         public UserPlayerEvent (int eventId) : base (eventId)
         {
         }

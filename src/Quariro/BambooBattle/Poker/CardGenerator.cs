@@ -102,7 +102,7 @@ namespace Quariro.BambooBattle.Poker
 
             switch (eventId)
             {
-                case UserPlayerEvent.POKER_CARDS_DATA:
+                case GameMasterEvent.EVENT_SCENE_READY:
                     if (!Utils.GetLocalGamePlayer().isServer || Application.isEditor)
                     {
                         // Let host also sync data in editor mode, because local player is server + client in editor

@@ -300,11 +300,11 @@ namespace Quariro.BambooBattle.Poker
 
                             // Items change the face after the match test, so they never set
                             // lastMatched. Their scoring lives in UserSelect.
-                            if (mItemState == UserPlayerEvent.ITEM_UNLOCK_NUMBER_SET)
+                            if (mItemState == Item.TypePokerMaxScore.ID)
                             {
                                 card.SetCardNumber(typeNumber, card.GetCardType());
                             }
-                            else if (mItemState == UserPlayerEvent.ITEM_UNLOCK_NUMBER_WITH_BUG)
+                            else if (mItemState == Item.TypePokerJoker.ID)
                             {
                                 card.SetCardNumber(typeNumber, CardNumber.GHOST_TYPE);
                             }
@@ -378,7 +378,7 @@ namespace Quariro.BambooBattle.Poker
 
             switch (eventId)
             {
-                case UserPlayerEvent.POKER_HAND_IDLE:
+                case UserPlayerEvent.EVENT_USER_SELECT:
                     // Remote slaps only animate and play sound in networked play.
                     if (!isStandalonePlay)
                     {
@@ -387,16 +387,16 @@ namespace Quariro.BambooBattle.Poker
                         kbomAudioPlayer.Play();
                     }
                     break;
-                case UserPlayerEvent.POKER_HAND_FAKE:
+                case UserPlayerEvent.EVENT_POKER_USER_FAKE:
                     remoteHand.SetState(HAND_FAKE);
                     break;
-                case UserPlayerEvent.CUSTOM_EVENT: // Custom event
+                case UserPlayerEvent.EVENT_USE_ITEM: // Custom event
                     int customEvent = node["#"].AsInt;
                     switch (customEvent)
                     {
                         // An opponent's bug item starts its 5 s effect on this side.
-                        case UserPlayerEvent.ITEM_UNLOCK_NUMBER_WITH_BUG:
-                            mItemState = UserPlayerEvent.ITEM_UNLOCK_NUMBER_WITH_BUG;
+                        case Item.TypePokerJoker.ID:
+                            mItemState = Item.TypePokerJoker.ID;
                             mUseItemStartTime = Time.fixedTime;
                             break;
                     }
@@ -430,7 +430,7 @@ namespace Quariro.BambooBattle.Poker
 
             switch (eventId)
             {
-                case UserPlayerEvent.POKER_ECHO_EVENT_ID:
+                case GameMasterEvent.EVENT_SELECT_SCORE_RESPONE:
                     // Scores once per matched card, and stale or repeated ids are ignored. Host
                     // and client read different score fields.
                     if (node["#"].AsInt == lastTurnCardId && lastMatched)
@@ -453,7 +453,7 @@ namespace Quariro.BambooBattle.Poker
                         Debug.LogWarning("Invalid card id: " + node["#"].AsInt + ", current card id: " + lastTurnCardId);
                     }
                     break;
-                case UserPlayerEvent.POKER_MASTER_ECHO_EVENT:
+                case GameMasterEvent.EVENT_ECHO:
                     {
                         int cardId = node["#"].AsInt;
                         if (mCardShowTime.ContainsKey(cardId))
@@ -483,14 +483,14 @@ namespace Quariro.BambooBattle.Poker
             // One slap per card until DelayToSetText re-arms it, and none while paused.
             if (gameStates.GetState() == GameStates.STATE_STARTED && !localUserSelected && !LocalGameLifeInstance.isPaused)
             {
-                UserPlayerEvent start = new UserPlayerEvent(UserPlayerEvent.POKER_HAND_IDLE);
+                UserPlayerEvent start = new UserPlayerEvent(UserPlayerEvent.EVENT_USER_SELECT);
                 localHand.SetState(HAND_SELECT);
                 localUserSelected = true;
                 if (lastMatched)
                 {
                     // Under the bug item, a slap on a match costs 2 points, charged once per card
                     // via mLastSelectCardId.
-                    if (mItemState == UserPlayerEvent.ITEM_UNLOCK_NUMBER_WITH_BUG)
+                    if (mItemState == Item.TypePokerJoker.ID)
                     {
                         kbomAudioPlayer.clip = WrongClip;
                         if (mLastSelectCardId != cardId)
@@ -512,7 +512,7 @@ namespace Quariro.BambooBattle.Poker
                 {
                     // Under the number-set item, any slap on a non-match earns 3 points, once per
                     // card.
-                    if (mItemState == UserPlayerEvent.ITEM_UNLOCK_NUMBER_SET)
+                    if (mItemState == Item.TypePokerMaxScore.ID)
                     {
                         kbomAudioPlayer.clip = SlapClip;
                         if (mLastSelectCardId != cardId)
@@ -564,7 +564,7 @@ namespace Quariro.BambooBattle.Poker
             // Faking is only possible before slapping this card and once play has set localPlayer.
             if (!localUserSelected && localPlayer != null)
             {
-                UserPlayerEvent start = new UserPlayerEvent(UserPlayerEvent.POKER_HAND_FAKE);
+                UserPlayerEvent start = new UserPlayerEvent(UserPlayerEvent.EVENT_POKER_USER_FAKE);
                 localHand.SetState(HAND_FAKE);
                 localPlayer.SendEvent(start, NetworkEvent.QosType.Unreliable);
             }
@@ -584,14 +584,14 @@ namespace Quariro.BambooBattle.Poker
         public void OnLocalPlayerEvent(JSONClass node)
         {
             int eventId = node["."].AsInt;
-            if (eventId == UserPlayerEvent.CUSTOM_EVENT)
+            if (eventId == UserPlayerEvent.EVENT_USE_ITEM)
             {
                 int customEvent = node["#"].AsInt;
                 switch (customEvent)
                 {
                     // The number-set item only starts from the local player's own event.
-                    case UserPlayerEvent.ITEM_UNLOCK_NUMBER_SET:
-                        mItemState = UserPlayerEvent.ITEM_UNLOCK_NUMBER_SET;
+                    case Item.TypePokerMaxScore.ID:
+                        mItemState = Item.TypePokerMaxScore.ID;
                         mUseItemStartTime = Time.fixedTime;
                         break;
                 }

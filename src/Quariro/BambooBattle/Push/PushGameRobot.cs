@@ -75,7 +75,7 @@ namespace Quariro.BambooBattle.Push
         {
             switch (JSONShortKeys.GetEventId(node))
             {
-                case UserPlayerEvent.REMOTE_PLAYER_SCORE_UPDATE:
+                case UserPlayerEvent.EVENT_UPDATE_SCORE:
                     // The robot's score as received through remote events. Process compares
                     // against this, not against its own running total, during the first 20
                     // seconds.
@@ -93,15 +93,15 @@ namespace Quariro.BambooBattle.Push
         {
             switch (JSONShortKeys.GetEventId(node))
             {
-                case UserPlayerEvent.REMOTE_PLAYER_SCORE_UPDATE:
+                case UserPlayerEvent.EVENT_UPDATE_SCORE:
                     // Local-player score updates arrive under the same event id.
                     mLocalPlayerScore = node["score"].AsInt;
                     break;
-                case UserPlayerEvent.PUSH_EVENT_ID:
+                case UserPlayerEvent.EVENT_USE_ITEM:
                     int userEventId = node["#"].AsInt;
                     switch (userEventId)
                     {
-                        case PushEventArgs.HIT_WALL_EVENT:
+                        case Item.TypePushWall.ID:
                             // Marks the start of the five-second pause in robot scoring.
                             mWallStartTime = Time.fixedTime;
                             break;
@@ -127,7 +127,7 @@ namespace Quariro.BambooBattle.Push
         {
             float z = UnityEngine.Random.value * mEndZ;
             float x = UnityEngine.Random.value * (mRightX - mLeftX) + mLeftX;
-            var me = new UserPlayerEvent(UserPlayerEvent.REMOTE_PLAYER_POSITION_UPDATE);
+            var me = new UserPlayerEvent(UserPlayerEvent.EVENT_UPDATE_POSITION);
             var startTime = Time.fixedTime;
 
             mSendingFrog = true;
@@ -229,7 +229,7 @@ namespace Quariro.BambooBattle.Push
                     // Sends only on change, so ticks at the same score broadcast nothing.
                     if (score != mScore)
                     {
-                        JSONShortKeys.SetEventId(node, UserPlayerEvent.REMOTE_PLAYER_SCORE_UPDATE);
+                        JSONShortKeys.SetEventId(node, UserPlayerEvent.EVENT_UPDATE_SCORE);
                         node["turnIndex"].AsInt = mTurnIndex;
                         node["score"].AsInt = score;
                         localPlayer.BroadcastRemoteEvent(node);

@@ -44,7 +44,7 @@ namespace Quariro.BambooBattle.Push
         public void MatchDone()
         {
             if(Utils.GetRemoteGamePlayer() != null)
-                Utils.GetRemoteGamePlayer().RegisterRemoteEventCallback(UserPlayerEvent.REMOTE_PLAYER_POSITION_UPDATE,
+                Utils.GetRemoteGamePlayer().RegisterRemoteEventCallback(UserPlayerEvent.EVENT_UPDATE_POSITION,
                                                                     OnRemotePositionUpdated);
         }
 

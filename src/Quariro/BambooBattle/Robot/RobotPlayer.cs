@@ -326,7 +326,7 @@ namespace Quariro.BambooBattle.Robot
         {
             switch (JSONShortKeys.GetEventId(node))
             {
-                case UserPlayerEvent.REMOTE_PLAYER_SCORE_UPDATE:
+                case UserPlayerEvent.EVENT_UPDATE_SCORE:
                     if (mRemotePlayerScore != null)
                     {
                         mRemotePlayerScore.text = node["score"].Value;

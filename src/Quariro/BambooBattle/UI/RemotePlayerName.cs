@@ -50,11 +50,11 @@ namespace Quariro.BambooBattle.UI
 
         public void OnRemotePlayerEvent(JSONNode node)
         {
-            int evt = node[NetworkEvent.EVENT_KEY].AsInt;
-            if(evt == NetworkEvent.RemotePlayerNameUpdate)
+            int evt = node[JSONShortKeys.NAME_EVENT_ID].AsInt;
+            if(evt == UserPlayerEvent.EVENT_UPDATE_USER_PROPERTY)
             {
                 Debug.Log("Update remote player name: " + node.ToString());
-                if(evt == NetworkEvent.RemotePlayerNameUpdate)
+                if(evt == UserPlayerEvent.EVENT_UPDATE_USER_PROPERTY)
                 {
                     UpdateName();
                 }

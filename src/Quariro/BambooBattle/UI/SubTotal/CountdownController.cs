@@ -69,10 +69,10 @@ namespace Quariro.BambooBattle.UI.SubTotal
 
         public void OnLocalPlayerEvent(JSONClass node)
         {
-            int evt = node[NetworkEvent.EVENT_KEY].AsInt;
+            int evt = node[JSONShortKeys.NAME_EVENT_ID].AsInt;
             switch (evt)
             {
-                case NetworkEvent.UserStickerEvent:
+                case UserPlayerEvent.EVENT_STICKER:
                     mStickerSendedCount++;
                     // A sticker sent by the local player extends the wait the same way as one from
                     // the opponent.
@@ -85,10 +85,10 @@ namespace Quariro.BambooBattle.UI.SubTotal
 
         public void OnRemotePlayerEvent(JSONClass node)
         {
-            int evt = node[NetworkEvent.EVENT_KEY].AsInt;
+            int evt = node[JSONShortKeys.NAME_EVENT_ID].AsInt;
             switch (evt)
             {
-                case NetworkEvent.UserStickerEvent:
+                case UserPlayerEvent.EVENT_STICKER:
                     WaitTime = ExtendWaitTime;
                     break;
                 default:

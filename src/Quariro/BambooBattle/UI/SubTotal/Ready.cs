@@ -48,17 +48,17 @@ namespace Quariro.BambooBattle.UI.SubTotal
 				JSONClass evt = new JSONClass();
 				mLocalReady = true;
 				transform.FindChild("Text").GetComponent<Text> ().text = "GO";
-				evt[NetworkEvent.EVENT_KEY].AsInt = NetworkEvent.SubTotalReady;
+				evt[JSONShortKeys.NAME_EVENT_ID].AsInt = UserPlayerEvent.EVENT_USER_READY;
 				Utils.GetLocalGamePlayer().SendEvent(evt, NetworkEvent.QosType.Reliable);
 			}
 		}
 
 		public void OnRemotePlayerEvent(JSONNode node)
 		{
-			int evt = node[NetworkEvent.EVENT_KEY].AsInt;
+			int evt = node[JSONShortKeys.NAME_EVENT_ID].AsInt;
 			switch(evt)
 			{
-				case NetworkEvent.SubTotalReady:
+				case UserPlayerEvent.EVENT_USER_READY:
 					mRemoteReady = true;
 				break;
 			}

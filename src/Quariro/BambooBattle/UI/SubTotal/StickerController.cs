@@ -51,7 +51,7 @@ namespace Quariro.BambooBattle.UI.SubTotal
 
 		public void LocalUserFly(GameObject trigger)
 		{
-			UserPlayerEvent evt = new UserPlayerEvent(NetworkEvent.UserStickerEvent);
+			UserPlayerEvent evt = new UserPlayerEvent(UserPlayerEvent.EVENT_STICKER);
 			UserPlayer player = Utils.GetLocalGamePlayer ();
 			// The "#" field carries the sticker ID to the opponent.
 			evt ["#"].AsInt = ID;
