@@ -81,9 +81,9 @@ namespace Quariro.BambooBattle.Cave
             }
         }
 
-        private void OnLocalLifeEvent(bool b)
+        private void OnLocalLifeEvent(bool hasLivesLeft)
         {
-            if(!b)
+            if(!hasLivesLeft)
             {
                 Object.Instantiate(GameOver);
             }
@@ -244,7 +244,7 @@ namespace Quariro.BambooBattle.Cave
                             // Targets on screen are cleared first, each reported as a miss. Then
                             // frogs fill every hole for 5 seconds.
                             CleanAllFrogs();
-                            mItemState = 9;
+                            mItemState = Item.TypeCaveFrog.ID;
                             StartCoroutine(ShowAllFrogs());
                         }
                         break;
@@ -266,7 +266,7 @@ namespace Quariro.BambooBattle.Cave
                         {
                             // The rival's lizard turns new targets into lizards for 5 seconds and
                             // clears what is on screen.
-                            mItemState = 8;
+                            mItemState = Item.TypeCaveLizard.ID;
                             StartCoroutine(ResetItemState(5));
                             CleanAllFrogs();
                         }

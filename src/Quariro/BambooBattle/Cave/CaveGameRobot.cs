@@ -64,13 +64,12 @@ namespace Quariro.BambooBattle.Cave
                                 // also misses every target.
                                 if(mLizardStartTime < 0 || (Time.fixedTime - mLizardStartTime) > 5f)
                                 {
-                                    // rate is sent as the response time, and GetScore turns it
-                                    // into points: 0 gives 3, 3 gives 1.
-                                    float rate = 3.0f;
+                                    // The response time is sent, and GetScore turns it into
+                                    // points: 0 gives 3, 3 gives 1.
+                                    float responseTime = 3.0f;
 
-                                    // MIN_SCORE is compared with elapsed real seconds here, so the
-                                    // first 20 seconds use the opening rules.
-                                    if(PassTime(mStartTime) < MIN_SCORE)
+                                    // The first 20 seconds use the opening rules.
+                                    if(PassTime(mStartTime) < 20)
                                     {
                                         // Planned win: answers fast while level or behind.
                                         // Otherwise it keeps the slow 3.
@@ -78,18 +77,18 @@ namespace Quariro.BambooBattle.Cave
                                         {
                                             if(mScore <= mLocalPlayerScore)
                                             {
-                                                rate = 0f;
+                                                responseTime = 0f;
                                             }
                                         }
                                         else
                                         {
                                             if(mScore < mLocalPlayerScore - 3)
                                             {
-                                                rate = 0f;
+                                                responseTime = 0f;
                                             }
                                             else if(mScore >= mLocalPlayerScore)
                                             {
-                                                rate = 3f;
+                                                responseTime = 3f;
                                             }
                                         }
                                     }
@@ -99,22 +98,22 @@ namespace Quariro.BambooBattle.Cave
                                         {
                                             if(mScore <= mLocalPlayerScore)
                                             {
-                                                rate = 0f;
+                                                responseTime = 0f;
                                             }
                                             else if(mScore > mLocalPlayerScore + 3)
                                             {
-                                                rate = 3f;
+                                                responseTime = 3f;
                                             }
                                         }
                                         else
                                         {
                                             if(mScore >= mLocalPlayerScore)
                                             {
-                                                rate = 3f;
+                                                responseTime = 3f;
                                             }
                                             else if(mScore < mLocalPlayerScore - 3)
                                             {
-                                                rate = 0f;
+                                                responseTime = 0f;
                                             }
                                         }
                                     }
@@ -122,21 +121,21 @@ namespace Quariro.BambooBattle.Cave
                                     // Above MAX_SCORE (200) the robot always answers slowly.
                                     if(mScore > MAX_SCORE)
                                     {
-                                        rate = 3f;
+                                        responseTime = 3f;
                                     }
 
                                     // GetScore never returns less than 1, so every answered target
                                     // adds to mScore and is broadcast.
-                                    int s = CaveGameServer.GetScore(rate);
+                                    int points = CaveGameServer.GetScore(responseTime);
 
-                                    me["time"].AsFloat = rate;
+                                    me["time"].AsFloat = responseTime;
 
                                     SendSelectEvent(me);
 
-                                    if(s > 0)
+                                    if(points > 0)
                                     {
                                         var evt = new SimpleJSON.JSONClass();
-                                        mScore += s;
+                                        mScore += points;
 
                                         JSONShortKeys.SetEventId(evt, UserPlayerEvent.EVENT_UPDATE_SCORE);
                                         evt["turnIndex"].AsInt = mTurnIndex;

@@ -69,7 +69,7 @@ namespace Quariro.BambooBattle.Cave
         private EventBroadcaster mBroadcaster;
         private TargetDesc[] mTargets;
 
-        private bool[] mHoleOccupies = new bool[9];
+        private bool[] mHoleOccupies = new bool[HoleCount];
         private Dictionary<int, SimpleJSON.JSONClass> mTargetMap = new Dictionary<int, SimpleJSON.JSONClass>();
 
         public float MaxDeployTime = 1.5f;
@@ -274,15 +274,15 @@ namespace Quariro.BambooBattle.Cave
 
         private void CheckPlayerSelectTargetReady(int id)
         {
-            var tsm = mSyncMap[id];
+            var times = mSyncMap[id];
 
-            if(!tsm.isTrigger)
+            if(!times.isTrigger)
             {
                 // A target is settled only once both the host's and the client's times are
                 // recorded, and only once.
-                if(!float.IsNaN(tsm.serverTime) && !float.IsNaN(tsm.clientTime))
+                if(!float.IsNaN(times.serverTime) && !float.IsNaN(times.clientTime))
                 {
-                    tsm.isTrigger = true;
+                    times.isTrigger = true;
                     OnTargetResponsed(id);
                 }
             }
@@ -295,26 +295,26 @@ namespace Quariro.BambooBattle.Cave
         private void OnPlayerResponseTarget(SimpleJSON.JSONClass me, bool isServer)
         {
             var id = me["#"].AsInt;
-            TargetState tsm;
+            TargetState times;
 
             // The first response for an id creates the sync entry. The second one completes it.
             if(!mSyncMap.ContainsKey(id))
             {
-                tsm = new TargetState();
-                mSyncMap[id] = tsm;
+                times = new TargetState();
+                mSyncMap[id] = times;
             }
             else
             {
-                tsm = mSyncMap[id];
+                times = mSyncMap[id];
             }
 
             if(isServer)
             {
-                tsm.serverTime = me["time"].AsFloat;
+                times.serverTime = me["time"].AsFloat;
             }
             else
             {
-                tsm.clientTime = me["time"].AsFloat;
+                times.clientTime = me["time"].AsFloat;
             }
 
             CheckPlayerSelectTargetReady(id);

@@ -49,9 +49,9 @@ namespace Quariro.BambooBattle.Detonate
         /// <summary>
         /// A false life event means the last life is gone, so the game-over object is spawned.
         /// </summary>
-        private void OnLocalLifeEvent(bool b)
+        private void OnLocalLifeEvent(bool hasLivesLeft)
         {
-            if (!b)
+            if (!hasLivesLeft)
             {
                 Instantiate(GameOver);
             }
@@ -65,7 +65,7 @@ namespace Quariro.BambooBattle.Detonate
             int id = node["."].AsInt;
             switch (id)
             {
-                case 14:
+                case UserPlayerEvent.EVENT_USE_ITEM:
                     int itemid = node["#"].AsInt;
                     switch (itemid)
                     {
@@ -82,7 +82,7 @@ namespace Quariro.BambooBattle.Detonate
             int id = node["."].AsInt;
             switch (id)
             {
-                case 14:
+                case UserPlayerEvent.EVENT_USE_ITEM:
                     int itemid = node["#"].AsInt;
                     switch (itemid)
                     {
@@ -115,7 +115,6 @@ namespace Quariro.BambooBattle.Detonate
                 string[] textures = new string[] { 
                     "Coins/coin_ani01.png", "Coins/coin_ani02.png", "Coins/coin_ani03.png", 
                     "Coins/coin_ani04.png", "Coins/coin_ani05.png", "Coins/coin_ani06.png" };
-                float[] ratios = mCoinsRatios;
 
                 // Uniform x between the boundaries; Random.value 0.5 gives x = 0.
                 pos.x = LeftBoundary + (RightBoundary - LeftBoundary) * Random.value;
@@ -123,7 +122,7 @@ namespace Quariro.BambooBattle.Detonate
                 rotation.eulerAngles = eularAngles;
                 target.transform.position = pos;
                 target.transform.rotation = rotation;
-                tc.SetParameter(textures, ratios, id, 1, 3);
+                tc.SetParameter(textures, mCoinsRatios, id, 1, 3);
                 
                 yield return new WaitForSeconds(0.125f);
             }

@@ -140,7 +140,7 @@ namespace Quariro.BambooBattle.Detonate
                             if (score != mScore)
                             {
                                 JSONClass pEvent = new JSONClass();
-                                JSONShortKeys.SetEventId(pEvent, 3);
+                                JSONShortKeys.SetEventId(pEvent, UserPlayerEvent.EVENT_UPDATE_SCORE);
                                 pEvent["turnIndex"].AsInt = mTurnIndex;
                                 pEvent["score"].AsInt = score;
                                 mLocalPlayer.BroadcastRemoteEvent(pEvent);
@@ -156,7 +156,7 @@ namespace Quariro.BambooBattle.Detonate
             int eventId = JSONShortKeys.GetEventId(node);
             switch (eventId)
             {
-                case 3:
+                case UserPlayerEvent.EVENT_UPDATE_SCORE:
                     mScore = node["score"].AsInt;
                     break;
             }
@@ -168,11 +168,11 @@ namespace Quariro.BambooBattle.Detonate
             int eventId = JSONShortKeys.GetEventId(node);
             switch (eventId)
             {
-                case 3:
+                case UserPlayerEvent.EVENT_UPDATE_SCORE:
                     // The player's latest score, which steers the choice of hitRatio above.
                     mLocalPlayerScore = node["score"].AsInt;
                     break;
-                case 14:
+                case UserPlayerEvent.EVENT_USE_ITEM:
                     int type = node["#"].AsInt;
                     switch (type)
                     {

@@ -215,19 +215,19 @@ namespace Quariro.BambooBattle.Detonate
         {
             GameMasterEvent me = new GameMasterEvent(GameMasterEvent.EVENT_TARGET_SHOW);
             // A coin is chosen with probability CoinsProb, e.g. 0.65 at hardness 3.
-            int datas = Random.value < CoinsProb ? 0 : 1;
+            int targetIndex = Random.value < CoinsProb ? 0 : 1;
 
             me["#"].AsInt = id;
-            me["-"].AsInt = datas;
-            me["+"] = mTargets[datas].imageName;
+            me["-"].AsInt = targetIndex;
+            me["+"] = mTargets[targetIndex].imageName;
             me["/"].AsFloat = Random.value;
             // Elapsed/30, not clamped, and doubled for bombs. At 15 s a coin gets 0.5 and a bomb
             // 1.0. The client clamps, so anything above 1 drops at the fastest rate.
-            me["<"].AsFloat = (Time.realtimeSinceStartup - startTime) / 30 * (mTargets[datas].score > 0 ? 1 : 2);
-            me[">"].AsFloat = mTargets[datas].score;
+            me["<"].AsFloat = (Time.realtimeSinceStartup - startTime) / 30 * (mTargets[targetIndex].score > 0 ? 1 : 2);
+            me[">"].AsFloat = mTargets[targetIndex].score;
             // The target is stored before broadcasting, so a response arriving right away finds
             // its id.
-            mTargetMap[id] = (JSONClass)me;
+            mTargetMap[id] = me;
             mBroadcaster.BroadcastEvent(me, NetworkEvent.QosType.AllCost);
         }
 
@@ -245,8 +245,8 @@ namespace Quariro.BambooBattle.Detonate
         {
             if (isServer)
             {
-                int nid = me["."].AsInt;
-                switch (nid)
+                int eventId = me["."].AsInt;
+                switch (eventId)
                 {
                     case UserPlayerEvent.EVENT_GAME_STARTED:
                         mGameStarted = true;

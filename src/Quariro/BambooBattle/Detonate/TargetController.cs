@@ -190,7 +190,7 @@ namespace Quariro.BambooBattle.Detonate
             }
             else if (hit)
             {
-                GameObject pPlayer = (GameObject)Instantiate(TemporaryAudioEffectPlayer);
+                GameObject pPlayer = Instantiate(TemporaryAudioEffectPlayer);
 
                 pPlayer.GetComponent<TemporalAudioEffectPlayer>().Play(PositiveClip);
                 Destroy(gameObject);

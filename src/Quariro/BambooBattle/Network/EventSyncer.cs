@@ -77,29 +77,29 @@ namespace Quariro.BambooBattle.Network
     }
 
     private void SendResponseTargetEvent(int id){
-      TargetState s = mSyncMap[id];
+      TargetState times = mSyncMap[id];
 
       GameMasterEvent node = new GameMasterEvent(GameMasterEvent.EVENT_SELECT_SCORE_RESPONE);
       node[JSONShortKeys.NAME_ID].AsInt = id;
 
-      Debug.Log("Server time: " + s.serverTime + ", client time: " + s.clientTime);
+      Debug.Log("Server time: " + times.serverTime + ", client time: " + times.clientTime);
       // Missing times count as never, so either side with a real time wins the comparison.
-      if(float.IsNaN(s.serverTime)) s.serverTime = float.PositiveInfinity;
-      if(float.IsNaN(s.clientTime)) s.clientTime = float.PositiveInfinity;
-      if(s.serverTime < s.clientTime)
+      if(float.IsNaN(times.serverTime)) times.serverTime = float.PositiveInfinity;
+      if(float.IsNaN(times.clientTime)) times.clientTime = float.PositiveInfinity;
+      if(times.serverTime < times.clientTime)
       {
         node[JSONShortKeys.NAME_SERVER_SCORE].AsInt = mGetScoreFunc(id, HitState.Hit);
         // A side that never selected scores Miss; a side that selected later scores Lose.
-        if(float.IsNaN(s.clientTime) || s.clientTime >= float.PositiveInfinity){
+        if(float.IsNaN(times.clientTime) || times.clientTime >= float.PositiveInfinity){
           node[JSONShortKeys.NAME_CLIENT_SCORE].AsInt = mGetScoreFunc(id, HitState.Miss);
         }else{
           node[JSONShortKeys.NAME_CLIENT_SCORE].AsInt = mGetScoreFunc(id, HitState.Lose);
         }
         
         Debug.Log("Server win");
-      }else if(s.clientTime < s.serverTime)
+      }else if(times.clientTime < times.serverTime)
       {
-        if(float.IsNaN(s.serverTime) || s.serverTime >= float.PositiveInfinity){
+        if(float.IsNaN(times.serverTime) || times.serverTime >= float.PositiveInfinity){
           node[JSONShortKeys.NAME_SERVER_SCORE].AsInt = mGetScoreFunc(id, HitState.Miss);
         }else{
           node[JSONShortKeys.NAME_SERVER_SCORE].AsInt = mGetScoreFunc(id, HitState.Lose);
@@ -108,11 +108,11 @@ namespace Quariro.BambooBattle.Network
         Debug.Log("Client win");
       }else{
         // Both times equal; when both are infinite neither side hit, so both score 0.
-        int score = !float.IsPositiveInfinity(s.serverTime) ? mGetScoreFunc(id, HitState.Draw) : 0 ;
+        int score = !float.IsPositiveInfinity(times.serverTime) ? mGetScoreFunc(id, HitState.Draw) : 0 ;
         node[JSONShortKeys.NAME_SERVER_SCORE].AsInt = node[JSONShortKeys.NAME_CLIENT_SCORE].AsInt = score;
       }
       // Marks the target settled so late reports and the pending timeout do nothing.
-      s.isTrigger = true;
+      times.isTrigger = true;
 
       mBroadcaster.BroadcastEvent(node);
       if(mTargetResponsed != null){
@@ -171,35 +171,35 @@ namespace Quariro.BambooBattle.Network
 
     private void OnPlayerResponseTarget(JSONClass me, bool isServer){
       int id = me[JSONShortKeys.NAME_ID].AsInt;
-      TargetState s;
+      TargetState times;
       bool isEcho = me[JSONShortKeys.NAME_EVENT_ID].AsInt == GameMasterEvent.EVENT_ECHO;
       if(!mSyncMap.ContainsKey(id)){
-        s = new TargetState();
-        mSyncMap[id] = s;
+        times = new TargetState();
+        mSyncMap[id] = times;
       }else{
-        s = mSyncMap[id];
+        times = mSyncMap[id];
       }
 
       if(isServer){
         if(isEcho){
           // An echo only fills a missing time, so it never overwrites a real selection.
-          if(float.IsNaN(s.serverTime)){
-            s.serverTime = float.PositiveInfinity;
+          if(float.IsNaN(times.serverTime)){
+            times.serverTime = float.PositiveInfinity;
           }
           Debug.Log("Receive server echo event");
         }else{
           Debug.Log("Receive server select event: " + JSONShortKeys.GetId(me));
-          s.serverTime = me[JSONShortKeys.TimeKey].AsFloat;
+          times.serverTime = me[JSONShortKeys.TimeKey].AsFloat;
         }
       }else{
         if(isEcho){
-          if(float.IsNaN(s.clientTime)){
-            s.clientTime = float.PositiveInfinity;
+          if(float.IsNaN(times.clientTime)){
+            times.clientTime = float.PositiveInfinity;
           }
           Debug.Log("Receive client echo event");
         }else{
           Debug.Log("Receive client select event: " + JSONShortKeys.GetId(me));
-          s.clientTime = me[JSONShortKeys.TimeKey].AsFloat;
+          times.clientTime = me[JSONShortKeys.TimeKey].AsFloat;
         }
       }
 

@@ -188,29 +188,29 @@ namespace Quariro.BambooBattle.Network
     private void OnPlayerNotify(JSONClass me, bool isServer){
       int eventId = me[JSONShortKeys.NAME_EVENT_ID].AsInt;
       switch(eventId){
-      case 5:
+      case UserPlayerEvent.EVENT_LOCAL_USER_PLAYER_READY:
         NotifySceneReady((string)me[JSONShortKeys.NAME_SCENE], isServer, me[JSONShortKeys.SceneData]);
         break;
-      case 8:
+      case UserPlayerEvent.EVENT_CLIENT_SCENE_DATA_READY:
         // Event 8 is rewritten to client-scene-data-ready and rebroadcast after the matching game
         // server is activated.
         me[JSONShortKeys.NAME_EVENT_ID].AsInt = GameMasterEvent.EVENT_CLIENT_SCENE_DATA_READY;
         ActiveGameServer((string)me[JSONShortKeys.NAME_SCENE]);
         BroadcastEvent(me);
         break;
-      case 10:
+      case UserPlayerEvent.EVENT_GAME_STARTED:
         JSONClass tnode = new JSONClass();
         JSONShortKeys.SetEventId(tnode, GameMasterEvent.EVENT_SERVER_PLAYER_GAME_STARTED);
         JSONShortKeys.SetScene(tnode, JSONShortKeys.GetScene(me));
         BroadcastEvent(tnode);
         break;
-      case 11:
+      case UserPlayerEvent.EVENT_GAME_STOPPED:
         tnode = new JSONClass();
         JSONShortKeys.SetEventId(tnode, GameMasterEvent.EVENT_SERVER_PLAYER_GAME_STOPPED);
         JSONShortKeys.SetScene(tnode, JSONShortKeys.GetScene(me));
         BroadcastEvent(tnode);
         break;
-      case 9:
+      case UserPlayerEvent.EVENT_PONG:
         Debug.Log("Receive pong: " + me.ToString());
         break;
       }

@@ -76,7 +76,7 @@ public class GameNetworkManager : NetworkManager
 
 	private IEnumerator ShowWarningDialog(bool triggerByUser)
 	{
-		MessageBundle b = Quariro.Unity.QuariroUtils.GetMessageBundle ();
+		MessageBundle messages = Quariro.Unity.QuariroUtils.GetMessageBundle ();
 
 		GameUser user = Utils.GetGameUser ();
 		MainActionQueue queue = Utils.GetActionQueue ();
@@ -141,13 +141,13 @@ public class GameNetworkManager : NetworkManager
 		// dialog is created in it.
 		yield return new WaitForSeconds(1f); 
 		//ui 
-		WarningDialogController ct = 
+		WarningDialogController dialog = 
 			QuariroUtils.ShowDialog (WarningDialog).GetComponent<WarningDialogController> ();
-		ct.SetTitle (b.Get("dissconnect_warning_title", null));
+		dialog.SetTitle (messages.Get("dissconnect_warning_title", null));
 		if (triggerByUser) {
-			ct.SetText (b.Get ("quitgame", new string[] { Mathf.Abs(score).ToString (), user.spentCoins.ToString() }));
+			dialog.SetText (messages.Get ("quitgame", new string[] { Mathf.Abs(score).ToString (), user.spentCoins.ToString() }));
 		}else{
-			ct.SetText (b.Get("dissconnect_warning_text", null));
+			dialog.SetText (messages.Get("dissconnect_warning_text", null));
 		}
 	}
 

@@ -695,9 +695,7 @@ namespace Quariro.BambooBattle.Network
                 mRemoteEventCallbacks[id] = new List<System.Action<JSONClass>>();
             }
 
-            List<System.Action<JSONClass>> callbackStack = mRemoteEventCallbacks[id];
-
-            callbackStack.Add(action);
+            mRemoteEventCallbacks[id].Add(action);
         }
 
         /// <summary>
@@ -775,7 +773,7 @@ namespace Quariro.BambooBattle.Network
             NetworkWriter networkWriter = new NetworkWriter();
             networkWriter.Write((short)0);
             networkWriter.Write((short)5);
-            networkWriter.WritePackedUInt32(4169738746);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdOnReliableClientEvent);
             networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
             networkWriter.WriteBytesFull(jsonBinary);
             base.SendCommandInternal(networkWriter, 0, "CmdOnReliableClientEvent");
@@ -798,7 +796,7 @@ namespace Quariro.BambooBattle.Network
             NetworkWriter networkWriter = new NetworkWriter();
             networkWriter.Write((short)0);
             networkWriter.Write((short)5);
-            networkWriter.WritePackedUInt32(783944065);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdOnUnreliableClientEvent);
             networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
             networkWriter.WriteBytesFull(jsonBinary);
             base.SendCommandInternal(networkWriter, 1, "CmdOnUnreliableClientEvent");
@@ -821,7 +819,7 @@ namespace Quariro.BambooBattle.Network
             NetworkWriter networkWriter = new NetworkWriter();
             networkWriter.Write((short)0);
             networkWriter.Write((short)5);
-            networkWriter.WritePackedUInt32(3092777429);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdClientPlayerNotifyGameMaster);
             networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
             networkWriter.WriteBytesFull(jsonBinary);
             base.SendCommandInternal(networkWriter, 2, "CmdClientPlayerNotifyGameMaster");
@@ -880,7 +878,7 @@ namespace Quariro.BambooBattle.Network
             // registered in the static constructor.
             networkWriter.Write((short)0);
             networkWriter.Write((short)2);
-            networkWriter.WritePackedUInt32(3089897324);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcOnReliableServerEvent);
             networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
             networkWriter.WriteBytesFull(jsonBinary);
             this.SendRPCInternal(networkWriter, 0, "RpcOnReliableServerEvent");
@@ -897,7 +895,7 @@ namespace Quariro.BambooBattle.Network
             NetworkWriter networkWriter = new NetworkWriter();
             networkWriter.Write((short)0);
             networkWriter.Write((short)2);
-            networkWriter.WritePackedUInt32(1298474099);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcOnUnreliableServerEvent);
             networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
             networkWriter.WriteBytesFull(jsonBinary);
             this.SendRPCInternal(networkWriter, 1, "RpcOnUnreliableServerEvent");
@@ -914,7 +912,7 @@ namespace Quariro.BambooBattle.Network
             NetworkWriter networkWriter = new NetworkWriter();
             networkWriter.Write((short)0);
             networkWriter.Write((short)2);
-            networkWriter.WritePackedUInt32(1748165253);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcOnGameMasterEvent);
             networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
             networkWriter.WriteBytesFull(jsonBinary);
             this.SendRPCInternal(networkWriter, 0, "RpcOnGameMasterEvent");
@@ -931,7 +929,7 @@ namespace Quariro.BambooBattle.Network
             NetworkWriter networkWriter = new NetworkWriter();
             networkWriter.Write((short)0);
             networkWriter.Write((short)2);
-            networkWriter.WritePackedUInt32(3435520441);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcOnAllCostGameMasterEvent);
             networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
             networkWriter.WriteBytesFull(jsonBinary);
             this.SendRPCInternal(networkWriter, 2, "RpcOnAllCostGameMasterEvent");

@@ -136,7 +136,7 @@ namespace Quariro.BambooBattle.Poker
             for (int i = 0; i < array.Count; i++)
             {
                 cardObj = array[i].AsObject;
-                GameObject card = Instantiate(Card) as GameObject;
+                GameObject card = Instantiate(Card);
                 AddCard(card, cardObj["t"].AsInt, cardObj["n"].AsInt);
             }
 
@@ -157,7 +157,7 @@ namespace Quariro.BambooBattle.Poker
             {
                 for (int i = 1; i <= numberOfCardEachType; ++i)
                 {
-                    GameObject card = Instantiate(Card) as GameObject;
+                    GameObject card = Instantiate(Card);
                     AddCard(card, j, i);
                 }
             }
@@ -191,10 +191,9 @@ namespace Quariro.BambooBattle.Poker
         public List<CardController> Reset()
         {
             int i;
-            List<CardController> r = new List<CardController>();
+            List<CardController> picked = new List<CardController>();
             int added = 0;
             List<CardController> result = new List<CardController>();
-            CardController removed;
 
             for (i = 0; i < cards.Count; i++)
             {
@@ -208,18 +207,18 @@ namespace Quariro.BambooBattle.Poker
             while (true)
             {
                 CardController card = cards[i];
-                if (card.GetCardType() != 4)
+                if (card.GetCardType() != CardNumber.GHOST_TYPE)
                 {
-                    CardController prevCard = (r.Count <= 0) ? null : r[r.Count - 1];
+                    CardController prevCard = (picked.Count <= 0) ? null : picked[picked.Count - 1];
                     // The first pick needs a number of 5 or less. Later picks must differ from the
                     // previous pick by at least 5. Once fewer than 10 minus the picks so far
                     // remain, any non-ghost card is taken. The scan restarts at 0 after each pick.
                     if ((prevCard == null && card.GetCardNumber() <= 5) ||
                         (prevCard != null && Mathf.Abs(prevCard.GetCardNumber() - card.GetCardNumber()) >= 5) ||
-                        (cards.Count < (8 - r.Count + 2)))
+                        (cards.Count < (8 - picked.Count + 2)))
                     { // avoid losing
                         Debug.Log("Select card type = " + card.GetCardType() + ", number = " + card.GetCardNumber());
-                        r.Add(card);
+                        picked.Add(card);
                         cards.RemoveAt(i);
                         i = 0;
                     }
@@ -233,31 +232,31 @@ namespace Quariro.BambooBattle.Poker
                     i++;
                 }
 
-                if (r.Count >= 8 || i >= cards.Count)
+                if (picked.Count >= 8 || i >= cards.Count)
                 {
                     break;
                 }
             }
 
-            // i is the count, 1 to 13, for the next result slot, and only the head of r is tried.
+            // i is the count, 1 to 13, for the next result slot, and only the head of picked is tried.
             // Picks 3 then 9 land at indices 2 and 8, and a third pick waits for the next cycle.
             i = 1;
             while (true)
             {
                 CardController card;
 
-                if (r.Count > 0)
+                if (picked.Count > 0)
                 {
-                    card = r[0];
+                    card = picked[0];
                 }
                 else
                 {
                     card = null;
                 }
-                if (added < 2 && r.Count > 0 && card.GetCardNumber() == i)
+                if (added < 2 && picked.Count > 0 && card.GetCardNumber() == i)
                 {
-                    result.Add(r[0]);
-                    r.RemoveAt(0);
+                    result.Add(picked[0]);
+                    picked.RemoveAt(0);
                     added++;
                 }
                 else if (cards.Count > 0)
@@ -273,7 +272,7 @@ namespace Quariro.BambooBattle.Poker
                     added = 0;
                 }
 
-                if (r.Count <= 0 && cards.Count <= 0)
+                if (picked.Count <= 0 && cards.Count <= 0)
                 {
                     break;
                 }

@@ -292,9 +292,9 @@ namespace Quariro.BambooBattle.Poker
                             if (typeNumber == card.GetCardNumber() && card.GetCardType() != CardNumber.GHOST_TYPE)
                             {
                                 Debug.Log("Matche, type: " + card.GetCardType() + ", number: " + cardId);
-                                UserPlayerEvent echoEvent = new UserPlayerEvent(12);
-                                echoEvent["#"].AsInt = lastTurnCardId;
-                                localPlayer.SendEvent(echoEvent, NetworkEvent.QosType.Unreliable);
+                                UserPlayerEvent matchEvent = new UserPlayerEvent(UserPlayerEvent.EVENT_POKER_TARGET_SHOW);
+                                matchEvent["#"].AsInt = lastTurnCardId;
+                                localPlayer.SendEvent(matchEvent, NetworkEvent.QosType.Unreliable);
                                 lastMatched = true;
                             }
 
@@ -391,8 +391,8 @@ namespace Quariro.BambooBattle.Poker
                     remoteHand.SetState(HAND_FAKE);
                     break;
                 case UserPlayerEvent.EVENT_USE_ITEM: // Custom event
-                    int customEvent = node["#"].AsInt;
-                    switch (customEvent)
+                    int itemId = node["#"].AsInt;
+                    switch (itemId)
                     {
                         // An opponent's bug item starts its 5 s effect on this side.
                         case Item.TypePokerJoker.ID:
@@ -483,7 +483,7 @@ namespace Quariro.BambooBattle.Poker
             // One slap per card until DelayToSetText re-arms it, and none while paused.
             if (gameStates.GetState() == GameStates.STATE_STARTED && !localUserSelected && !LocalGameLifeInstance.isPaused)
             {
-                UserPlayerEvent start = new UserPlayerEvent(UserPlayerEvent.EVENT_USER_SELECT);
+                UserPlayerEvent selectEvent = new UserPlayerEvent(UserPlayerEvent.EVENT_USER_SELECT);
                 localHand.SetState(HAND_SELECT);
                 localUserSelected = true;
                 if (lastMatched)
@@ -503,8 +503,8 @@ namespace Quariro.BambooBattle.Poker
                     {
                         // Only a real match slap carries the card id and the reaction time since
                         // the card turned. Other slaps are sent without them.
-                        start["#"].AsInt = lastTurnCardId;
-                        start["time"].AsFloat = Time.realtimeSinceStartup - mPokerTurnTime;
+                        selectEvent["#"].AsInt = lastTurnCardId;
+                        selectEvent["time"].AsFloat = Time.realtimeSinceStartup - mPokerTurnTime;
                         kbomAudioPlayer.clip = SlapClip;
                     }
                 }
@@ -551,8 +551,8 @@ namespace Quariro.BambooBattle.Poker
                 kbomAudioPlayer.Play();
                 // Every slap goes both to the other player, for the hand animation, and to the
                 // master.
-                localPlayer.SendEvent(start, NetworkEvent.QosType.Unreliable);
-                localPlayer.SendEventToMaster(start);
+                localPlayer.SendEvent(selectEvent, NetworkEvent.QosType.Unreliable);
+                localPlayer.SendEventToMaster(selectEvent);
             }
         }
 
@@ -564,9 +564,9 @@ namespace Quariro.BambooBattle.Poker
             // Faking is only possible before slapping this card and once play has set localPlayer.
             if (!localUserSelected && localPlayer != null)
             {
-                UserPlayerEvent start = new UserPlayerEvent(UserPlayerEvent.EVENT_POKER_USER_FAKE);
+                UserPlayerEvent fakeEvent = new UserPlayerEvent(UserPlayerEvent.EVENT_POKER_USER_FAKE);
                 localHand.SetState(HAND_FAKE);
-                localPlayer.SendEvent(start, NetworkEvent.QosType.Unreliable);
+                localPlayer.SendEvent(fakeEvent, NetworkEvent.QosType.Unreliable);
             }
         }
 
@@ -586,8 +586,8 @@ namespace Quariro.BambooBattle.Poker
             int eventId = node["."].AsInt;
             if (eventId == UserPlayerEvent.EVENT_USE_ITEM)
             {
-                int customEvent = node["#"].AsInt;
-                switch (customEvent)
+                int itemId = node["#"].AsInt;
+                switch (itemId)
                 {
                     // The number-set item only starts from the local player's own event.
                     case Item.TypePokerMaxScore.ID:

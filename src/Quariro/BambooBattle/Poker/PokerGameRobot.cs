@@ -64,18 +64,18 @@ namespace Quariro.BambooBattle.Poker
 
 				switch (eventId) {
 				// Select card result
-				case 2:
+				case GameMasterEvent.EVENT_SELECT_SCORE_RESPONE:
 					JSONClass me = new JSONClass();
 					// Adds the score from select-card result event 2 and reports the new total as
 					// event 3.
 					mScore += node[")"].AsInt;
-					JSONShortKeys.SetEventId(me, 3);
+					JSONShortKeys.SetEventId(me, UserPlayerEvent.EVENT_UPDATE_SCORE);
 					me["turnIndex"].AsInt = mTurnIndex;
 					me["score"].AsInt = mScore;
 					mLocalPlayer.BroadcastRemoteEvent (me);
 					break;
 					// Echo
-				case int.MaxValue:
+				case GameMasterEvent.EVENT_ECHO:
 					mGameMaster.Notyfy(node, false);
 					break;
 				}
@@ -87,7 +87,7 @@ namespace Quariro.BambooBattle.Poker
 			int eventId = JSONShortKeys.GetEventId (node);
 
 			switch (eventId) {
-			case 3:
+			case UserPlayerEvent.EVENT_UPDATE_SCORE:
 				mScore = node["score"].AsInt;
 				break;
 			}
@@ -107,16 +107,16 @@ namespace Quariro.BambooBattle.Poker
 			int eventId = JSONShortKeys.GetEventId (node);
 
 			switch (eventId) {
-			case 3:
+			case UserPlayerEvent.EVENT_UPDATE_SCORE:
 				mLocalPlayerScore = node["score"].AsInt;
 				break;
-			case 12:
+			case UserPlayerEvent.EVENT_POKER_TARGET_SHOW:
 				if (mNetworkManager.isStandalone && !Config.isLocalGameMode && !Config.isOfflineBattle) {
 					JSONClass me;
 					float time = 3;
 
 					me = new JSONClass();
-					JSONShortKeys.SetEventId(me, 6);
+					JSONShortKeys.SetEventId(me, UserPlayerEvent.EVENT_USER_SELECT);
 					me ["#"].AsInt = JSONShortKeys.GetId (node);
 
 					// The time starts at 3 and only drops to 0 under the checks below, in the
@@ -168,12 +168,12 @@ namespace Quariro.BambooBattle.Poker
 					StartCoroutine(SendSelectEvent(me));
 				}
 				break;
-			case 14:
+			case UserPlayerEvent.EVENT_USE_ITEM:
 				{
-					int state = node["#"].AsInt;
+					int itemId = node["#"].AsInt;
 
-					switch (state) {
-					case 6:
+					switch (itemId) {
+					case Item.TypePokerJoker.ID:
 						mJokerStartTime = Time.fixedTime;
 						break;
 					}
@@ -202,7 +202,7 @@ namespace Quariro.BambooBattle.Poker
 				yield return new WaitForSeconds (3);
 
 				if (mStarted && mNetworkManager.isStandalone && Random.value >= 0.5f) {
-					mLocalPlayer.BroadcastRemoteEvent(new UserPlayerEvent(7));
+					mLocalPlayer.BroadcastRemoteEvent(new UserPlayerEvent(UserPlayerEvent.EVENT_POKER_USER_FAKE));
 
 				}
 			}

@@ -80,7 +80,7 @@ namespace Quariro.BambooBattle.Poker {
 
             CardState state = mSyncMap [id];
 
-            GameMasterEvent me = new GameMasterEvent (2);
+            GameMasterEvent me = new GameMasterEvent (GameMasterEvent.EVENT_SELECT_SCORE_RESPONE);
             me["#"].AsInt = id;
 
             Debug.Log ("Server time: " + state.serverTime + ", client time: " + state.clientTime);
@@ -120,7 +120,7 @@ namespace Quariro.BambooBattle.Poker {
 
         void SendEchoEvent(int id, float time) {
 
-            GameMasterEvent me = new GameMasterEvent (int.MaxValue);
+            GameMasterEvent me = new GameMasterEvent (GameMasterEvent.EVENT_ECHO);
             me ["#"].AsInt = id;
             me ["time"].AsFloat = time;
             me ["fromPoker"].AsBool = true;
@@ -180,7 +180,7 @@ namespace Quariro.BambooBattle.Poker {
             CardState state;
 
             // An echo is marked by int.MaxValue in the "." field.
-            bool isEcho = me["."].AsInt == int.MaxValue;
+            bool isEcho = me["."].AsInt == GameMasterEvent.EVENT_ECHO;
 
             if (!mSyncMap.ContainsKey (id)) {
                 state = new CardState ();
@@ -228,7 +228,7 @@ namespace Quariro.BambooBattle.Poker {
             // Event 6 is a pick. int.MaxValue is handled only when fromPoker is set, since other
             // echoes use the same id.
             switch (me["."].AsInt) {
-            case 6:
+            case UserPlayerEvent.EVENT_USER_SELECT:
 
                 if (me ["#"] != null) {
                     OnPlayerSelectCard (me, isServer);
@@ -236,7 +236,7 @@ namespace Quariro.BambooBattle.Poker {
                     Debug.Log ("No card id: " + me);
                 }
                 break;
-            case int.MaxValue:
+            case UserPlayerEvent.EVENT_ECHO:
 
                 if (me ["fromPoker"].AsBool) {
                     OnPlayerSelectCard (me, isServer);

@@ -87,9 +87,9 @@ namespace Quariro.BambooBattle.Push {
 			}
 		}
 
-		private void OnLocalLifeEvent(bool b) {
+		private void OnLocalLifeEvent(bool hasLivesLeft) {
 
-			if (!b) {
+			if (!hasLivesLeft) {
 				Instantiate (GameOver);
 			}
 		}
@@ -120,7 +120,7 @@ namespace Quariro.BambooBattle.Push {
 		/// State 1 fetches the local player and spawns the first frog through Reset(null).
 		/// </summary>
 		void OnGameStateChanged(int state) {
-			if (state == 1) {
+			if (state == GameStates.STATE_STARTED) {
 				playerScript = Utils.GetLocalGamePlayer ();
 				Reset(null);
 			}
@@ -145,7 +145,7 @@ namespace Quariro.BambooBattle.Push {
 			}
 
 			while (standbyFrogs.Count < 3) {
-				go = (GameObject)Instantiate (Bamboo);
+				go = Instantiate (Bamboo);
 				Vector3 pos = go.transform.position;
 				pos.x = x;
 				go.transform.position = pos;
@@ -188,8 +188,8 @@ namespace Quariro.BambooBattle.Push {
 
 			standbyFrogs.RemoveAt (0);
 
-			PushFrog bc = newBamboo.AddComponent<PushFrog> ();
-			bc.localGameLife = LocalGameLifeInstance;
+			PushFrog pushFrog = newBamboo.AddComponent<PushFrog> ();
+			pushFrog.localGameLife = LocalGameLifeInstance;
 			// The frog becomes a solid collider only after it leaves the row.
 			newBamboo.GetComponent<CapsuleCollider>().isTrigger = false;
 		}
@@ -228,15 +228,15 @@ namespace Quariro.BambooBattle.Push {
 
 						// Get score
 						FlagScore flagScript = hit.GetComponent<FlagScore> ();
-						int scta = flagScript.score;
+						int score = flagScript.score;
 
 						// While item 5 is active, the flag score is tripled. Example: 4 becomes
 						// 12.
-						if (mItemState == 5) {
+						if (mItemState == Item.TypePushMaxScore.ID) {
 							GameObject star;
 
-							star = (GameObject)Instantiate (Star);
-							scta *= 3;
+							star = Instantiate (Star);
+							score *= 3;
 
 							star.transform.position = new Vector3 (star.transform.position.x, star.transform.position.y, 
 								hit.transform.position.z);
@@ -245,9 +245,9 @@ namespace Quariro.BambooBattle.Push {
 						flagScript.PlayAudio ();
 
 						// Raise score
-						playerScript.AddScore (scta);
+						playerScript.AddScore (score);
 
-						Debug.Log ("Got score: " + scta);
+						Debug.Log ("Got score: " + score);
 					} else {
 
 						// Only local mode penalises a miss, by taking a life and showing the
@@ -287,13 +287,13 @@ namespace Quariro.BambooBattle.Push {
 			int eventId = node["."].AsInt;
 
 			switch(eventId) {
-			case 14:
+			case UserPlayerEvent.EVENT_USE_ITEM:
 
 				int itemId = node ["#"].AsInt;
 
 				switch (itemId) {
-				case 5:
-					mItemState = 5;
+				case Item.TypePushMaxScore.ID:
+					mItemState = Item.TypePushMaxScore.ID;
 					StartCoroutine (ResetItemState ());
 					break;
 				}
@@ -306,13 +306,13 @@ namespace Quariro.BambooBattle.Push {
 			int eventId = node["."].AsInt;
 
 			switch(eventId) {
-			case 14:
+			case UserPlayerEvent.EVENT_USE_ITEM:
 
 				int itemId = node ["#"].AsInt;
 
 				switch (itemId) {
 				// Remote item 4 turns the wall on; this class never turns it off.
-				case 4:
+				case Item.TypePushWall.ID:
 					Wall.SetActive (true);
 					break;
 				}

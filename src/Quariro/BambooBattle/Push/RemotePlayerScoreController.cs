@@ -52,8 +52,7 @@ namespace Quariro.BambooBattle.Push
         {
             // The factor is this frame's share of one event interval, so the marker eases toward
             // each new target over about that long.
-            var pos = Vector2.Lerp(mTransform.anchoredPosition, mTargetPos, Time.deltaTime / Config.REAL_TIME_EVENT_INTERVAL);
-            mTransform.anchoredPosition = pos;
+            mTransform.anchoredPosition = Vector2.Lerp(mTransform.anchoredPosition, mTargetPos, Time.deltaTime / Config.REAL_TIME_EVENT_INTERVAL);
         }
         
         void Reset()

@@ -8,7 +8,7 @@ namespace Quariro.BambooBattle.Tower
     public class CeilMove : MonoBehaviour
     {
         Vector3 lastBambooPosition = Vector3.zero;
-        float cameraY;
+        float ceilY;
         float moveVelocity;
 
         public float MIN_Y = 1.5f;
@@ -19,7 +19,7 @@ namespace Quariro.BambooBattle.Tower
         void Start()
         {
             var pos = transform.position;
-            pos.y = cameraY = MIN_Y;
+            pos.y = ceilY = MIN_Y;
             transform.position = pos;
         }
 
@@ -31,13 +31,13 @@ namespace Quariro.BambooBattle.Tower
             // For example, bamboo at 1.0 and ceiling at 1.5 move the ceiling to 3.0.
             if (Mathf.Abs(transform.position.y - lastBambooPosition.y) < MAX_DISTANCE)
             {
-                cameraY = lastBambooPosition.y + MAX_DISTANCE;
-                Debug.Log("Move ceil to " + cameraY + ", top bamboo y is " + lastBambooPosition.y);
+                ceilY = lastBambooPosition.y + MAX_DISTANCE;
+                Debug.Log("Move ceil to " + ceilY + ", top bamboo y is " + lastBambooPosition.y);
             }
 
-            if (cameraY < MIN_Y)
+            if (ceilY < MIN_Y)
             {
-                cameraY = MIN_Y;
+                ceilY = MIN_Y;
             }
 
             // Calling Update directly applies the new height now instead of next frame.
@@ -48,7 +48,7 @@ namespace Quariro.BambooBattle.Tower
         void Update()
         {
             var pos = transform.position;
-            pos.y = cameraY;
+            pos.y = ceilY;
             transform.position = pos;
         }
 
@@ -63,7 +63,7 @@ namespace Quariro.BambooBattle.Tower
         /// </summary>
         public void Reset()
         {
-            cameraY = MIN_Y;
+            ceilY = MIN_Y;
             deadBambooTransform = null;
         }
     }

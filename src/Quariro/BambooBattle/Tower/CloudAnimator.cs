@@ -35,7 +35,7 @@ namespace Quariro.BambooBattle.Tower {
 		// Update is called once per frame
 		void Update () {
 			bool shouldDestory = false;
-			Vector3 vector3 = transform.position;
+			Vector3 position = transform.position;
 			
 			// Any direction of 1 or more counts as rightward and anything else as leftward.
 			if (mMoveDirection >= 1.0f) {
@@ -52,8 +52,8 @@ namespace Quariro.BambooBattle.Tower {
 				}
 			}
 			if (! shouldDestory) {
-				vector3.x += mMoveSpeed * Time.deltaTime * mMoveDirection;
-				transform.position = vector3;
+				position.x += mMoveSpeed * Time.deltaTime * mMoveDirection;
+				transform.position = position;
 			}
 		}
 

@@ -37,7 +37,7 @@ namespace Quariro.BambooBattle.Tower {
 			position.y = (topBoundary - lowBoundary) * Random.value + lowBoundary + Camera.main.transform.position.y;
 			position.z = defaultZ;
 
-			GameObject cloud = Instantiate(Cloud, position, Quaternion.identity) as GameObject;
+			GameObject cloud = Instantiate(Cloud, position, Quaternion.identity);
 			CloudAnimator cloudAnimator = cloud.GetComponent<CloudAnimator>();
 
 			if (position.x >= 0) {

@@ -91,8 +91,8 @@ namespace Quariro.BambooBattle.Tower {
 		/// <summary>
 		/// True frees the active slot so FixedUpdate spawns the next frog. False shows game over.
 		/// </summary>
-		private void OnLifeEvent(bool b) {
-			if (b) {
+		private void OnLifeEvent(bool hasLivesLeft) {
+			if (hasLivesLeft) {
 				numActivedBamboos--;
 			} else {
 				Instantiate(GameOver);
@@ -110,7 +110,7 @@ namespace Quariro.BambooBattle.Tower {
 			position.x = 0.19f;
 			position.y = 0.736111f;
 			position.z = 0.0f;
-			GameObject baseFrog = Instantiate(bambooObject, position, Quaternion.identity) as GameObject;
+			GameObject baseFrog = Instantiate(bambooObject, position, Quaternion.identity);
 			Debug.Log("Drop first bamboo: " + baseFrog);
 			
 			OnBambooCreated(baseFrog);
@@ -120,11 +120,11 @@ namespace Quariro.BambooBattle.Tower {
 		void OnGameStateChanged(int state) {
 			// State 1 is the state in which frogs spawn and score. For an offline non-host battle,
 			// the robot's score for this turn is pushed to the rival display.
-			if (state == 1) {
+			if (state == GameStates.STATE_STARTED) {
 				localPlayer = Utils.GetLocalGamePlayer();
 
 				if (Config.isOfflineBattle && !Utils.isOfflineHostBattle) {
-					UserPlayerEvent node = new UserPlayerEvent(3);
+					UserPlayerEvent node = new UserPlayerEvent(UserPlayerEvent.EVENT_UPDATE_SCORE);
 					
 					node["score"].AsInt = Utils.GetRobotPlayer().GetScore(Utils.GetGameUser().turnIndex);
 					RemotePlayerScoreControllerInstance.OnRemotePlayerEvent(node);
@@ -174,7 +174,7 @@ namespace Quariro.BambooBattle.Tower {
 			numDeadBamboos++;
 			// A point is awarded only when the settled count beats the best so far. highestScore
 			// survives restarts, so a rebuilt stack scores only past the old height.
-			if (gameStates.GetState() == 1 && numDeadBamboos > highestScore) {
+			if (gameStates.GetState() == GameStates.STATE_STARTED && numDeadBamboos > highestScore) {
 				highestScore = numDeadBamboos;
 				localPlayer.AddScore(1);
 			}
@@ -188,15 +188,14 @@ namespace Quariro.BambooBattle.Tower {
 
 		void FixedUpdate() {
 			// At most one frog spawns, because OnBambooCreated raises the active count at once.
-			if (numActivedBamboos <= 0 && gameStates.GetState() == 1) {
+			if (numActivedBamboos <= 0 && gameStates.GetState() == GameStates.STATE_STARTED) {
 				Vector3 position;
 				
 				position.x = 0.0f;
 				position.y = 0.0f;
 				position.z = 0.0f;
 
-				GameObject Bamboo = Instantiate(bambooObject, position, Quaternion.identity) as GameObject;
-				OnBambooCreated(Bamboo);
+				OnBambooCreated(Instantiate(bambooObject, position, Quaternion.identity));
 			}
 		}
 
@@ -241,12 +240,12 @@ namespace Quariro.BambooBattle.Tower {
 			// locally grants an extra chance.
 			eventId = node["."].AsInt;
 			switch (eventId) {
-			case 14:
+			case UserPlayerEvent.EVENT_USE_ITEM:
 				int itemId;
 
 				itemId = node["#"].AsInt;
 				switch (itemId) {
-				case 2:
+				case Item.TypeTowerMoreOneTry.ID:
 					mHasMoreOneTry = true;
 					StartCoroutine(ResetMoreOneTry());
 					return;
@@ -260,14 +259,14 @@ namespace Quariro.BambooBattle.Tower {
 
 			eventId = node["."].AsInt;
 			switch (eventId) {
-			case 14:
+			case UserPlayerEvent.EVENT_USE_ITEM:
 				int itemId;
 
 				itemId = node["#"].AsInt;
 				switch (itemId) {
 				// Item 1 bought by the opponent makes the local player's frogs sway three times as
 				// fast.
-				case 1:
+				case Item.TypeTowerMoveFast.ID:
 					mHasFastMove = true;
 					StartCoroutine(ResetMoveFast());
 					return;
@@ -290,7 +289,7 @@ namespace Quariro.BambooBattle.Tower {
 
 		public void OnGameOver() {
 			// Game over requests outside state 1 are ignored.
-			if (gameStates.GetState() == 1)
+			if (gameStates.GetState() == GameStates.STATE_STARTED)
 				StartCoroutine(GameOverImpl());
 		}
 	}

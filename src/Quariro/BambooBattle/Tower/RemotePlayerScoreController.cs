@@ -78,7 +78,7 @@ namespace Quariro.BambooBattle.Tower {
 
 			eventId = node["."].AsInt;
 			switch (eventId) {
-			case 3:
+			case UserPlayerEvent.EVENT_UPDATE_SCORE:
 				mScore = node["score"].AsInt;
 				if (mScore > 0) {
 					// Frogs are added up to the score and never removed if it drops.

@@ -45,7 +45,7 @@ namespace Quariro.BambooBattle.Tower {
 			
 			eventId = JSONShortKeys.GetEventId(node);
 			switch (eventId) {
-			case 3:
+			case UserPlayerEvent.EVENT_UPDATE_SCORE:
 				mScore = node["score"].AsInt;
 				break;
 			}
@@ -53,15 +53,15 @@ namespace Quariro.BambooBattle.Tower {
 
 		public override void OnLocalPlayerEventEx(JSONClass node) {
 			switch (JSONShortKeys.GetEventId(node)) {
-			case 3:
+			case UserPlayerEvent.EVENT_UPDATE_SCORE:
 				mLocalPlayerScore = node["score"].AsInt;
 				break;
-			case 14:
+			case UserPlayerEvent.EVENT_USE_ITEM:
 				int itemId;
 				
 				itemId = node["#"].AsInt;
 				switch (itemId) {
-				case 1:
+				case Item.TypeTowerMoveFast.ID:
 					// Buying the speed item makes the robot give up its win.
 					mWin = false;
 					mUseMoveFastItem = true;
@@ -132,7 +132,7 @@ namespace Quariro.BambooBattle.Tower {
 					}
 					// Only changes are broadcast.
 					if (score != mScore) {
-						JSONShortKeys.SetEventId(node, 3);
+						JSONShortKeys.SetEventId(node, UserPlayerEvent.EVENT_UPDATE_SCORE);
 						node["turnIndex"].AsInt = mTurnIndex;
 						node["score"].AsInt = score;
 						localPlayer.BroadcastRemoteEvent(node);
