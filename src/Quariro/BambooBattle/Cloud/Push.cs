@@ -427,7 +427,7 @@ namespace Quariro.BambooBattle.Cloud {
 									mActionQueue.InvokeLater(delegate() {
 										GA.exception(t.Exception);
 										if(mInviterDialog != null) {
-											mInviterDialog.ShwoMessageAndDestroy("Error: "+t.Exception);
+											mInviterDialog.ShowMessageAndDestroy("Error: "+t.Exception);
 											mInviterDialog = null;
 											matchRoom.DeleteAsync();
 										}
@@ -449,7 +449,7 @@ namespace Quariro.BambooBattle.Cloud {
 					}
 				} catch (Exception e) {
 					if(mInviterDialog) {
-						mInviterDialog.ShwoMessageAndDestroy("Error: "+e);
+						mInviterDialog.ShowMessageAndDestroy("Error: "+e);
 						mInviterDialog = null;
 					}
 					Debug.LogWarning("Fail to invite user: "+e);
@@ -715,7 +715,7 @@ namespace Quariro.BambooBattle.Cloud {
 								mWaitReplyMap.Remove (dic ["invitee"].ToString());
 
 								if (mInviterDialog != null) {
-									mInviterDialog.ShwoMessageAndDestroy (mMessageBundle.Get ("invite_accept", dic ["name"].ToString ()));
+									mInviterDialog.ShowMessageAndDestroy (mMessageBundle.Get ("invite_accept", dic ["name"].ToString ()));
 									mInviterDialog = null;
 								}
 
@@ -730,7 +730,7 @@ namespace Quariro.BambooBattle.Cloud {
 							GA.reportTiming ("Invitation", QuariroUtils.ToMilliSeconds(Time.fixedTime - mStartInvitationTime), "Reject", "Accept");
 
 							if(mInviterDialog != null) {
-								mInviterDialog.ShwoMessageAndDestroy (mMessageBundle.Get ("invite_reject", dic ["name"].ToString ()));
+								mInviterDialog.ShowMessageAndDestroy (mMessageBundle.Get ("invite_reject", dic ["name"].ToString ()));
 								mInviterDialog = null;
 							}
 							Debug.LogWarning ("Reject invitation: " + dic ["clientUserId"]);

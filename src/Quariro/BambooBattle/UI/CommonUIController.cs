@@ -18,7 +18,7 @@ namespace Quariro.BambooBattle.UI {
 
             switch (evt)
             {
-                case 14:
+                case Network.UserPlayerEvent.EVENT_USE_ITEM:
                     var itemType = node["#"].AsInt;
 
                     if (ItemObject.TypeMap.ContainsKey(itemType))
@@ -59,7 +59,7 @@ namespace Quariro.BambooBattle.UI {
 
             switch (evt)
             {
-                case 14:
+                case Network.UserPlayerEvent.EVENT_USE_ITEM:
                     var itemType = node["#"].AsInt;
 
                     if (ItemObject.TypeMap.ContainsKey(itemType))

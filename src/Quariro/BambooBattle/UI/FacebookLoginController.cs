@@ -215,8 +215,8 @@ namespace Quariro.BambooBattle.UI
 						null,
 						null,
 						null,
-						delegate(IAppRequestResult IAppRequestResult) {
-							if (!IAppRequestResult.Cancelled && string.IsNullOrEmpty (IAppRequestResult.Error)) {
+						delegate(IAppRequestResult result) {
+							if (!result.Cancelled && string.IsNullOrEmpty (result.Error)) {
 								QuariroUtils.ShowToast (mMessageBundle.Get ("frinvitation"));
 							}
 						}

@@ -72,21 +72,21 @@ namespace Quariro.BambooBattle.UI
 			if (!mIsTriggered && mItemType != null && mGameStates.IsGameStarted()) {
 				UserPlayer gamePlayer = Utils.GetLocalGamePlayer();
 				float passTime = 0f;
-				TimeController timeController = (TimeController)FindObjectOfType(typeof(TimeController));
+				TimeController timeController = FindObjectOfType<TimeController>();
 				if (timeController != null) {
 					passTime = timeController.passTime;
 				}
 				mIsTriggered = true;
 				if (gamePlayer != null) {
 					// The item id is sent to the opponent reliably before being used up locally.
-					UserPlayerEvent e = new UserPlayerEvent(14);
+					UserPlayerEvent e = new UserPlayerEvent(UserPlayerEvent.EVENT_USE_ITEM);
 					e["#"].AsInt = mItemType.id;
 					gamePlayer.SendEvent(e, Quariro.BambooBattle.Network.NetworkEvent.QosType.Reliable);
 				}
 				mGameUser.UseItem(mItemType);
 
 				AnimatorController.PlayInFixedTime("Use");
-				((GameObject)Instantiate(TemporalAudioEffectPlayer)).GetComponent<TemporalAudioEffectPlayer>().Play(ButtonClip);
+				Instantiate(TemporalAudioEffectPlayer).GetComponent<TemporalAudioEffectPlayer>().Play(ButtonClip);
 				// Reports the item id and the seconds played, rounded, or 0 when there is no
 				// TimeController.
 				Quariro.BambooBattle.Cloud.GA.report("Item", "Use", mItemType.id.ToString(), Mathf.RoundToInt(passTime));

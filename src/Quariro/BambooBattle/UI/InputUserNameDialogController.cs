@@ -50,10 +50,10 @@ namespace Quariro.BambooBattle.UI
 				// so no earlier choice carries over.
 				if (Config.isGenderPromotionEnabled) {
 					switch (Config.gender) {
-					case 1 :
+					case Config.GENDER_MALE :
 						MaleToggle.GetComponent<Toggle> ().isOn=true;
 						break;
-					case 2 :
+					case Config.GENDER_FEMALE :
 						FemaleToggle.GetComponent<Toggle> ().isOn=true;
 						break;
 					}	
@@ -95,8 +95,8 @@ namespace Quariro.BambooBattle.UI
 						if(gameUser != null){
 							// The user is fetched before saving, so the save happens only once the
 							// fetch callback runs. Its exception argument is not checked.
-							gameUser.Fetch(delegate(Exception Exception, Cloud.GameUser gameUser2) {
-								gameUser2.Save();
+							gameUser.Fetch(delegate(Exception error, Cloud.GameUser fetchedUser) {
+								fetchedUser.Save();
 							});
 						}
 
@@ -108,7 +108,7 @@ namespace Quariro.BambooBattle.UI
 						QuariroUtils.FindDescendant(gameObject, "Title").GetComponent<Text>().text = mMessageBundle.Get("no_name_warning");	
 
 
-						((GameObject)Instantiate(WarningAudioPlayer)).GetComponent<Quariro.Unity.Audio.TemporalAudioEffectPlayer>().Play(WaningClip);
+						Instantiate(WarningAudioPlayer).GetComponent<Quariro.Unity.Audio.TemporalAudioEffectPlayer>().Play(WaningClip);
 					}
 				}
 			}
@@ -119,7 +119,7 @@ namespace Quariro.BambooBattle.UI
 		/// dialog. Cancel takes the same path.
 		/// </summary>
 		private void Close(){
-			((GameObject)Instantiate(WarningAudioPlayer)).GetComponent<Quariro.Unity.Audio.TemporalAudioEffectPlayer>().Play(ConfirmClip);
+			Instantiate(WarningAudioPlayer).GetComponent<Quariro.Unity.Audio.TemporalAudioEffectPlayer>().Play(ConfirmClip);
 
 			gameObject.SetActive (false);
 			if (String.Compare ("Settings", QuariroUtils.activeSceneName) != 0) {

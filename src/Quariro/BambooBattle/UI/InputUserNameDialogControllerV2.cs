@@ -84,21 +84,19 @@ namespace Quariro.BambooBattle.UI
 
                         if (gameUser != null)
                         {
-                            gameUser.Fetch(delegate(Exception Exception, Cloud.GameUser gameUser2)
+                            gameUser.Fetch(delegate(Exception error, Cloud.GameUser fetchedUser)
                             {
-                                gameUser2.Save();
+                                fetchedUser.Save();
                             });
                         }
                         BambooBattle.Cloud.GA.report("Home", "Device", "Login");
                     }
                     else
                     {
-                        // WarningText is already a Text, so GetComponent returns the same
-                        // component.
-                        WarningText.GetComponent<Text>().text = mMessageBundle.Get("no_name_warning");
+                        WarningText.text = mMessageBundle.Get("no_name_warning");
 
 
-                        ((GameObject)Instantiate(WarningAudioPlayer)).GetComponent<Quariro.Unity.Audio.TemporalAudioEffectPlayer>().Play(WarningClip);
+                        Instantiate(WarningAudioPlayer).GetComponent<Quariro.Unity.Audio.TemporalAudioEffectPlayer>().Play(WarningClip);
                     }
                 }
             }
@@ -106,7 +104,7 @@ namespace Quariro.BambooBattle.UI
 
         private void Close()
         {
-            ((GameObject)Instantiate(WarningAudioPlayer)).GetComponent<Quariro.Unity.Audio.TemporalAudioEffectPlayer>().Play(ConfirmClip);
+            Instantiate(WarningAudioPlayer).GetComponent<Quariro.Unity.Audio.TemporalAudioEffectPlayer>().Play(ConfirmClip);
 
             gameObject.SetActive(false);
             // The avatar dialog is skipped for Facebook users, who already have a profile, and in
@@ -144,7 +142,7 @@ namespace Quariro.BambooBattle.UI
 
         public void LoginFacebook()
         {
-            ((GameObject)Instantiate(WarningAudioPlayer)).GetComponent<Quariro.Unity.Audio.TemporalAudioEffectPlayer>().Play(ConfirmClip);
+            Instantiate(WarningAudioPlayer).GetComponent<Quariro.Unity.Audio.TemporalAudioEffectPlayer>().Play(ConfirmClip);
             // Confirm is blocked while login runs, so the name path cannot race it.
             ConfirmButton.interactable = false;
             mFacebookLoginCOntroller.Active();

@@ -38,20 +38,20 @@ namespace Quariro.BambooBattle.UI {
 			
 			if(!Config.isLocalGameMode && !Utils.isOfflineHostBattle){
 				
-				int mUserScoreValue = int.Parse(this.mUserScore.text);
-				int mOppScoreValue = int.Parse(this.mOppScore != null? this.mOppScore.text: this.mUserScore.text);
+				int userScore = int.Parse(this.mUserScore.text);
+				int oppScore = int.Parse(this.mOppScore != null? this.mOppScore.text: this.mUserScore.text);
 
 				Color effectColor = this.mOutline.effectColor;
 				float previousAlpha = effectColor.a;
 
 				Color newColor;
-				if(mUserScoreValue > mOppScoreValue){
+				if(userScore > oppScore){
 
 					newColor = Color.green;
 					this.mUserScore.color = newColor;
 					effectColor = newColor;
 
-				} else if(mUserScoreValue < mOppScoreValue) {
+				} else if(userScore < oppScore) {
 
 					newColor = Color.red;
 					this.mUserScore.color = newColor;

@@ -23,8 +23,7 @@ namespace Quariro.BambooBattle.UI {
 			if(mAction != null)
 				mAction();
 
-			GameObject holder = (GameObject)GameObject.Instantiate(TemporaryAudioPlayer)
-				;
+			GameObject holder = GameObject.Instantiate(TemporaryAudioPlayer);
 			TemporalAudioEffectPlayer tempPlayer = holder.GetComponent<TemporalAudioEffectPlayer>();
 
 			tempPlayer.Play(ClickClip);

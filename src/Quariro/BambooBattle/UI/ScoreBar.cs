@@ -17,11 +17,11 @@ namespace Quariro.BambooBattle.UI
 		/// <summary>
 		/// Adds to the score, refreshes the display and saves the user without a callback.
 		/// </summary>
-		void AddScore (int coin)
+		void AddScore (int score)
 		{
-			mGameUser.score += coin;
+			mGameUser.score += score;
 			UpdateNumber ();
-			Debug.Log("Add coins: " + coin);
+			Debug.Log("Add coins: " + score);
 			mGameUser.Save (null);
 		}
 	}

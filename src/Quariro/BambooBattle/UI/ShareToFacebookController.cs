@@ -35,15 +35,15 @@ namespace Quariro.BambooBattle.UI
                 if (gameUser.lastShareToFBTime.Date != DateTime.Now.Date)
                 {
                     ShareFBWithCoins.SetActive(true);
-                    var shareTwitterController = ShareFBWithCoins.GetComponent<Quariro.BambooBattle.UI.EarnCoins.ShareToFacebook>();
-                    shareTwitterController.SetParameters(Coins, Url, Title, Description, PhotoUrl);
+                    var shareToFacebook = ShareFBWithCoins.GetComponent<Quariro.BambooBattle.UI.EarnCoins.ShareToFacebook>();
+                    shareToFacebook.SetParameters(Coins, Url, Title, Description, PhotoUrl);
                 }
                 else
                 {
                     ShareFBWithoutCoins.SetActive(true);
-                    var shareTwitterController = ShareFBWithoutCoins.GetComponent<Quariro.BambooBattle.UI.EarnCoins.ShareToFacebook>();
+                    var shareToFacebook = ShareFBWithoutCoins.GetComponent<Quariro.BambooBattle.UI.EarnCoins.ShareToFacebook>();
                     // The no-reward button gets 0 coins.
-                    shareTwitterController.SetParameters(0, Url, Title, Description, PhotoUrl);
+                    shareToFacebook.SetParameters(0, Url, Title, Description, PhotoUrl);
                 }
             }
             else

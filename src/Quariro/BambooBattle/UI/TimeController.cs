@@ -37,7 +37,7 @@ namespace Quariro.BambooBattle.UI
 		private Color twinkleColorTo = FROM_COLOR;
 		private Color twinkleColor = FROM_COLOR;
 		
-		private float mPassTime;
+		private float mRemainingTime;
 
 		private void Start()
 		{
@@ -69,8 +69,8 @@ namespace Quariro.BambooBattle.UI
 		}
 		
 		/// <summary>
-		/// passTime is the elapsed time; from mPassTime onward the value held is the remaining
-		/// time.
+		/// passTime is the elapsed time; from the assignment to mRemainingTime onward the value held
+		/// is the remaining time.
 		/// </summary>
 		private void UpdateImpl (float passTime)
 		{	
@@ -107,13 +107,13 @@ namespace Quariro.BambooBattle.UI
 				twinkleColor = timeColor = Color.Lerp (FROM_COLOR, TO_COLOR, (passTime - midPoint) / midPoint);
 			}
 
-			mPassTime = passTime = duration - passTime;
+			mRemainingTime = passTime = duration - passTime;
 
 			/* if item not used and remaining 10 sec then send a Item 
 			 * if remote is a robot or fake player and target is win
 			 * randomly send a item
 			 */
-			if (!mItemUsed && mPassTime < 10 && !Config.isOfflineBattle && !Config.isLocalGameMode) {
+			if (!mItemUsed && mRemainingTime < 10 && !Config.isOfflineBattle && !Config.isLocalGameMode) {
 
 				RobotPlayer remotePlayer = Utils.GetRobotPlayer ();
 				UserPlayer localPlayer = Utils.GetLocalGamePlayer ();
@@ -181,11 +181,11 @@ namespace Quariro.BambooBattle.UI
 		}
 
 		/// <summary>
-		/// Returns the elapsed time, built back from the remaining time kept in mPassTime.
+		/// Returns the elapsed time, built back from the remaining time.
 		/// </summary>
 		public float passTime {
 			get {
-				return duration - mPassTime;
+				return duration - mRemainingTime;
 			}
 		}
 	}

@@ -22,19 +22,19 @@ namespace Quariro.Unity.Ads
             IAdsProvider[] providers = GetComponents<IAdsProvider>();
               foreach (var provider in providers)
             {
-                List<IAdsProvider> mlist;
+                List<IAdsProvider> typeProviders;
                 // Insertion order is kept, so the first provider of each type becomes its default.
                 if (!mProvidersDict.ContainsKey(provider.type))
                 {   
-                    mlist = new List<IAdsProvider>();
-                    mProvidersDict.Add(provider.type, mlist);
+                    typeProviders = new List<IAdsProvider>();
+                    mProvidersDict.Add(provider.type, typeProviders);
                     
                 }
                 else
                 {
-                    mlist = mProvidersDict[provider.type];
+                    typeProviders = mProvidersDict[provider.type];
                 }
-                mlist.Add(provider);
+                typeProviders.Add(provider);
             }
 
 
@@ -133,11 +133,11 @@ namespace Quariro.Unity.Ads
         public IAdsProvider RetireAndGetNextProvider(IAdsProvider provider)
         {
             IAdsProvider nextProvider = null;
-            List<IAdsProvider> mlist = mProvidersDict[provider.type];
-            mlist.Remove(provider);
-            if (mlist.Count > 0)
+            List<IAdsProvider> typeProviders = mProvidersDict[provider.type];
+            typeProviders.Remove(provider);
+            if (typeProviders.Count > 0)
             {
-                nextProvider = mlist[0];
+                nextProvider = typeProviders[0];
             }
 
             Debug.Log("Retire " + provider.provider);

@@ -27,18 +27,18 @@ namespace Quariro.Unity.UI {
 		IEnumerator FadeOut()
 		{
 			yield return new WaitForSeconds (KeepTime);
-			float acc1 = 0.0f;
-			float acc2 = 0.0f;
-			Color c1 = TextComponent.color;
-			Color c2 = Background.color;
+			float textAlphaVelocity = 0.0f;
+			float backgroundAlphaVelocity = 0.0f;
+			Color textColor = TextComponent.color;
+			Color backgroundColor = Background.color;
 
 			// Only the text alpha ends the loop; once it drops below 0.05 the toast is destroyed,
 			// whatever alpha the background still has.
-			while(c1.a >= 0.05f) { // epsilon difference
-				c1.a = Mathf.SmoothDamp (c1.a, 0.0f, ref acc1, FadeOutTime);
-				c2.a = Mathf.SmoothDamp (c2.a, 0.0f, ref acc2, FadeOutTime);
-				TextComponent.color = c1;
-				Background.color = c2;
+			while(textColor.a >= 0.05f) { // epsilon difference
+				textColor.a = Mathf.SmoothDamp (textColor.a, 0.0f, ref textAlphaVelocity, FadeOutTime);
+				backgroundColor.a = Mathf.SmoothDamp (backgroundColor.a, 0.0f, ref backgroundAlphaVelocity, FadeOutTime);
+				TextComponent.color = textColor;
+				Background.color = backgroundColor;
 				yield return 0;
 			}
 

@@ -80,7 +80,7 @@ namespace Quariro.BambooBattle.UI.BattleResult {
         override protected void ReadyStart()
         {
             int i;
-            var field = BorderTitle.GetComponent<Text>();
+            var borderTitle = BorderTitle.GetComponent<Text>();
 
             var robotPlayer = Utils.GetRobotPlayer();
             var remoteUser = mGameUser.oppUserObject;
@@ -131,20 +131,20 @@ namespace Quariro.BambooBattle.UI.BattleResult {
             {
                 sharePhoto = "wincupbg.png";
                 messageKeyPrefix += "_win";
-                field.text = mMessageBundle.Get("winner_show");
+                borderTitle.text = mMessageBundle.Get("winner_show");
             }
             else if (mRemoteScore > mLocalScore)
             {
                 sharePhoto = "lose_cup.png";
                 messageKeyPrefix += "_lose";
-                field.text = mMessageBundle.Get("loser_show");
+                borderTitle.text = mMessageBundle.Get("loser_show");
                 LoserItemDialog.ShowDialog();
             }
             else
             {
                 sharePhoto = "even.png";
                 messageKeyPrefix = "Conclusion_tie";
-                field.text = mMessageBundle.Get("tie_show");
+                borderTitle.text = mMessageBundle.Get("tie_show");
             }
 
             share2FBCtl.Url = ShareUrl;

@@ -26,7 +26,7 @@ namespace Quariro.BambooBattle.UI.Bet {
 
             mAccept.SetActive(false);
 
-            if (mGameUser.state == 5)
+            if (mGameUser.state == GameUser.STATE_INVITING)
             {
                 var remoteCoins = mGameUser.oppUserObject.Get<int>("coin");
                 mEnabled = mGameUser.coins >= mCost && remoteCoins >= mCost;

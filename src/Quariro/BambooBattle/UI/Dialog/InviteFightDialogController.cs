@@ -36,7 +36,7 @@ namespace Quariro.BambooBattle.UI.Dialog
             Name.text = GameUser.GetDisplayName(user);
 
 
-            ScoreText.text = user.Get<int>("score").ToString(); ;
+            ScoreText.text = user.Get<int>("score").ToString();
             CoinsText.text = user.Get<int>("coin").ToString();
 
             var queue = Utils.GetActionQueue();
@@ -121,7 +121,7 @@ namespace Quariro.BambooBattle.UI.Dialog
         public void Close()
         {
             GA.report("Invitation", "Dialog", "Close");
-            Utils.GetGameUser().state = 1;
+            Utils.GetGameUser().state = GameUser.STATE_MENU;
             DelayDestroy();
         }
     }

@@ -23,16 +23,16 @@ namespace Quariro.BambooBattle.UI.Dialog {
             Coins.text = info.Get<int>("coins").ToString();
             Description.text = Utils.GetMessageBundle().Get("offline_match_dialog_description", GameUser.GetDisplayName(info.Get<ParseUser>("hostUser")));
 
-            var iter1 = info.Get<IEnumerable<System.Object>>("games").GetEnumerator();
-            var iter2 = info.Get<IEnumerable<System.Object>>("hostScores").GetEnumerator();
+            var gameNames = info.Get<IEnumerable<System.Object>>("games").GetEnumerator();
+            var hostScores = info.Get<IEnumerable<System.Object>>("hostScores").GetEnumerator();
             var index = 0;
             var messageBundle = Utils.GetMessageBundle();
-            while (iter1.MoveNext())
+            while (gameNames.MoveNext())
             {
-                iter2.MoveNext();
-                games[index].GetComponentInChildren<Image>().sprite = Resources.Load<Sprite>("Games/" + iter1.Current.ToString());
-                games[index].FindDescendant("GameName").GetComponent<Text>().text = messageBundle.Get(iter1.Current.ToString().ToLower() + "_game");
-                games[index].FindDescendant("Score").GetComponent<Text>().text = iter2.Current.ToString();
+                hostScores.MoveNext();
+                games[index].GetComponentInChildren<Image>().sprite = Resources.Load<Sprite>("Games/" + gameNames.Current.ToString());
+                games[index].FindDescendant("GameName").GetComponent<Text>().text = messageBundle.Get(gameNames.Current.ToString().ToLower() + "_game");
+                games[index].FindDescendant("Score").GetComponent<Text>().text = hostScores.Current.ToString();
                 index++;
             }
         }

@@ -73,11 +73,11 @@ namespace Quariro.BambooBattle.UI.Dialog
 
 
 
-			GameObject ob;
+			GameObject resultBanner;
 			int winGames = 0;
 			int loseGames = 0;
 
-			MessageBundle helper = QuariroUtils.GetMessageBundle ();
+			MessageBundle messageBundle = QuariroUtils.GetMessageBundle ();
 
 			IEnumerable<object> gameIds= info.Get<IEnumerable<object>> ("games");
 			IEnumerator<object> hostScores = info.Get<IEnumerable<object>> ("hostScores").GetEnumerator ();
@@ -129,7 +129,7 @@ namespace Quariro.BambooBattle.UI.Dialog
 						image.sprite = Resources.Load<Sprite> ("SubTotal/even_icon");
 					}
 
-					QuariroUtils.FindDescendant (games [i], "GameName").GetComponent<Text> ().text = helper.Get (game.ToString ().ToLower () + "_game");
+					QuariroUtils.FindDescendant (games [i], "GameName").GetComponent<Text> ().text = messageBundle.Get (game.ToString ().ToLower () + "_game");
 					hostScoreText = QuariroUtils.FindDescendant (games [i], "HostScore").GetComponent<Text> ();
 					clientScoreText = QuariroUtils.FindDescendant (games [i], "ClientScore").GetComponent<Text> ();
 					hostScoreText.text = hostScore.ToString ();
@@ -168,7 +168,7 @@ namespace Quariro.BambooBattle.UI.Dialog
 						image.sprite = Resources.Load<Sprite> ("SubTotal/even_icon");
 					}
 
-					QuariroUtils.FindDescendant (games [i], "GameName").GetComponent<Text> ().text = helper.Get (game.ToString ().ToLower () + "_game");
+					QuariroUtils.FindDescendant (games [i], "GameName").GetComponent<Text> ().text = messageBundle.Get (game.ToString ().ToLower () + "_game");
 					hostScoreText = QuariroUtils.FindDescendant (games [i], "HostScore").GetComponent<Text> ();
 					clientScoreText = QuariroUtils.FindDescendant (games [i], "ClientScore").GetComponent<Text> ();
 					hostScoreText.text = hostScore.ToString ();
@@ -185,29 +185,29 @@ namespace Quariro.BambooBattle.UI.Dialog
 				if (winGames < loseGames) {
 					descriptionKey = "offline_match_reply_lose_dialog_description";
 					coinChange = -coin;
-					ob = Lose;
+					resultBanner = Lose;
 				} else if (winGames == loseGames) {
 					descriptionKey = "offline_match_reply_tie_dialog_description";
 					localUser.coins += coin;
 					coinChange = 0;
-					ob = Even;
+					resultBanner = Even;
 				} else {
 					localUser.coins += 2 * coin;
 					descriptionKey = "offline_match_reply_win_dialog_description";
 					coinChange = coin;
-					ob = Win;
+					resultBanner = Win;
 				}
 
-				mLastActive = ob;
+				mLastActive = resultBanner;
 
 				Description.text = QuariroUtils.GetMessageBundle().Get (descriptionKey,new string[]{GameUser.GetDisplayName(info.Get<ParseUser> ("clientUser"))});
-				ob.SetActive (true);
+				resultBanner.SetActive (true);
 				var temporalAudioPlayer = Instantiate (TemporalAudioPlayer).GetComponent<Quariro.Unity.Audio.TemporalAudioEffectPlayer> ();
 				temporalAudioPlayer.Play (winGames == loseGames ? TieClip : (winGames < loseGames ? LoseClip : WinClip));
 
 				// Hides the win, lose or tie banner after the delay unless another result has been
 				// shown meanwhile.
-				StartCoroutine (DelayToDestroy (ob,mSessionId));
+				StartCoroutine (DelayToDestroy (resultBanner,mSessionId));
 			}
 
 			// Save runs before the texts are built, so the displayed totals already include this
@@ -256,19 +256,19 @@ namespace Quariro.BambooBattle.UI.Dialog
 			InformationTransform.anchoredPosition = Vector2.zero;
 		}
 
-		IEnumerator DelayToDestroy(GameObject ob,int sessionId){
+		IEnumerator DelayToDestroy(GameObject banner,int sessionId){
 			yield return new WaitForSeconds (DelayToShowInformationSeconds);
-			if (ob != null && sessionId == mSessionId) {
-				ob.SetActive (false);
+			if (banner != null && sessionId == mSessionId) {
+				banner.SetActive (false);
 			}
 		}
 
 		public void Confirm(){
 			if (mMatchInfos.Count > 0) {
-				var total = mMatchInfos [0];
+				var nextInfo = mMatchInfos [0];
 
 				mMatchInfos.RemoveAt (0);
-				SetMatchInfo (total);
+				SetMatchInfo (nextInfo);
 			} else {
 				DelayDestroy ();
 			}

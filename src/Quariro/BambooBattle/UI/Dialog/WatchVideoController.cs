@@ -8,7 +8,7 @@ namespace Quariro.BambooBattle.UI.Dialog
 	/// </summary>
 	public class WatchVideoController : DialogController
 	{
-		public delegate void OnDialogEventHandler(bool b);
+		public delegate void OnDialogEventHandler(bool accepted);
 		public event OnDialogEventHandler OnDialogEvent;
 
 		// Use this for initialization

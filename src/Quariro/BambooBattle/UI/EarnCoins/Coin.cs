@@ -14,9 +14,9 @@ namespace Quariro.BambooBattle.UI.EarnCoins
 		int mCoinType;
 		float mPriority;
 
-		public Coin(GameObject o){
-			gameObject = o;
-			mTransform = o.GetComponent<RectTransform> ();
+		public Coin(GameObject coinObject){
+			gameObject = coinObject;
+			mTransform = coinObject.GetComponent<RectTransform> ();
 			// A random sort key, fixed per coin, used to shuffle types on each spin.
 			mPriority = Random.value;
 		}

@@ -169,8 +169,8 @@ namespace Quariro.BambooBattle.UI.EarnCoins
             if (!isRolling && GetLocalPosition(out localPosition)) {
                 mGoDown = true;
                 mMouseDownY = localPosition.y;
-                float prev = (mMouseDownY - mBgBarStartTransform.anchoredPosition.y) / (mBgBarEndTransform.anchoredPosition.y - mBgBarStartTransform.anchoredPosition.y);
-                mGoDownStartY = prev * (mBarEndTransform.anchoredPosition.y - mGoInitialY) + mGoInitialY;
+                float pullRatio = (mMouseDownY - mBgBarStartTransform.anchoredPosition.y) / (mBgBarEndTransform.anchoredPosition.y - mBgBarStartTransform.anchoredPosition.y);
+                mGoDownStartY = pullRatio * (mBarEndTransform.anchoredPosition.y - mGoInitialY) + mGoInitialY;
                 mArrow.SetActive(false);
             }
             Debug.Log("OnGoPointerDown()");

@@ -27,7 +27,7 @@ namespace Quariro.BambooBattle.UI.EarnCoins
 		{
 			if (mProvider != null) {
 				mProvider.AdsReady -= OnProviderReady;
-				mProvider.AdsViewCompleted -= MAdsManager_OnAdsViewCompleted;
+				mProvider.AdsViewCompleted -= OnProviderViewCompleted;
 				mProvider.AdsLoadFailed -= OnProviderLoadFail;
 			}
 		}
@@ -36,7 +36,7 @@ namespace Quariro.BambooBattle.UI.EarnCoins
 		{
 			if (provider != null) {
 				provider.init ();
-				provider.AdsViewCompleted += MAdsManager_OnAdsViewCompleted;
+				provider.AdsViewCompleted += OnProviderViewCompleted;
 				provider.AdsReady += OnProviderReady;
 				provider.AdsLoadFailed += OnProviderLoadFail;
 				GetComponent<Button> ().interactable = mProvider.isReady;
@@ -72,7 +72,7 @@ namespace Quariro.BambooBattle.UI.EarnCoins
 			GetComponent<Button> ().interactable = mProvider.isReady;
 		}
 
-		void MAdsManager_OnAdsViewCompleted ()
+		void OnProviderViewCompleted ()
 		{
 			GameObject.Find ("Panel").BroadcastMessage ("AddCoins", Coins);
 			PickNextProvider ();

@@ -39,12 +39,12 @@ namespace Quariro.BambooBattle.UI.Home
 		}
 
 		private IEnumerator FadeInLogo() {
-			Image mLogoImage = LogoImage.GetComponent<Image>();
-			float alpha = mLogoImage.color.a;
+			Image logoImage = LogoImage.GetComponent<Image>();
+			float alpha = logoImage.color.a;
 			while (true) {
 				yield return 0;
 				alpha = Mathf.SmoothDamp(alpha, 1, ref mVelocity, FadeInTime);
-				mLogoImage.SetAlpha(alpha);
+				logoImage.SetAlpha(alpha);
 				// SmoothDamp only approaches the target, so the loops stop at a threshold instead
 				// of the exact value.
 				if (alpha >= 0.95f) {

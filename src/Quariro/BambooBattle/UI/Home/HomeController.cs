@@ -95,7 +95,7 @@ namespace Quariro.BambooBattle.UI.Home
 			}
 		}
 
-		private IEnumerator ShowAdvertisement(string mAdvertismeHtml) {
+		private IEnumerator ShowAdvertisement(string html) {
 			// Waits one frame so the ad mask dialog exists before the HTML is loaded.
 			yield return 0;
 			PowerUI.UI.FilterMode = FilterMode.Trilinear;
@@ -103,13 +103,12 @@ namespace Quariro.BambooBattle.UI.Home
 			PowerUI.UI.OnGetSecurityDomain = delegate() {
 				return new QuariroSecurityDomain();
 			};
-			PowerUI.UI.Html = mAdvertismeHtml;
-			mAdvertismeHtml = null;
+			PowerUI.UI.Html = html;
+			html = null;
 		}
 
 		private void updateButtonStates() {
-			int coins = mGameUser.coins;
-			bool enabled = coins >= Quariro.BambooBattle.Config.DefaultCoin ? true : false;
+			bool enabled = mGameUser.coins >= Quariro.BambooBattle.Config.DefaultCoin;
 			if (fightButton != null) {
 				Button button = fightButton.GetComponent<Button>();
 				button.interactable = enabled;

@@ -54,7 +54,7 @@ namespace Quariro.BambooBattle.UI.Invitation
 		/// Resetting the remaining time makes the running countdown end after ReadyTime seconds,
 		/// since no new coroutine is started.
 		/// </summary>
-		public void ShwoMessageAndDestroy(string text){
+		public void ShowMessageAndDestroy(string text){
 			Title.GetComponent<Text>().text = text;
 			mRemainTime = ReadyTime;
 		}

@@ -67,7 +67,7 @@ namespace Quariro.BambooBattle.UI.Invitation
 					Title.GetComponent<Text>().text = QuariroUtils.GetMessageBundle().Get("inviter_timeout_desc", new []{GameUser.GetDisplayName(mTarget)});
 				}
 			}while(mRemainTime>=0);
-			// A timeout offers an offline battle, but not after ShwoMessageAndDestroy, which marks
+			// A timeout offers an offline battle, but not after ShowMessageAndDestroy, which marks
 			// the run as cancelled.
 			if(mIsCancel){
 				Destroy();
@@ -86,7 +86,7 @@ namespace Quariro.BambooBattle.UI.Invitation
 			}
 		}
 
-		public void ShwoMessageAndDestroy(string text){
+		public void ShowMessageAndDestroy(string text){
 			Title.GetComponent<Text>().text = text;
 			mRemainTime = ReadyTime;
 			mIsCancel = true;
@@ -114,7 +114,7 @@ namespace Quariro.BambooBattle.UI.Invitation
 			Screen.sleepTimeout = UnityEngine.SleepTimeout.SystemSetting;
 
 			if(gameUser != null){
-				gameUser.state = 1;
+				gameUser.state = GameUser.STATE_MENU;
 			}
 
 			if(mMatchRoom != null){

@@ -33,7 +33,7 @@ namespace Quariro.BambooBattle.UI.Item
 		
 		public ItemIconController[] ItemIcons;
 		
-		private Dictionary<int, ItemIconController> mItecIconMaps = new Dictionary<int, ItemIconController>();
+		private Dictionary<int, ItemIconController> mItemIconMap = new Dictionary<int, ItemIconController>();
 	
 		private Guid mQueryId = Guid.Empty;
 
@@ -42,7 +42,7 @@ namespace Quariro.BambooBattle.UI.Item
 		/// valid target.
 		/// </summary>
 		private void SendGift(){
-			var values = new List<ItemIconController>(mItecIconMaps.Values);
+			var values = new List<ItemIconController>(mItemIconMap.Values);
 			var randomIndex = QuariroUtils.RandomIndex(values.Count);
 			var buyItemDialogController = QuariroUtils.ShowDialog(BuyItemDialog).GetComponent<BuyItemDialogController>();
 			buyItemDialogController.isGift = true;
@@ -75,7 +75,7 @@ namespace Quariro.BambooBattle.UI.Item
 
 						    int type;
 						    int count;
-						    foreach (var icon in mItecIconMaps.Values)
+						    foreach (var icon in mItemIconMap.Values)
 						    {
 							    icon.count = 0;
 						    }
@@ -84,9 +84,9 @@ namespace Quariro.BambooBattle.UI.Item
 							    type = item.Get<int>("type");
 							    count = item.Get<int>("count");
 
-							    if (mItecIconMaps.ContainsKey(type))
+							    if (mItemIconMap.ContainsKey(type))
 							    {
-								    mItecIconMaps[type].count = count;
+								    mItemIconMap[type].count = count;
 							    }
 						    }
 						    Loading.SetActive(false);
@@ -123,7 +123,7 @@ namespace Quariro.BambooBattle.UI.Item
 			mActionQueue = GameObject.FindGameObjectWithTag("Cloud").GetComponent<MainActionQueue>();
 			foreach(var itemIconController in ItemIcons){
 				// Duplicate icon IDs make Add throw.
-				mItecIconMaps.Add(itemIconController.ID, itemIconController);
+				mItemIconMap.Add(itemIconController.ID, itemIconController);
 			}
 		
 			Reload();

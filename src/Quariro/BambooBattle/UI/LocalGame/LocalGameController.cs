@@ -116,9 +116,7 @@ public class LocalGameController : PageController {
 					if(result.ContainsKey("rankIndex")){
 						// rankIndex arrives as a long and is zero-based. The rows after it are
 						// numbered from rankIndex+2; for example, 4 gives 6, 7 and so on.
-						long tt = (long)result["rankIndex"];
-						int secondUserIndexInt = (int)tt;
-						secondUserIndex = secondUserIndexInt+1;
+						secondUserIndex = (int)(long)result["rankIndex"]+1;
 					}
 
 					// scores lines up by position with results. Null users still use an index, so
@@ -157,7 +155,7 @@ public class LocalGameController : PageController {
 
 					mGameUser.parseObject.Remove("localScore");
 					
-					var gapPanel = (GameObject)Instantiate(GapPanel);
+					var gapPanel = Instantiate(GapPanel);
 					gapPanel.transform.SetParent(ListViewTransform, false);
 					
 					// The player is taken out of mUsers so that their entry in the ranking list
@@ -191,7 +189,7 @@ public class LocalGameController : PageController {
 
 	public void StartGame()
 	{
-		((GameObject)Instantiate(TemporalAudioPlayerObject)).GetComponent<TemporalAudioEffectPlayer>().Play(FightClip);
+		Instantiate(TemporalAudioPlayerObject).GetComponent<TemporalAudioEffectPlayer>().Play(FightClip);
 		
 		BambooBattle.Cloud.GA.report("LocalGameMenu", "Game", Config.localGameName);
 		

@@ -33,7 +33,7 @@ namespace Quariro.BambooBattle.UI.LocalGameMenu
 		/// </summary>
 		public void LoadGame(string name){
 			
-			((GameObject)Instantiate(TemporaryAudioEffectPlayerObject)).GetComponent<TemporalAudioEffectPlayer>().Play(ButtonClip);
+			Instantiate(TemporaryAudioEffectPlayerObject).GetComponent<TemporalAudioEffectPlayer>().Play(ButtonClip);
 			
 			Config.isLocalGameMode = true;
 			BambooBattle.Cloud.GA.report("LocalGameMenu", "Game", name);
@@ -45,7 +45,7 @@ namespace Quariro.BambooBattle.UI.LocalGameMenu
 		}
 	
 		public void LoadRank(string name){
-			((GameObject)Instantiate(TemporaryAudioEffectPlayerObject)).GetComponent<TemporalAudioEffectPlayer>().Play(RankClip);
+			Instantiate(TemporaryAudioEffectPlayerObject).GetComponent<TemporalAudioEffectPlayer>().Play(RankClip);
 			
 			// Rankings also set local game mode, but they change neither the battle count nor the
 			// user state.

@@ -171,7 +171,7 @@ namespace Quariro.BambooBattle.UI.Rank {
 
                             dictJson = new Dictionary<string, object>();
                             dictJson.Add("oppId", remoteUser.parseUser.ObjectId);
-                            dictJson.Add("isWin", localScoreChanged > remoteScoreChanged?true:false);
+                            dictJson.Add("isWin", localScoreChanged > remoteScoreChanged);
                             dictJson.Add("localScoreChanged", localScoreChanged);
                             dictJson.Add("remoteScoreChanged", remoteScoreChanged);
 
@@ -226,24 +226,24 @@ namespace Quariro.BambooBattle.UI.Rank {
         }
 
 
-        private void ShowWinLoseImage(GameObject parentObject, ParseObject ob, int result) {
+        private void ShowWinLoseImage(GameObject parentObject, ParseObject user, int result) {
 
-            GameObject othersHolder;
+            GameObject styleHolder;
 
             GameObject normalUserStateHolder = QuariroUtils.FindDescendant(parentObject, "NormalStyle");
             GameObject facebookUserStateHolder = QuariroUtils.FindDescendant(parentObject, "FacebookStyle");
 
-            if(ob != null && Utils.IsFacebookUser(ob)){
+            if(user != null && Utils.IsFacebookUser(user)){
                 normalUserStateHolder.SetActive(false);
-                othersHolder = facebookUserStateHolder;
+                styleHolder = facebookUserStateHolder;
             }else{
                 facebookUserStateHolder.SetActive(false);
-                othersHolder = normalUserStateHolder;
+                styleHolder = normalUserStateHolder;
             }
 
-            GameObject winBg = QuariroUtils.FindDescendant(othersHolder, "winbg");
-            GameObject loseBg = QuariroUtils.FindDescendant(othersHolder, "losebg");
-            GameObject drawBg = QuariroUtils.FindDescendant(othersHolder, "DrawBg");
+            GameObject winBg = QuariroUtils.FindDescendant(styleHolder, "winbg");
+            GameObject loseBg = QuariroUtils.FindDescendant(styleHolder, "losebg");
+            GameObject drawBg = QuariroUtils.FindDescendant(styleHolder, "DrawBg");
 
             winBg.SetActive(false);
             loseBg.SetActive(false);
@@ -262,13 +262,13 @@ namespace Quariro.BambooBattle.UI.Rank {
                 userHolder = drawBg;
             }
 
-            if(ob != null) {
-                QuariroUtils.FindDescendant(userHolder, "UserName").GetComponent<Text>().text = ob.Get<string>("displayName");
+            if(user != null) {
+                QuariroUtils.FindDescendant(userHolder, "UserName").GetComponent<Text>().text = user.Get<string>("displayName");
                 
 
-                if(Utils.IsFacebookUser(ob)){
+                if(Utils.IsFacebookUser(user)){
                     UserIcon icon = userHolder.GetComponentInChildren<UserIcon>();
-                    icon.user = ob;
+                    icon.user = user;
                 }
             }else{
                 QuariroUtils.FindDescendant(userHolder, "UserName").GetComponent<Text>().text = "Robot";

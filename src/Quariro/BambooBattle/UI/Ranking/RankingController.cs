@@ -111,17 +111,16 @@ namespace Quariro.BambooBattle.UI.Ranking
                         IEnumerable users = rawResult["results"] as IEnumerable;
                         // Numbering starts at 1 unless the server reports the first row's rank,
                         // e.g. rankIndex 57 numbers rows 57, 58, 59 onward.
-                        int rankIndex1 = 1;
+                        int firstRank = 1;
                         int state;
                         if (rawResult.ContainsKey("rankIndex"))
                         {
-                            long rankIndex = (long) rawResult["rankIndex"];
-                            rankIndex1 = (int) rankIndex;
+                            firstRank = (int) (long) rawResult["rankIndex"];
                         }
 
                         mLoading.SetActive(false);
 
-                        int index = rankIndex1;
+                        int index = firstRank;
                         foreach(ParseUser u in users)
                         {
                             // Null entries are skipped without using up a rank number.
@@ -154,12 +153,12 @@ namespace Quariro.BambooBattle.UI.Ranking
         /// </summary>
         private IEnumerator CenterOnItem(RectTransform target)
         {
-            RectTransform _content = this.ScrollRectInstance.content;
+            RectTransform content = this.ScrollRectInstance.content;
             // One frame delay so layout has sized the content and placed the target.
             yield return 0;
             Vector2 maskHalfSize = this.MaskTransform.rect.size * 0.5f;
-            Vector2 contentSize = _content.rect.size;
-            Vector3 targetRelativePosition = _content.InverseTransformPoint(target.position);
+            Vector2 contentSize = content.rect.size;
+            Vector3 targetRelativePosition = content.InverseTransformPoint(target.position);
             // Shifts the reference point a quarter of the row size from its pivot.
             targetRelativePosition += new Vector3(target.rect.size.x, target.rect.size.y, 0) * 0.25f;
 

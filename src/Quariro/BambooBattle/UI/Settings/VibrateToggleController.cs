@@ -4,11 +4,11 @@ namespace Quariro.BambooBattle.UI.Settings
 {
 	public class VibrateToggleController : MonoBehaviour 
     {
-        public void OnValueChanged(bool b)
+        public void OnValueChanged(bool isOn)
         {
             // Vibrates once when vibration is switched on, as feedback; switching it off does
             // nothing here.
-            if(b)
+            if(isOn)
             {
                 Handheld.Vibrate();
             }

@@ -140,8 +140,7 @@ namespace Quariro.BambooBattle.UI.SubTotal
         
         public void Confirm ()
         {
-            GameObject obj = (GameObject)Instantiate(TemporalAudioEffectPlayer);
-            obj.GetComponent<TemporalAudioEffectPlayer>().Play(ConfirmClip);
+            Instantiate(TemporalAudioEffectPlayer).GetComponent<TemporalAudioEffectPlayer>().Play(ConfirmClip);
             Utils.ChangeScene ("FriendList");
         }
     }

@@ -56,15 +56,15 @@ namespace Quariro.BambooBattle.UI.SubTotal
 			// The "#" field carries the sticker ID to the opponent.
 			evt ["#"].AsInt = ID;
 			
-			GameObject sticker = (GameObject)Instantiate (Sticker);
-			StickerObject obj = sticker.GetComponent<StickerObject> ();
+			GameObject sticker = Instantiate (Sticker);
+			StickerObject stickerObject = sticker.GetComponent<StickerObject> ();
             sticker.layer = LayerMask.NameToLayer ("LocalSticker");
-            obj.backgroundName = "redBg.png";
-            obj.faceName = TextureName;
+            stickerObject.backgroundName = "redBg.png";
+            stickerObject.faceName = TextureName;
             // Each new sticker gets a smaller z by 0.01, so later stickers draw in front; the
             // static count keeps rising across instances.
-            obj.position = new Vector3 (-2.5f - sticker.transform.localScale.x * 0.5f, Random.Range (0f, 5f), (5 - (++StickerCount) * 0.01f));
-            obj.Push (PushVector);
+            stickerObject.position = new Vector3 (-2.5f - sticker.transform.localScale.x * 0.5f, Random.Range (0f, 5f), (5 - (++StickerCount) * 0.01f));
+            stickerObject.Push (PushVector);
 
 			// Sent unreliably, so a lost sticker only skips a visual.
 			player.SendEvent (evt, NetworkEvent.QosType.Unreliable);
@@ -74,13 +74,13 @@ namespace Quariro.BambooBattle.UI.SubTotal
 
 		public void RemoteUserFly(GameObject trigger)
 		{
-			GameObject sticker = (GameObject)Instantiate (Sticker);
-			StickerObject obj = sticker.GetComponent<StickerObject> ();
+			GameObject sticker = Instantiate (Sticker);
+			StickerObject stickerObject = sticker.GetComponent<StickerObject> ();
             sticker.layer = LayerMask.NameToLayer ("RemoteSticker");
-            obj.backgroundName = "blueBg.png";
-            obj.faceName = TextureName;
-            obj.position = new Vector3 (2.5f + sticker.transform.localScale.x * 0.5f, Random.Range (0f, 5f), (5 - (++StickerCount) * 0.01f));
-            obj.Push (PushVector * -1);
+            stickerObject.backgroundName = "blueBg.png";
+            stickerObject.faceName = TextureName;
+            stickerObject.position = new Vector3 (2.5f + sticker.transform.localScale.x * 0.5f, Random.Range (0f, 5f), (5 - (++StickerCount) * 0.01f));
+            stickerObject.Push (PushVector * -1);
             
 			PlayAudio ();
 		}
