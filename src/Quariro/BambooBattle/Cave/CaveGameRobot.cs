@@ -177,7 +177,7 @@ namespace Quariro.BambooBattle.Cave
 
         private void SendSelectEvent(SimpleJSON.JSONClass me)
         {
-            mGameMaster.Notyfy(me, false);
+            mGameMaster.Notify(me, false);
         }
 
         public override void OnLocalPlayerEventEx(SimpleJSON.JSONClass node)

@@ -67,7 +67,7 @@ namespace Quariro.BambooBattle.Network
       }
     }
 
-    public void Notyfy(JSONClass me, bool isServer){
+    public void Notify(JSONClass me, bool isServer){
       OnPlayerNotify(me, isServer);
     }
 

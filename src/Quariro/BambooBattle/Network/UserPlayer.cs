@@ -210,7 +210,7 @@ namespace Quariro.BambooBattle.Network
         IEnumerator SendEventToMasterServer(JSONClass me)
         {
             yield return 0;
-            mGameMaster.Notyfy(me, true);
+            mGameMaster.Notify(me, true);
         }
 
         /// <summary>
@@ -621,7 +621,7 @@ namespace Quariro.BambooBattle.Network
         [Command(channel = 2)]
         public void CmdClientPlayerNotifyGameMaster(byte[] jsonBinary)
         {
-            mGameMaster.Notyfy(Utils.DeserializeToJSONClass (jsonBinary), false);
+            mGameMaster.Notify(Utils.DeserializeToJSONClass (jsonBinary), false);
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace Quariro.BambooBattle.Poker
 					break;
 					// Echo
 				case GameMasterEvent.EVENT_ECHO:
-					mGameMaster.Notyfy(node, false);
+					mGameMaster.Notify(node, false);
 					break;
 				}
 			}
@@ -99,7 +99,7 @@ namespace Quariro.BambooBattle.Poker
 			// less and 2 s for anything else.
 			yield return new WaitForSeconds (Config.isLocalGameMode || Config.isOfflineBattle ? 0.0f : me ["time"].AsFloat <= 0 ? 0.5f : 2);
 			mLocalPlayer.BroadcastRemoteEvent (me);
-			mGameMaster.Notyfy(me, false);
+			mGameMaster.Notify(me, false);
 		}
 
 		public override void OnLocalPlayerEventEx(JSONClass node) {
