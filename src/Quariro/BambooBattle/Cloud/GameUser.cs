@@ -31,7 +31,7 @@ namespace Quariro.BambooBattle.Cloud
 		private int[] mScores = new int[3];
 		private int mTurnIndex;
 		private string[] mGames = new string[3];
-		private string mAdvertismeHtml = null;
+		private string mAdvertisementHtml = null;
 
 		private List<Quariro.BambooBattle.Item.ItemObject> mItemList = new List<Quariro.BambooBattle.Item.ItemObject>();
 		
@@ -83,7 +83,7 @@ namespace Quariro.BambooBattle.Cloud
 	   }
 	   
 		public void QueryAdvertisement() {
-			if (mAdvertismeHtml == null) {
+			if (mAdvertisementHtml == null) {
 				bool isNewDay = lastLoginTime.ToLocalTime().Date != DateTime.Now.ToLocalTime().Date;
 				lastLoginTime = DateTime.Now.ToUniversalTime();
 				Quariro.Unity.MainActionQueue queue = Utils.GetActionQueue();
@@ -101,7 +101,7 @@ namespace Quariro.BambooBattle.Cloud
                        if (t.IsFaulted || t.IsCanceled) {
 							Debug.LogWarning("Fail to query advertisement: " + t.Exception);
 						} else if (!String.IsNullOrEmpty(t.Result)) {
-							mAdvertismeHtml = t.Result;
+							mAdvertisementHtml = t.Result;
 						}
                     });
                 });
@@ -111,8 +111,8 @@ namespace Quariro.BambooBattle.Cloud
 		}
 		
 		public string PopAdvertisement() {
-			string html = mAdvertismeHtml;
-			mAdvertismeHtml = null;
+			string html = mAdvertisementHtml;
+			mAdvertisementHtml = null;
 			return html;
 		}
 		
