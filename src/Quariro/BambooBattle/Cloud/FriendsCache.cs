@@ -6,7 +6,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace Quariro.BambooBattle.Cloud {
     public class FriendRecord: IComparable {
