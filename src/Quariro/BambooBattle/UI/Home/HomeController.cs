@@ -104,7 +104,6 @@ namespace Quariro.BambooBattle.UI.Home
 				return new QuariroSecurityDomain();
 			};
 			PowerUI.UI.Html = html;
-			html = null;
 		}
 
 		private void updateButtonStates() {
